@@ -1,0 +1,11 @@
+namespace VLabGeneralAbility
+{
+    /// <summary>
+    /// State machine keyed by int state values.
+    /// </summary>
+    public class StateManager : BaseStateManager<int>
+    {
+
+
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using LitJson;
+
+namespace VLabGeneralAbility
+{
+    class Test
+    {
+        
+    }
+
+}
