@@ -3,7 +3,7 @@ using VLabGeneralAbility.Constant;
 
 namespace VLabGeneralAbility
 {
-    public class MaterialNode : MonoBehaviour
+    public partial class MaterialNode : MonoBehaviour
     {
         public MaterialType Type => _type;
         /// <summary>

@@ -4,9 +4,8 @@ using System.Linq;
 
 namespace VLabGeneralAbility
 {
-    public class MaterialNode
+    public partial class MaterialNode
     {
-        public int Id { get; set; }  //模型库ID
         public List<Material> materials { get; set; }    //储存游戏节点材质列表
     }
 

@@ -1,0 +1,4 @@
+// Namespaces of the lab framework that files import for types outside this library.
+namespace LY.VLab.VirtualLab
+{
+}

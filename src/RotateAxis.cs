@@ -1,0 +1,9 @@
+namespace VLabGeneralAbility
+{
+    public enum RotateAxis
+    {
+        X,
+        Y,
+        Z,
+    }
+}

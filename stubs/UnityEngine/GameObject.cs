@@ -1,0 +1,118 @@
+// Stand-in for UnityEngine.GameObject: components, activation (Awake/OnEnable/OnDisable), tags, layers,
+// scenes and lookups by type (interfaces too), in children and in parents.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> m_Components = new List<Component>();
+        internal bool m_ActiveSelf = true;
+        internal string m_SceneName;
+        internal readonly bool m_IsAsset;
+        string m_Tag = "Untagged";
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name, params Type[] components)
+        {
+            m_Name = name;
+            m_IsAsset = PlayerLoop.s_BuildingAsset;
+            m_SceneName = m_IsAsset ? null : PlayerLoop.ActiveSceneName;
+            transform = (Transform)PlayerLoop.Construct(this, typeof(Transform));
+            m_Components.Add(transform);
+            if (!m_IsAsset) PlayerLoop.Register(this);
+            foreach (Type t in components) AddComponent(t);
+        }
+
+        public Transform transform { get; }
+        public GameObject gameObject => this;
+        public int layer { get; set; }
+        public Scene scene => new Scene(transform.root.gameObject.m_SceneName);
+
+        public string tag
+        {
+            get => m_Tag;
+            set
+            {
+                if (!TagManager.IsTag(value)) throw new UnityException($"Tag: {value} is not defined.");
+                m_Tag = value;
+            }
+        }
+
+        public bool CompareTag(string tag) => m_Tag == tag;
+
+        public bool activeSelf => m_ActiveSelf;
+        public bool activeInHierarchy => m_ActiveSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+
+        public void SetActive(bool value)
+        {
+            if (m_ActiveSelf == value) return;
+            var before = transform.SelfAndDescendants().Select(t => (t.gameObject, t.gameObject.activeInHierarchy)).ToList();
+            m_ActiveSelf = value;
+            if (m_IsAsset) return;
+            foreach (var (go, wasActive) in before)
+            {
+                if (go.activeInHierarchy == wasActive) continue;
+                foreach (MonoBehaviour mb in go.m_Components.OfType<MonoBehaviour>().ToList())
+                {
+                    if (wasActive) PlayerLoop.Deactivate(mb);
+                    else PlayerLoop.Wake(mb);
+                }
+            }
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type componentType)
+        {
+            if (componentType == typeof(Transform)) return transform;
+            var c = PlayerLoop.Construct(this, componentType);
+            m_Components.Add(c);
+            if (c is MonoBehaviour mb && !m_IsAsset && !PlayerLoop.s_Cloning && activeInHierarchy) PlayerLoop.Wake(mb);
+            return c;
+        }
+
+        public T GetComponent<T>() => m_Components.OfType<T>().FirstOrDefault();
+        public Component GetComponent(Type type) => m_Components.FirstOrDefault(type.IsInstanceOfType);
+        public T[] GetComponents<T>() => m_Components.OfType<T>().ToArray();
+
+        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
+            transform.SelfAndDescendants().Where(t => includeInactive || t.gameObject.activeInHierarchy)
+                .SelectMany(t => t.gameObject.m_Components.OfType<T>()).ToArray();
+
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                if (!t.gameObject.activeInHierarchy) continue;
+                T found = t.gameObject.GetComponent<T>();
+                if (found != null) return found;
+            }
+            return default;
+        }
+
+        /// <summary>An active scene object by name, or by "a/b" path from a root.</summary>
+        public static GameObject Find(string name)
+        {
+            if (string.IsNullOrEmpty(name)) return null;
+            string[] parts = name.Split('/', StringSplitOptions.RemoveEmptyEntries);
+            IEnumerable<GameObject> found = parts.Length == 1
+                ? PlayerLoop.SceneObjects().Where(go => go.name == parts[0])
+                : PlayerLoop.SceneObjects().Where(go => go.transform.parent == null && go.name == parts[0])
+                    .Select(go => go.transform.Find(string.Join("/", parts.Skip(1)))?.gameObject).Where(go => go != null);
+            return found.FirstOrDefault(go => go.activeInHierarchy);
+        }
+    }
+
+    public class UnityException : Exception
+    {
+        public UnityException(string message) : base(message) { }
+    }
+
+}

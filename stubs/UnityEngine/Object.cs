@@ -1,0 +1,112 @@
+// Stand-in for UnityEngine.Object: names, unique instance ids, Unity's "destroyed == null" semantics,
+// Destroy at the end of the frame and Instantiate with "(Clone)" names.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        static int s_nextId;
+        int m_InstanceID = Interlocked.Increment(ref s_nextId);
+        internal string m_Name = "";
+        internal bool m_Destroyed;
+
+        public string name
+        {
+            get => this is Component c && !ReferenceEquals(c.m_GameObject, null) ? c.m_GameObject.m_Name : m_Name;
+            set { if (this is Component c && !ReferenceEquals(c.m_GameObject, null)) c.m_GameObject.m_Name = value; else m_Name = value; }
+        }
+
+        public int GetInstanceID() => m_InstanceID;
+
+        static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_Destroyed;
+
+        public static bool operator ==(Object x, Object y)
+        {
+            bool xNull = IsNull(x), yNull = IsNull(y);
+            if (xNull || yNull) return xNull && yNull;
+            return ReferenceEquals(x, y);
+        }
+
+        public static bool operator !=(Object x, Object y) => !(x == y);
+
+        public static implicit operator bool(Object o) => !IsNull(o);
+
+        public override bool Equals(object other) => other is Object o ? this == o : other == null && IsNull(this);
+        public override int GetHashCode() => m_InstanceID;
+        public override string ToString() => IsNull(this) ? "null" : $"{name} ({GetType().FullName})";
+
+        public static void Destroy(Object obj) => Destroy(obj, 0f);
+
+        /// <summary>Takes effect at the end of the frame in which the delay has run out.</summary>
+        public static void Destroy(Object obj, float t)
+        {
+            if (IsNull(obj)) return;
+            PlayerLoop.ScheduleDestroy(obj, Time.time + t);
+        }
+
+        public static void DestroyImmediate(Object obj)
+        {
+            if (!IsNull(obj)) PlayerLoop.DestroyNow(obj);
+        }
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go) go.transform.root.gameObject.m_SceneName = "DontDestroyOnLoad";
+        }
+
+        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+
+        public static T[] FindObjectsOfType<T>() where T : Object =>
+            PlayerLoop.SceneObjects().Where(go => go.activeInHierarchy)
+                .SelectMany(go => go.m_Components.Cast<Object>().Prepend(go)).OfType<T>().ToArray();
+
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null);
+
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null);
+
+        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object =>
+            (T)Clone(original, parent, instantiateInWorldSpace, null);
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
+            (T)Clone(original, null, true, (position, rotation));
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
+            (T)Clone(original, parent, true, (position, rotation));
+
+        public static Object Instantiate(Object original) => Clone(original, null, false, null);
+
+        static Object Clone(Object original, Transform parent, bool worldSpace, (Vector3, Quaternion)? pose)
+        {
+            if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
+            if (ReferenceEquals(source, null))
+            {
+                Object copy = (Object)original.MemberwiseClone();
+                copy.m_InstanceID = Interlocked.Increment(ref s_nextId);
+                copy.m_Name = original.m_Name + "(Clone)";
+                return copy;
+            }
+            var map = new Dictionary<Object, Object>();
+            GameObject clone = PlayerLoop.CloneTree(source, map);
+            clone.name = source.name + "(Clone)";
+            Transform t = clone.transform;
+            if (pose.HasValue)
+            {
+                t.SetParent(parent, false);
+                t.position = pose.Value.Item1;
+                t.rotation = pose.Value.Item2;
+            }
+            else if (parent != null)
+            {
+                t.SetParent(parent, worldSpace);
+            }
+            PlayerLoop.Activate(clone);
+            return original is GameObject ? clone : map[original];
+        }
+    }
+}

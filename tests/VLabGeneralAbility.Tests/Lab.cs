@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace VLabGeneralAbility.Tests
+{
+    /// <summary>The host's part: names the repo's Assets folder once, steps frames and reads the log.</summary>
+    static class Lab
+    {
+        public static readonly string Root = FindRoot();
+
+        [ModuleInitializer]
+        internal static void Start() => PlayerLoop.Init(Path.Combine(Root, "Assets"));
+
+        static string FindRoot()
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "ProjectSettings", "TagManager.txt"))) dir = dir.Parent;
+            return dir.FullName;
+        }
+
+        public static void Step(int frames = 1, float deltaTime = 0.02f)
+        {
+            for (int i = 0; i < frames; i++) PlayerLoop.Step(deltaTime);
+        }
+
+        /// <summary>Unity's approximate vector equality.</summary>
+        public static void Near(Vector3 expected, Vector3 actual) => Assert.True(expected == actual, $"expected {expected}, got {actual}");
+    }
+
+    /// <summary>Collects what Debug logs while it is open.</summary>
+    sealed class LogCapture : IDisposable
+    {
+        public readonly List<(LogType type, string text)> Entries = new List<(LogType, string)>();
+
+        public LogCapture() { Application.logMessageReceived += OnLog; }
+
+        void OnLog(string condition, string stackTrace, LogType type) => Entries.Add((type, condition));
+
+        public bool Has(LogType type, string text) => Entries.Exists(e => e.type == type && e.text.Contains(text));
+
+        public void Dispose() { Application.logMessageReceived -= OnLog; }
+    }
+}
