@@ -45,13 +45,12 @@ namespace VLabGeneralAbility
         /// <returns></returns>
         public static Vector3 CalculateIntersectionOfLineAndPlane(Vector3 point, Vector3 direct, Vector3 planeNormal, Vector3 planePoint)
         {
-            // d is the signed distance along the ray only when direct has unit length, because
-            // line 45 normalizes direct but d was computed with the raw vector. If direct is
+            // d is measured in lengths of direct, so it scales direct itself. If direct is
             // parallel to the plane the divisor is zero and the result holds infinities or NaN.
             float d = Vector3.Dot(planePoint - point, planeNormal) / Vector3.Dot(direct, planeNormal);
             // Example: point (0,0,0), direct (0,1,0), normal (0,1,0), plane point (0,2,0) gives d
             // = 2 and the result (0,2,0).
-            return d * direct.normalized + point;
+            return d * direct + point;
         }
 
         /// <summary>
