@@ -2,6 +2,7 @@
 // steps the player loop and prints what the components did.
 using System;
 using Autofac;
+using RalvoRo.LabFramework;
 using UnityEngine;
 using VLabGeneralAbility;
 
@@ -24,6 +25,13 @@ child.SetLock(true);
 var timers = new GameObject("timers").AddComponent<TimeCtrlManager>();
 timers.AddTimer(0, 0, id => Console.WriteLine($"timer {id} fired at frame {Time.frameCount}"));
 
+// A charge effect by its configured id, following the lab's scale, and a sound by its id.
+ParticleSystem spark = ResourcesManager.Instance.LoadParticleSystem("ElectricCharge");
+var sparkCtrl = spark.gameObject.AddComponent<ParticleSystemController>();
+sparkCtrl.Init(spark.gameObject);
+DependencyInjection.Container.Resolve<IGlobalSetting>().SetValue("SuoFangBiLi", 1.5f);
+AudioManager.Instance.PlayAudioNoLoop("burnOut", 0.8f);
+
 for (int frame = 0; frame < 10; frame++)
 {
     parent.transform.Rotate(0, 9, 0);
@@ -32,3 +40,6 @@ for (int frame = 0; frame < 10; frame++)
 
 Console.WriteLine($"run clock at speed {clock.SpeedRate}: {clockCalls} updates in {Time.frameCount} frames");
 Console.WriteLine($"stand turned to {parent.transform.eulerAngles}; locked clamp now at {child.transform.position}");
+Console.WriteLine($"{spark.name} scaled to {spark.transform.localScale}; material {ResourceHelper.Load<Material>("Material/Hologram").name} loaded by its logical path");
+foreach (AudioSource source in SoundResourcesAPI.GetInstance().sfxSources)
+    Console.WriteLine($"sound effect {source.clip.name} playing: {source.isPlaying} at volume {source.volume}");

@@ -2,3 +2,4 @@
 // is defined once, in RalvoRo.*, and these aliases let both families name the same type.
 global using IGlobalSetting = RalvoRo.LabFramework.IGlobalSetting;
 global using IVLabCommon = RalvoRo.LabFramework.IVLabCommon;
+global using ElementAssetLoader = RalvoRo.ElementAssetLoader;
