@@ -25,7 +25,5 @@ namespace UnityEngine
         public void CancelInvoke(string methodName) => PlayerLoop.CancelInvokes(this, methodName);
         public bool IsInvoking() => PlayerLoop.IsInvoking(this, null);
         public bool IsInvoking(string methodName) => PlayerLoop.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

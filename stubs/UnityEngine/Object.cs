@@ -78,8 +78,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
             (T)Clone(original, parent, true, (position, rotation));
 
-        public static Object Instantiate(Object original) => Clone(original, null, false, null);
-
         static Object Clone(Object original, Transform parent, bool worldSpace, (Vector3, Quaternion)? pose)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");

@@ -48,7 +48,7 @@ namespace UnityEngine
                 mb.m_Started = true;
                 Send(mb, "Start");
             }
-            while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
+            while (Due(Time.fixedTime + Time.fixedDeltaTime))
             {
                 Time.fixedTime += Time.fixedDeltaTime;
                 Time.s_InFixedStep = true;
@@ -62,7 +62,7 @@ namespace UnityEngine
             RunMessage("Update");
             Resume(c => c.m_Wait switch
             {
-                WaitForSeconds _ => Time.time >= c.m_ResumeTime,
+                WaitForSeconds _ => Due(c.m_ResumeTime),
                 Coroutine other => other.m_Done,
                 WaitForEndOfFrame _ or WaitForFixedUpdate _ => false,
                 _ => Time.frameCount > c.m_YieldFrame,
@@ -70,12 +70,15 @@ namespace UnityEngine
             RunInvokes();
             RunMessage("LateUpdate");
             Resume(c => c.m_Wait is WaitForEndOfFrame);
-            foreach (var (obj, _) in s_PendingDestroy.Where(p => p.time <= Time.time).ToList())
+            foreach (var (obj, _) in s_PendingDestroy.Where(p => Due(p.time)).ToList())
             {
                 s_PendingDestroy.RemoveAll(p => ReferenceEquals(p.obj, obj));
                 if (obj) DestroyNow(obj);
             }
         }
+
+        /// <summary>Whether a moment has come, allowing for the rounding of the summed frame times.</summary>
+        static bool Due(float moment) => moment <= Time.time + 1e-5f;
 
         internal static IEnumerable<GameObject> SceneObjects() => s_Objects.Where(go => go).ToList();
 
@@ -337,7 +340,7 @@ namespace UnityEngine
 
         static void RunInvokes()
         {
-            foreach (Invocation i in s_Invokes.Where(i => i.time <= Time.time + 1e-5f).ToList())
+            foreach (Invocation i in s_Invokes.Where(i => Due(i.time)).ToList())
             {
                 if (!s_Invokes.Contains(i) || !i.owner.gameObject.activeInHierarchy) continue;
                 if (i.rate > 0f) i.time += i.rate;
