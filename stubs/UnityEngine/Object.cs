@@ -48,11 +48,6 @@ namespace UnityEngine
             PlayerLoop.ScheduleDestroy(obj, Time.time + t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsNull(obj)) PlayerLoop.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -65,26 +60,13 @@ namespace UnityEngine
             PlayerLoop.SceneObjects().Where(go => go.activeInHierarchy)
                 .SelectMany(go => go.m_Components.Cast<Object>().Prepend(go)).OfType<T>().ToArray();
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null);
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null);
-
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object =>
-            (T)Clone(original, parent, instantiateInWorldSpace, null);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Clone(original, null, true, (position, rotation));
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Clone(original, parent, true, (position, rotation));
-
-        static Object Clone(Object original, Transform parent, bool worldSpace, (Vector3, Quaternion)? pose)
+        public static T Instantiate<T>(T original) where T : Object
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (ReferenceEquals(source, null))
             {
-                Object copy = (Object)original.MemberwiseClone();
+                var copy = (T)original.MemberwiseClone();
                 copy.m_InstanceID = Interlocked.Increment(ref s_nextId);
                 copy.m_Name = original.m_Name + "(Clone)";
                 return copy;
@@ -92,19 +74,8 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             GameObject clone = PlayerLoop.CloneTree(source, map);
             clone.name = source.name + "(Clone)";
-            Transform t = clone.transform;
-            if (pose.HasValue)
-            {
-                t.SetParent(parent, false);
-                t.position = pose.Value.Item1;
-                t.rotation = pose.Value.Item2;
-            }
-            else if (parent != null)
-            {
-                t.SetParent(parent, worldSpace);
-            }
             PlayerLoop.Activate(clone);
-            return original is GameObject ? clone : map[original];
+            return (T)map[original];
         }
     }
 }

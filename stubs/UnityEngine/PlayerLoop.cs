@@ -104,16 +104,13 @@ namespace UnityEngine
             finally { Component.s_Owner = previous; }
         }
 
-        internal static MethodInfo FindMethod(Type type, string name, int parameters = 0)
+        internal static MethodInfo FindMethod(Type type, string name)
         {
-            lock (s_Methods)
-            {
-                if (s_Methods.TryGetValue((type, name), out MethodInfo found)) return found;
-                for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                    found = t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                        .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == parameters);
-                return s_Methods[(type, name)] = found;
-            }
+            if (s_Methods.TryGetValue((type, name), out MethodInfo found)) return found;
+            for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                found = t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 0);
+            return s_Methods[(type, name)] = found;
         }
 
         /// <summary>Calls a message if the behaviour has it; a returned IEnumerator runs as a coroutine.</summary>
