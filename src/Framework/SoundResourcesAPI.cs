@@ -1,27 +1,20 @@
 using System.Collections.Generic;
 using UnityEngine;
+using VLabGeneralAbility;
 
 /// <summary>
 /// The lab's sound-effect sources, on one persistent object. PlaySFX reuses a free source of the pool;
 /// GetSFXSource hands a source to a caller that keeps it until RemoveSFXSource.
 /// </summary>
-public class SoundResourcesAPI : MonoBehaviour
+public class SoundResourcesAPI : MonoSingleton<SoundResourcesAPI>
 {
-    private static SoundResourcesAPI _instance;
-
     public List<AudioSource> sfxSources = new List<AudioSource>();
 
     private readonly HashSet<AudioSource> _kept = new HashSet<AudioSource>();
 
     public static SoundResourcesAPI GetInstance()
     {
-        if (_instance == null)
-        {
-            var go = new GameObject("[SoundResources]");
-            DontDestroyOnLoad(go);
-            _instance = go.AddComponent<SoundResourcesAPI>();
-        }
-        return _instance;
+        return Instance;
     }
 
     public static AudioSource PlaySFX(AudioClip clip, bool loop, float volume)
