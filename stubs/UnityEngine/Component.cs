@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Component and Behaviour: a component knows its GameObject from the moment it is
 // constructed (field initialisers included) and forwards the lookups to it.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
