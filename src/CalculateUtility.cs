@@ -325,8 +325,8 @@ namespace VLabGeneralAbility
         }
 
         /// <summary>
-        /// Z falls through to the XY code after the switch. In the slope cases the answer is taken
-        /// from dir1, and the Y case ignores the sign of k0.
+        /// Z falls through to the XY code after the switch. In the X and Z slope cases the answer is
+        /// taken from dir1.
         /// </summary>
         public static bool IsClockwiseByRightHandedCoordinate(RotateAxis rotateAxis, Vector3 center, Vector3 point0, Vector3 point1)
         {
@@ -417,11 +417,11 @@ namespace VLabGeneralAbility
                         bool isUpSide = InLineUpSide(-k0, 1, 0, dir1.z, dir1.x);
                         if (isUpSide)
                         {
-                            return dir1.z < 0;
+                            return dir0.z < 0;
                         }
                         else
                         {
-                            return dir1.z >= 0;
+                            return dir0.z >= 0;
                         }
                     }
                 case RotateAxis.Z:

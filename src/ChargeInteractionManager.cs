@@ -20,6 +20,54 @@ namespace VLabGeneralAbility
         }
 
         /// <summary>
+        /// Turns each charged object about Y under the pull of the charged objects whose centres lie
+        /// within MAX_EFFECT_DISTANCE on the XZ plane: every pair of charged triggers within
+        /// POINT_EFFECT_DISTANCE adds a torque, read as degrees per second over one period.
+        /// </summary>
+        void DoChargeInteraction()
+        {
+            BaseChargeComponent[] components = FindObjectsOfType<BaseChargeComponent>();
+            foreach (BaseChargeComponent self in components)
+            {
+                if (!self.HasCharge())
+                {
+                    continue;
+                }
+
+                Vector3 center = self.transform.position;
+                float torque = 0;
+                foreach (BaseChargeComponent other in components)
+                {
+                    if (other == self || !other.HasCharge() || GetDistanceByXZ(center, other.transform.position) > MAX_EFFECT_DISTANCE)
+                    {
+                        continue;
+                    }
+
+                    foreach (ChargeTriggerComponent mine in self.touchChargeTriggerables)
+                    {
+                        foreach (ChargeTriggerComponent theirs in other.touchChargeTriggerables)
+                        {
+                            float distance = GetDistanceByXZ(mine.transform.position, theirs.transform.position);
+                            if (mine.ChargeQuantity == 0 || theirs.ChargeQuantity == 0 || distance > POINT_EFFECT_DISTANCE)
+                            {
+                                continue;
+                            }
+
+                            torque += DistanceToTorque(center, mine.transform.position, theirs.transform.position, distance,
+                                Mathf.Abs(mine.ChargeQuantity) + Mathf.Abs(theirs.ChargeQuantity),
+                                Mathf.Sign(mine.ChargeQuantity) == Mathf.Sign(theirs.ChargeQuantity));
+                        }
+                    }
+                }
+
+                if (torque != 0)
+                {
+                    self.transform.Rotate(0, torque * EFFECT_CALCULATE_TIME, 0, Space.World);
+                }
+            }
+        }
+
+        /// <summary>
         /// 转换距离为扭矩
         /// </summary>
         /// <param name="center"></param>

@@ -2,3 +2,11 @@
 namespace LY.VLab.VirtualLab
 {
 }
+
+namespace VLab
+{
+}
+
+namespace VLab.Common
+{
+}

@@ -18,6 +18,7 @@ namespace UnityEngine
         public static void Log(object message) => Write(message, LogType.Log);
         public static void LogWarning(object message) => Write(message, LogType.Warning);
         public static void LogError(object message) => Write(message, LogType.Error);
+        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => Write(exception, LogType.Exception);
 
         static void Write(object message, LogType type)

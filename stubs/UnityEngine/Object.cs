@@ -48,6 +48,11 @@ namespace UnityEngine
             PlayerLoop.ScheduleDestroy(obj, Time.time + t);
         }
 
+        public static void DestroyImmediate(Object obj)
+        {
+            if (!IsNull(obj)) PlayerLoop.DestroyNow(obj);
+        }
+
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;

@@ -10,6 +10,9 @@ namespace UnityEngine
 
         State m_State;
         MinMaxCurve m_StartLifetime = 5f;
+        int m_MaxParticles = 1000;
+        MinMaxCurve m_EmissionRate = 10f;
+        readonly ShapeModule m_Shape = new ShapeModule();
 
         [Obsolete("loop property is deprecated. Use main.loop instead.")]
         public bool loop { get; set; } = true;
@@ -20,11 +23,16 @@ namespace UnityEngine
         [Obsolete("startSize property is deprecated. Use main.startSize instead.")]
         public float startSize { get; set; } = 1f;
 
+        [Obsolete("maxParticles property is deprecated. Use main.maxParticles instead.")]
+        public int maxParticles { get => m_MaxParticles; set => m_MaxParticles = value; }
+
         public float time { get; set; }
         public bool isPlaying => m_State == State.Playing;
         public bool isPaused => m_State == State.Paused;
         public bool isStopped => m_State == State.Stopped;
         public MainModule main => new MainModule(this);
+        public EmissionModule emission => new EmissionModule(this);
+        public ShapeModule shape => m_Shape;
 
         public void Play() => m_State = State.Playing;
         public void Pause() { if (m_State == State.Playing) m_State = State.Paused; }
@@ -51,12 +59,72 @@ namespace UnityEngine
                 get => m_Owner.m_StartLifetime;
                 set => m_Owner.m_StartLifetime = value;
             }
+
+            public int maxParticles
+            {
+                get => m_Owner.m_MaxParticles;
+                set => m_Owner.m_MaxParticles = value;
+            }
+        }
+
+        public struct EmissionModule
+        {
+            readonly ParticleSystem m_Owner;
+            internal EmissionModule(ParticleSystem owner) { m_Owner = owner; }
+
+            [Obsolete("rate property is deprecated. Use rateOverTime instead.")]
+            public MinMaxCurve rate
+            {
+                get => m_Owner.m_EmissionRate;
+                set => m_Owner.m_EmissionRate = value;
+            }
+        }
+
+        /// <summary>The emission shape; one per system, so every copy of the handle writes to it.</summary>
+        public sealed class ShapeModule
+        {
+            internal ShapeModule() { }
+
+            public ParticleSystemShapeType shapeType { get; set; } = ParticleSystemShapeType.Cone;
+            public float radius { get; set; } = 1f;
+            public float radiusThickness { get; set; } = 1f;
+            public float angle { get; set; } = 25f;
+            public float length { get; set; } = 5f;
+            public Vector3 box { get; set; } = Vector3.one;
+            public float randomDirectionAmount { get; set; }
+            public Mesh mesh { get; set; }
+            public MeshRenderer meshRenderer { get; set; }
+            public ParticleSystemMeshShapeType meshShapeType { get; set; }
+            public float normalOffset { get; set; }
+            public bool useMeshColors { get; set; } = true;
         }
 
         public struct MinMaxCurve
         {
+            public MinMaxCurve(float constant) { this.constant = constant; }
+
             public float constant { get; set; }
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve { constant = constant };
         }
+    }
+
+    public enum ParticleSystemShapeType
+    {
+        Sphere = 0,
+        Hemisphere = 2,
+        Cone = 4,
+        Box = 5,
+        Mesh = 6,
+        ConeVolume = 8,
+        Circle = 10,
+        SingleSidedEdge = 12,
+        MeshRenderer = 13,
+    }
+
+    public enum ParticleSystemMeshShapeType
+    {
+        Vertex,
+        Edge,
+        Triangle,
     }
 }

@@ -21,7 +21,7 @@ namespace UnityEngine
         static readonly List<(Object obj, float time)> s_PendingDestroy = new List<(Object, float)>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         static readonly List<Invocation> s_Invokes = new List<Invocation>();
-        static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<(Type, string, Type), MethodInfo> s_Methods = new Dictionary<(Type, string, Type), MethodInfo>();
 
         sealed class Invocation
         {
@@ -55,6 +55,7 @@ namespace UnityEngine
                 try
                 {
                     RunMessage("FixedUpdate");
+                    Physics.RaiseTriggers();
                     Resume(c => c.m_Wait is WaitForFixedUpdate);
                 }
                 finally { Time.s_InFixedStep = false; }
@@ -104,13 +105,16 @@ namespace UnityEngine
             finally { Component.s_Owner = previous; }
         }
 
-        internal static MethodInfo FindMethod(Type type, string name)
+        /// <summary>A method by name with no parameter, or with one that takes an argument of argType.</summary>
+        internal static MethodInfo FindMethod(Type type, string name, Type argType = null)
         {
-            if (s_Methods.TryGetValue((type, name), out MethodInfo found)) return found;
+            if (s_Methods.TryGetValue((type, name, argType), out MethodInfo found)) return found;
             for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 found = t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 0);
-            return s_Methods[(type, name)] = found;
+                    .FirstOrDefault(m => m.Name == name && (argType == null
+                        ? m.GetParameters().Length == 0
+                        : m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsAssignableFrom(argType)));
+            return s_Methods[(type, name, argType)] = found;
         }
 
         /// <summary>Calls a message if the behaviour has it; a returned IEnumerator runs as a coroutine.</summary>
@@ -118,6 +122,18 @@ namespace UnityEngine
         {
             if (FindMethod(mb.GetType(), message) != null && Call(mb, message) is IEnumerator routine)
                 StartCoroutine(mb, routine);
+        }
+
+        /// <summary>A message with one argument to every behaviour of an object that has it.</summary>
+        internal static void Send(GameObject go, string message, object arg)
+        {
+            foreach (MonoBehaviour mb in go.m_Components.OfType<MonoBehaviour>().ToList())
+            {
+                MethodInfo m = mb.m_Awoken && mb ? FindMethod(mb.GetType(), message, arg.GetType()) : null;
+                if (m == null) continue;
+                try { m.Invoke(mb, new[] { arg }); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            }
         }
 
         /// <summary>Calls a parameterless method by name; an exception in it is logged, as Unity does.</summary>

@@ -84,6 +84,17 @@ namespace UnityEngine
             return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
         }
 
+        public Matrix4x4 localToWorldMatrix =>
+            (m_Parent == null ? Matrix4x4.identity : m_Parent.localToWorldMatrix) *
+            Matrix4x4.TRS(localPosition, localRotation, localScale);
+
+        /// <summary>The inverse of localToWorldMatrix: each level's scale, rotation and translation undone.</summary>
+        public Matrix4x4 worldToLocalMatrix =>
+            Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(Div(1f, localScale.x), Div(1f, localScale.y), Div(1f, localScale.z))) *
+            Matrix4x4.TRS(Vector3.zero, Quaternion.Inverse(localRotation), Vector3.one) *
+            Matrix4x4.TRS(-localPosition, Quaternion.identity, Vector3.one) *
+            (m_Parent == null ? Matrix4x4.identity : m_Parent.worldToLocalMatrix);
+
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
         public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 

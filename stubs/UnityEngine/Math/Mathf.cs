@@ -10,8 +10,23 @@ namespace UnityEngine
         public const float Epsilon = float.Epsilon;
 
         public static float Abs(float f) => Math.Abs(f);
+        public static int Abs(int value) => Math.Abs(value);
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
+        public static float Sign(float f) => f >= 0f ? 1f : -1f;
+        public static int Max(int a, int b) => a > b ? a : b;
+
+        public static bool Approximately(float a, float b) =>
+            Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
+
+        /// <summary>The least power of two not below the value; 0 for 0 or less.</summary>
+        public static int NextPowerOfTwo(int value)
+        {
+            if (value <= 0) return 0;
+            int power = 1;
+            while (power < value) power <<= 1;
+            return power;
+        }
     }
 }
