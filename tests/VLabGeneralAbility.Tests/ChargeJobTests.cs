@@ -18,6 +18,14 @@ namespace VLabGeneralAbility.Tests
             return root.AddComponent<T>();
         }
 
+        internal static GameObject Box(string name, Vector3 position, bool isTrigger = false)
+        {
+            var go = new GameObject(name);
+            go.transform.position = position;
+            go.AddComponent<BoxCollider>().isTrigger = isTrigger;
+            return go;
+        }
+
         internal static GameObject Child(GameObject parent, string name)
         {
             var child = new GameObject(name);
@@ -245,15 +253,11 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void AMoverReportsApproachingARegisteredTarget()
         {
-            var target = new GameObject("target");
-            target.transform.position = new Vector3(20, 0, 0);
-            target.AddComponent<BoxCollider>();
+            var target = Box("target", new Vector3(20, 0, 0));
             var info = target.AddComponent<CloseInfo>();
             info.Init(1, "t");
             info.SetDistance(0.5f);
-            var mover = new GameObject("mover");
-            mover.transform.position = new Vector3(21.3f, 0, 0);
-            mover.AddComponent<BoxCollider>();
+            var mover = Box("mover", new Vector3(21.3f, 0, 0));
             var touch = mover.AddComponent<CloseTouch>();
             touch.Init(2, "m");
             var events = new List<string>();
@@ -275,14 +279,10 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void TriggerContactsReportEnterAndExitOnBothSides()
         {
-            var pan = new GameObject("pan");
-            pan.transform.position = new Vector3(22, 0, 0);
-            pan.AddComponent<BoxCollider>();
+            var pan = Box("pan", new Vector3(22, 0, 0));
             var info = pan.AddComponent<ColInfo>();
             info.Init(5, "p");
-            var hand = new GameObject("hand");
-            hand.transform.position = new Vector3(22, 2, 0);
-            hand.AddComponent<BoxCollider>().isTrigger = true;
+            var hand = Box("hand", new Vector3(22, 2, 0), true);
             var touch = hand.AddComponent<ColTouch>();
             touch.InitCollision();
             touch.SetColInfo(7, "me");
@@ -307,14 +307,10 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void SlidingOverATaggedPartnerIsReportedAsRubbing()
         {
-            var cloth = new GameObject("cloth");
-            cloth.transform.position = new Vector3(24, 0, 0);
-            cloth.AddComponent<BoxCollider>();
+            var cloth = Box("cloth", new Vector3(24, 0, 0));
             var partner = cloth.AddComponent<FrictionInfo>();
             partner.InitFrictionInfo(5, "p");
-            var rod = new GameObject("rod");
-            rod.transform.position = new Vector3(24, 0.5f, 0);
-            rod.AddComponent<BoxCollider>().isTrigger = true;
+            var rod = Box("rod", new Vector3(24, 0.5f, 0), true);
             var rubber = rod.AddComponent<FrictionTouch>();
             rubber.InitFriction(7, "me", 3f, 2);
             rubber.SetFrictionMode(1);

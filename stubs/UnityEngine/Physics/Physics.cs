@@ -52,8 +52,9 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Sweeps the shape along the direction: the first collider it meets, found in 64 steps and then
-        /// by halving. As in Unity, a collider that the shape overlaps at its start is not hit.
+        /// Sweeps the shape along the direction, 1 km at most: the first collider it meets, found in 64
+        /// steps and then by halving. As in Unity, a collider that the shape overlaps at its start is not
+        /// hit.
         /// </summary>
         static bool Cast(Shape shape, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
