@@ -10,3 +10,11 @@ namespace VLab
 namespace VLab.Common
 {
 }
+
+namespace VLabFramework
+{
+}
+
+namespace AssetBundles
+{
+}

@@ -14,6 +14,9 @@ namespace UnityEngine
     {
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
+        /// <summary>The asset of the file's own type: a prefab, shader, material, texture or audio clip.</summary>
+        public static Object Load(string path) => Load(path, typeof(Object));
+
         public static Object Load(string path, Type systemTypeInstance) =>
             string.IsNullOrEmpty(path) ? null : AssetFiles.Find(Application.dataPath + "/Resources", path, systemTypeInstance, false);
     }
@@ -21,6 +24,13 @@ namespace UnityEngine
     public class AssetBundle : Object
     {
         string m_Folder;
+
+        /// <summary>The stand-in's bundles are folders, so bytes never hold one: logs and gives null, as Unity does for data that is not a bundle.</summary>
+        public static AssetBundle LoadFromMemory(byte[] binary)
+        {
+            Debug.LogError("Failed to decompress data for the AssetBundle 'Memory'.");
+            return null;
+        }
 
         public static AssetBundle LoadFromFile(string path) =>
             Directory.Exists(path) ? new AssetBundle { m_Folder = path, name = Path.GetFileName(path) } : null;
@@ -73,6 +83,8 @@ namespace UnityEngine
                 asset = type.IsAssignableFrom(typeof(Shader)) ? Shader.FromFile(file) : null;
             else if (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject) || type.IsAbstract)
                 asset = null;
+            else if (type == typeof(Object) && NaturalType(ext) != type)
+                return Load(file, NaturalType(ext));
             else
             {
                 asset = (Object)Activator.CreateInstance(type, true);
@@ -80,6 +92,17 @@ namespace UnityEngine
             }
             if (asset != null) s_Loaded[(file, type)] = asset;
             return asset;
+        }
+
+        static Type NaturalType(string extension)
+        {
+            switch (extension)
+            {
+                case ".wav": case ".mp3": case ".ogg": return typeof(AudioClip);
+                case ".mat": return typeof(Material);
+                case ".png": case ".jpg": case ".tga": return typeof(Texture);
+                default: return typeof(Object);
+            }
         }
 
         static GameObject BuildPrefab(string file)

@@ -22,6 +22,14 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>Copies the clip's samples from the offset, wrapping round to its start.</summary>
+        public bool GetData(float[] data, int offsetSamples)
+        {
+            for (int i = 0; i < data.Length && m_Data.Length > 0; i++)
+                data[i] = m_Data[(offsetSamples * channels + i) % m_Data.Length];
+            return true;
+        }
+
         internal float Sample(int index, int channel) => m_Data[index * channels + channel % channels];
     }
 

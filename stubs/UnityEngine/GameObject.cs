@@ -28,7 +28,7 @@ namespace UnityEngine
             foreach (Type t in components) AddComponent(t);
         }
 
-        public Transform transform { get; }
+        public Transform transform { get; private set; }
         public GameObject gameObject => this;
         public int layer { get; set; }
         public Scene scene => new Scene(transform.root.gameObject.m_SceneName);
@@ -69,8 +69,18 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
-            if (componentType == typeof(Transform)) return transform;
+            if (componentType.IsInstanceOfType(transform)) return transform;
+            foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                    if (required != null && GetComponent(required) == null) AddComponent(required);
             var c = PlayerLoop.Construct(this, componentType);
+            if (c is Transform replacement)
+            {
+                transform.MoveTo(replacement);
+                m_Components[m_Components.IndexOf(transform)] = replacement;
+                transform = replacement;
+                return replacement;
+            }
             m_Components.Add(c);
             if (c is MonoBehaviour mb && !m_IsAsset && !PlayerLoop.s_Cloning && activeInHierarchy) PlayerLoop.Wake(mb);
             return c;

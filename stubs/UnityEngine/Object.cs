@@ -53,6 +53,9 @@ namespace UnityEngine
             if (!IsNull(obj)) PlayerLoop.DestroyNow(obj);
         }
 
+        [Obsolete("use Object.Destroy instead.")]
+        public static void DestroyObject(Object obj) => Destroy(obj);
+
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -64,6 +67,15 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object =>
             PlayerLoop.SceneObjects().Where(go => go.activeInHierarchy)
                 .SelectMany(go => go.m_Components.Cast<Object>().Prepend(go)).OfType<T>().ToArray();
+
+        /// <summary>A copy placed under the parent, keeping the original's local pose.</summary>
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        {
+            T copy = Instantiate(original);
+            GameObject go = copy as GameObject ?? (copy as Component)?.gameObject;
+            go?.transform.SetParent(parent, false);
+            return copy;
+        }
 
         public static T Instantiate<T>(T original) where T : Object
         {

@@ -10,6 +10,8 @@ namespace UnityEngine
 
         State m_State;
         MinMaxCurve m_StartLifetime = 5f;
+        MinMaxCurve m_StartSize = 1f;
+        MinMaxGradient m_StartColor = new MinMaxGradient(new Color(1f, 1f, 1f, 1f), new Color(1f, 1f, 1f, 1f));
         int m_MaxParticles = 1000;
         MinMaxCurve m_EmissionRate = 10f;
         readonly ShapeModule m_Shape = new ShapeModule();
@@ -21,7 +23,7 @@ namespace UnityEngine
         [Obsolete("startColor property is deprecated. Use main.startColor instead.")]
         public Color startColor { get; set; } = new Color(1f, 1f, 1f, 1f);
         [Obsolete("startSize property is deprecated. Use main.startSize instead.")]
-        public float startSize { get; set; } = 1f;
+        public float startSize { get => m_StartSize.constant; set => m_StartSize = value; }
 
         [Obsolete("maxParticles property is deprecated. Use main.maxParticles instead.")]
         public int maxParticles { get => m_MaxParticles; set => m_MaxParticles = value; }
@@ -65,6 +67,18 @@ namespace UnityEngine
                 get => m_Owner.m_MaxParticles;
                 set => m_Owner.m_MaxParticles = value;
             }
+
+            public MinMaxCurve startSize
+            {
+                get => m_Owner.m_StartSize;
+                set => m_Owner.m_StartSize = value;
+            }
+
+            public MinMaxGradient startColor
+            {
+                get => m_Owner.m_StartColor;
+                set => m_Owner.m_StartColor = value;
+            }
         }
 
         public struct EmissionModule
@@ -72,11 +86,17 @@ namespace UnityEngine
             readonly ParticleSystem m_Owner;
             internal EmissionModule(ParticleSystem owner) { m_Owner = owner; }
 
-            [Obsolete("rate property is deprecated. Use rateOverTime instead.")]
-            public MinMaxCurve rate
+            public MinMaxCurve rateOverTime
             {
                 get => m_Owner.m_EmissionRate;
                 set => m_Owner.m_EmissionRate = value;
+            }
+
+            [Obsolete("rate property is deprecated. Use rateOverTime instead.")]
+            public MinMaxCurve rate
+            {
+                get => rateOverTime;
+                set => rateOverTime = value;
             }
         }
 
@@ -105,6 +125,19 @@ namespace UnityEngine
 
             public float constant { get; set; }
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve { constant = constant };
+        }
+
+        /// <summary>A start colour picked between two colours.</summary>
+        public struct MinMaxGradient
+        {
+            public MinMaxGradient(Color min, Color max)
+            {
+                colorMin = min;
+                colorMax = max;
+            }
+
+            public Color colorMin { get; set; }
+            public Color colorMax { get; set; }
         }
     }
 

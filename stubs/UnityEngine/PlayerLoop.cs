@@ -71,7 +71,8 @@ namespace UnityEngine
             RunInvokes();
             RunMessage("LateUpdate");
             Resume(c => c.m_Wait is WaitForEndOfFrame);
-            foreach (var (obj, _) in s_PendingDestroy.Where(p => Due(p.time)).ToList())
+            // What an OnDestroy destroys goes in the same frame.
+            while (s_PendingDestroy.FirstOrDefault(p => Due(p.time)).obj is Object obj)
             {
                 s_PendingDestroy.RemoveAll(p => ReferenceEquals(p.obj, obj));
                 if (obj) DestroyNow(obj);
@@ -186,7 +187,7 @@ namespace UnityEngine
             try
             {
                 GameObject copy = CopyObjects(source, null, map);
-                foreach (var pair in map.Where(p => p.Key is Component && !(p.Key is Transform)))
+                foreach (var pair in map.Where(p => p.Key is Component && p.Key.GetType() != typeof(Transform)))
                     CopyFields(pair.Key, pair.Value, map);
                 return copy;
             }
@@ -200,6 +201,7 @@ namespace UnityEngine
         static GameObject CopyObjects(GameObject source, Transform parent, Dictionary<Object, Object> map)
         {
             var copy = new GameObject(source.name) { layer = source.layer };
+            copy.AddComponent(source.transform.GetType());
             copy.tag = source.tag;
             copy.m_ActiveSelf = source.m_ActiveSelf;
             map[source] = copy;

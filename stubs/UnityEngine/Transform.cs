@@ -68,7 +68,11 @@ namespace UnityEngine
         public Vector3 lossyScale => m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale);
 
         public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 up => rotation * Vector3.up;
+        public Vector3 up
+        {
+            get => rotation * Vector3.up;
+            set => rotation = Quaternion.FromToRotation(Vector3.up, value);
+        }
         public Vector3 right => rotation * Vector3.right;
 
         public Vector3 TransformPoint(Vector3 p)
@@ -144,6 +148,23 @@ namespace UnityEngine
 
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+
+        /// <summary>Puts another transform in this one's place: its pose, its parent and its children.</summary>
+        internal void MoveTo(Transform other)
+        {
+            other.localPosition = localPosition;
+            other.localRotation = localRotation;
+            other.localScale = localScale;
+            if (m_Parent != null)
+            {
+                m_Parent.m_Children[m_Parent.m_Children.IndexOf(this)] = other;
+                other.m_Parent = m_Parent;
+                m_Parent = null;
+            }
+            foreach (Transform child in m_Children) child.m_Parent = other;
+            other.m_Children.AddRange(m_Children);
+            m_Children.Clear();
+        }
 
         internal IEnumerable<Transform> SelfAndDescendants()
         {

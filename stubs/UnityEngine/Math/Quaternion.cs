@@ -58,6 +58,17 @@ namespace UnityEngine
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(half));
         }
 
+        /// <summary>The shortest turn from one direction to another; half a turn about a perpendicular axis if they are opposite.</summary>
+        public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
+        {
+            Vector3 axis = Vector3.Cross(fromDirection, toDirection);
+            float angle = Vector3.Angle(fromDirection, toDirection);
+            if (axis.sqrMagnitude > 1e-12f) return AngleAxis(angle, axis);
+            if (angle < 90f) return identity;
+            axis = Vector3.Cross(fromDirection, Vector3.right);
+            return AngleAxis(180f, axis.sqrMagnitude > 1e-12f ? axis : Vector3.Cross(fromDirection, Vector3.up));
+        }
+
         /// <summary>Rotates z degrees about z, then x about x, then y about y.</summary>
         public static Quaternion Euler(float x, float y, float z) =>
             AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);

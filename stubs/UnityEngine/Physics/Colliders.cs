@@ -17,6 +17,20 @@ namespace UnityEngine
 
         public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
 
+        /// <summary>
+        /// Where the ray enters the collider within the distance; from inside, where it leaves, but only
+        /// while Physics.queriesHitBackfaces is set.
+        /// </summary>
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = default;
+            if (!Shape().RayRange(ray, out float enter, out float exit) || exit < 0f) return false;
+            float distance = enter >= 0f ? enter : Physics.queriesHitBackfaces ? exit : -1f;
+            if (distance < 0f || distance > maxDistance) return false;
+            hitInfo = new RaycastHit { point = ray.GetPoint(distance), distance = distance, collider = this };
+            return true;
+        }
+
         internal virtual Shape Shape() => new PointShape(transform.position, 0f);
 
         internal Vector3 AbsScale
@@ -119,7 +133,7 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point { get; internal set; }
+        public Vector3 point { get; set; }
         public float distance { get; internal set; }
         public Collider collider { get; internal set; }
     }

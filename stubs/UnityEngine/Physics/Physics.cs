@@ -11,6 +11,8 @@ namespace UnityEngine
     {
         static readonly HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
 
+        public static bool queriesHitBackfaces { get; set; }
+
         public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask) =>
             Overlap(new BoxShape(center, orientation, halfExtents), layerMask);
 

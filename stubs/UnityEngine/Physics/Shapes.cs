@@ -19,6 +19,13 @@ namespace UnityEngine
 
         public abstract Shape Moved(Vector3 offset);
 
+        /// <summary>The distances along the ray at which it enters and leaves the shape; false if it misses.</summary>
+        public virtual bool RayRange(Ray ray, out float enter, out float exit)
+        {
+            enter = exit = 0f;
+            return false;
+        }
+
         /// <summary>The point of the shape nearest p: p itself when it lies inside.</summary>
         public Vector3 Surface(Vector3 p)
         {
@@ -50,6 +57,17 @@ namespace UnityEngine
         public override Bounds bounds => new Bounds(m_Point, Vector3.one * (2f * radius));
         public override Vector3 Nearest(Vector3 p) => m_Point;
         public override Shape Moved(Vector3 offset) => new PointShape(m_Point + offset, radius);
+
+        public override bool RayRange(Ray ray, out float enter, out float exit)
+        {
+            Vector3 toCenter = m_Point - ray.origin;
+            float along = Vector3.Dot(toCenter, ray.direction);
+            float squared = radius * radius - (toCenter - ray.direction * along).sqrMagnitude;
+            float half = squared >= 0f ? Mathf.Sqrt(squared) : 0f;
+            enter = along - half;
+            exit = along + half;
+            return squared >= 0f;
+        }
     }
 
     internal sealed class SegmentShape : Shape
@@ -133,6 +151,30 @@ namespace UnityEngine
         }
 
         public override Shape Moved(Vector3 offset) => new BoxShape(m_Center + offset, m_Rotation, m_Half);
+
+        /// <summary>The slab method, in the box's own axes.</summary>
+        public override bool RayRange(Ray ray, out float enter, out float exit)
+        {
+            Quaternion inverse = Quaternion.Inverse(m_Rotation);
+            Vector3 origin = inverse * (ray.origin - m_Center), direction = inverse * ray.direction;
+            enter = float.NegativeInfinity;
+            exit = float.PositiveInfinity;
+            for (int axis = 0; axis < 3; axis++)
+            {
+                float o = axis == 0 ? origin.x : axis == 1 ? origin.y : origin.z;
+                float d = axis == 0 ? direction.x : axis == 1 ? direction.y : direction.z;
+                float h = axis == 0 ? m_Half.x : axis == 1 ? m_Half.y : m_Half.z;
+                if (Math.Abs(d) < 1e-9f)
+                {
+                    if (Math.Abs(o) > h) return false;
+                    continue;
+                }
+                float t1 = (-h - o) / d, t2 = (h - o) / d;
+                enter = Math.Max(enter, Math.Min(t1, t2));
+                exit = Math.Min(exit, Math.Max(t1, t2));
+            }
+            return enter <= exit;
+        }
 
         Vector3[] Axes() => new[] { m_Rotation * Vector3.right, m_Rotation * Vector3.up, m_Rotation * Vector3.forward };
 
