@@ -41,6 +41,8 @@ namespace UnityEngine
         /// <summary>Advances one frame of the given length in seconds.</summary>
         public static void Step(float deltaTime)
         {
+            // What the host destroyed between frames goes before the frame, as at the end of a frame in Unity.
+            FlushDestroys();
             Time.Advance(deltaTime);
             foreach (MonoBehaviour mb in Live())
             {
@@ -71,7 +73,12 @@ namespace UnityEngine
             RunInvokes();
             RunMessage("LateUpdate");
             Resume(c => c.m_Wait is WaitForEndOfFrame);
-            // What an OnDestroy destroys goes in the same frame.
+            FlushDestroys();
+        }
+
+        /// <summary>Destroys what is due; what an OnDestroy destroys goes at the same time.</summary>
+        static void FlushDestroys()
+        {
             while (s_PendingDestroy.FirstOrDefault(p => Due(p.time)).obj is Object obj)
             {
                 s_PendingDestroy.RemoveAll(p => ReferenceEquals(p.obj, obj));

@@ -174,7 +174,7 @@ namespace VLabGeneralAbility.Tests
 
             liquid.transform.position = new Vector3(33, 0, 0);
             Lab.Step();
-            Lab.Near(at + new Vector3(1, 0, 0), duck.transform.position);
+            Assert.True(Vector3.Distance(at + new Vector3(1, 0, 0), duck.transform.position) < 0.01f, duck.transform.position.ToString());
             ChargeJobTests.Remove(liquid, duck.transform);
         }
 
@@ -274,6 +274,17 @@ namespace VLabGeneralAbility.Tests
             ChargeJobTests.Remove(bottle.transform);
         }
 
+        /// <summary>Feeds the microphone "mic" a frame's worth of sound a frame, for 70 frames or until done.</summary>
+        internal static void Blow(float loudness, System.Func<bool> done)
+        {
+            float[] sound = Enumerable.Repeat(loudness, 900).ToArray();
+            for (int frame = 0; frame < 70 && !done(); frame++)
+            {
+                Lab.Step();
+                Microphone.Hear("mic", sound);
+            }
+        }
+
         [Fact]
         public void BlowingIntoTheMicrophoneRunsTheQueuedActions()
         {
@@ -284,12 +295,7 @@ namespace VLabGeneralAbility.Tests
             BlowCtrl.Instance.AddToQueue(blow);
             try
             {
-                var loud = Enumerable.Repeat(0.5f, 900).ToArray();
-                for (int frame = 0; frame < 70 && blown == 0; frame++)
-                {
-                    Lab.Step();
-                    Microphone.Hear("mic", loud);
-                }
+                Blow(0.5f, () => blown > 0);
                 Assert.Equal(1, blown);
             }
             finally
