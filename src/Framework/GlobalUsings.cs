@@ -3,3 +3,5 @@
 global using IGlobalSetting = RalvoRo.LabFramework.IGlobalSetting;
 global using IVLabCommon = RalvoRo.LabFramework.IVLabCommon;
 global using ElementAssetLoader = RalvoRo.ElementAssetLoader;
+global using static VLabGeneralAbility.LitComp.LitEngine;
+global using LayerUtility = RalvoRo.LabFramework.LayerUtility;

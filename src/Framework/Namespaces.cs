@@ -18,3 +18,25 @@ namespace VLabFramework
 namespace AssetBundles
 {
 }
+
+namespace VLabMechanicEngine
+{
+}
+
+namespace VLabFactory
+{
+}
+
+namespace LabFramework
+{
+}
+
+namespace CepTool
+{
+}
+
+// Three light-tracer files import "LitEngine" for the classes nested in VLabGeneralAbility.LitComp.LitEngine
+// (LineInfo, PointContainer); GlobalUsings.cs brings those in.
+namespace LitEngine
+{
+}

@@ -100,7 +100,7 @@ namespace UnityEngine
             {
                 case ".wav": case ".mp3": case ".ogg": return typeof(AudioClip);
                 case ".mat": return typeof(Material);
-                case ".png": case ".jpg": case ".tga": return typeof(Texture);
+                case ".png": case ".jpg": case ".tga": return typeof(Texture2D);
                 default: return typeof(Object);
             }
         }

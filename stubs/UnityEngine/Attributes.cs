@@ -16,4 +16,22 @@ namespace UnityEngine
             this.max = max;
         }
     }
+
+    /// <summary>Keeps a public field out of the inspector.</summary>
+    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+    public sealed class HideInInspector : Attribute
+    {
+    }
+
+    /// <summary>A heading above fields in the inspector.</summary>
+    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
+    public sealed class HeaderAttribute : Attribute
+    {
+        public readonly string header;
+
+        public HeaderAttribute(string header)
+        {
+            this.header = header;
+        }
+    }
 }

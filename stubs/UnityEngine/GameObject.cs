@@ -107,6 +107,20 @@ namespace UnityEngine
             return default;
         }
 
+        /// <summary>A new object of the primitive's shape: its mesh, a renderer and a collider.</summary>
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var go = new GameObject(type.ToString());
+            var mesh = new Mesh { name = type.ToString() };
+            mesh.vertices = new[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f), new Vector3(0.5f, 0.5f, 0f) };
+            mesh.triangles = new[] { 0, 2, 1, 2, 3, 1 };
+            mesh.RecalculateBounds();
+            go.AddComponent<MeshFilter>().sharedMesh = mesh;
+            go.AddComponent<MeshRenderer>();
+            go.AddComponent<MeshCollider>().sharedMesh = mesh;
+            return go;
+        }
+
         /// <summary>An active scene object by name, or by "a/b" path from a root.</summary>
         public static GameObject Find(string name)
         {
@@ -118,6 +132,12 @@ namespace UnityEngine
                     .Select(go => go.transform.Find(string.Join("/", parts.Skip(1)))?.gameObject).Where(go => go != null);
             return found.FirstOrDefault(go => go.activeInHierarchy);
         }
+    }
+
+    /// <summary>The primitive shapes the stand-in can make.</summary>
+    public enum PrimitiveType
+    {
+        Quad = 5,
     }
 
     public class UnityException : Exception

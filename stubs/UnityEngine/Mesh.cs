@@ -31,6 +31,22 @@ namespace UnityEngine
             m_Triangles = new int[0];
         }
 
+        /// <summary>One mesh of the given meshes, each placed by its matrix; entries without a mesh are skipped.</summary>
+        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true)
+        {
+            var vertices = new System.Collections.Generic.List<Vector3>();
+            var triangles = new System.Collections.Generic.List<int>();
+            foreach (CombineInstance part in combine)
+            {
+                if (part.mesh == null) continue;
+                foreach (int index in part.mesh.m_Triangles) triangles.Add(vertices.Count + index);
+                foreach (Vector3 v in part.mesh.m_Vertices) vertices.Add(part.transform.MultiplyPoint3x4(v));
+            }
+            m_Vertices = vertices.ToArray();
+            m_Triangles = triangles.ToArray();
+            RecalculateBounds();
+        }
+
         public void RecalculateBounds()
         {
             if (m_Vertices.Length == 0)
@@ -42,6 +58,13 @@ namespace UnityEngine
             foreach (Vector3 v in m_Vertices) b.Encapsulate(v);
             bounds = b;
         }
+    }
+
+    /// <summary>A mesh and where it goes, for Mesh.CombineMeshes.</summary>
+    public struct CombineInstance
+    {
+        public Mesh mesh { get; set; }
+        public Matrix4x4 transform { get; set; }
     }
 
     public class MeshFilter : Component
@@ -70,27 +93,68 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        Material m_Shared;
-        bool m_OwnsMaterial;
+        Material[] m_Materials = new Material[0];
+        readonly MaterialPropertyBlock m_PropertyBlock = new MaterialPropertyBlock();
+        bool m_OwnsMaterials;
 
         public bool enabled { get; set; } = true;
+        public Rendering.ReflectionProbeUsage reflectionProbeUsage { get; set; } = Rendering.ReflectionProbeUsage.BlendProbes;
+        public Rendering.LightProbeUsage lightProbeUsage { get; set; } = Rendering.LightProbeUsage.BlendProbes;
+        public bool receiveShadows { get; set; } = true;
+        public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
+
+        /// <summary>Per-renderer values laid over its materials'; Get copies them into the block given.</summary>
+        public void GetPropertyBlock(MaterialPropertyBlock properties) => properties.CopyFrom(m_PropertyBlock);
+        public void SetPropertyBlock(MaterialPropertyBlock properties) => m_PropertyBlock.CopyFrom(properties);
 
         public Material sharedMaterial
         {
-            get => m_Shared;
-            set { m_Shared = value; m_OwnsMaterial = false; }
+            get => m_Materials.Length > 0 ? m_Materials[0] : null;
+            set
+            {
+                if (m_Materials.Length == 0) m_Materials = new Material[1];
+                m_Materials[0] = value;
+            }
         }
 
-        /// <summary>This renderer's own copy of the shared material, made on first use (a blank one if none).</summary>
+        public Material[] sharedMaterials
+        {
+            get => (Material[])m_Materials.Clone();
+            set { m_Materials = (Material[])value.Clone(); m_OwnsMaterials = false; }
+        }
+
+        /// <summary>This renderer's own copy of its first material, made on first use (a blank one if none).</summary>
         public Material material
         {
             get
             {
-                if (!m_OwnsMaterial) m_Shared = m_Shared != null ? new Material(m_Shared) : new Material((Shader)null);
-                m_OwnsMaterial = true;
-                return m_Shared;
+                if (m_Materials.Length == 0) m_Materials = new[] { new Material((Shader)null) };
+                OwnMaterials();
+                return m_Materials[0];
             }
-            set { m_Shared = value; m_OwnsMaterial = true; }
+            set
+            {
+                OwnMaterials();
+                sharedMaterial = value;
+            }
+        }
+
+        /// <summary>This renderer's own copies of its materials, made on first use, as in Unity.</summary>
+        public Material[] materials
+        {
+            get
+            {
+                OwnMaterials();
+                return (Material[])m_Materials.Clone();
+            }
+            set { m_Materials = (Material[])value.Clone(); m_OwnsMaterials = true; }
+        }
+
+        void OwnMaterials()
+        {
+            if (m_OwnsMaterials) return;
+            m_Materials = System.Array.ConvertAll(m_Materials, m => m != null ? new Material(m) : null);
+            m_OwnsMaterials = true;
         }
 
         /// <summary>The world box around the corners of the object's mesh bounds; the object's position if it has no mesh.</summary>

@@ -28,6 +28,7 @@ namespace UnityEngine
         [Obsolete("maxParticles property is deprecated. Use main.maxParticles instead.")]
         public int maxParticles { get => m_MaxParticles; set => m_MaxParticles = value; }
 
+        public ParticleSystemScalingMode scalingMode { get; set; } = ParticleSystemScalingMode.Local;
         public float time { get; set; }
         public bool isPlaying => m_State == State.Playing;
         public bool isPaused => m_State == State.Paused;
@@ -152,6 +153,18 @@ namespace UnityEngine
         Circle = 10,
         SingleSidedEdge = 12,
         MeshRenderer = 13,
+    }
+
+    public enum ParticleSystemScalingMode
+    {
+        Hierarchy,
+        Local,
+        Shape,
+    }
+
+    /// <summary>The renderer of a particle system; it keeps its materials.</summary>
+    public class ParticleSystemRenderer : Renderer
+    {
     }
 
     public enum ParticleSystemMeshShapeType

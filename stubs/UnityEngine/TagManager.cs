@@ -38,6 +38,22 @@ namespace UnityEngine
 
     public struct LayerMask
     {
+        int m_Mask;
+
+        public int value { get => m_Mask; set => m_Mask = value; }
+
+        public static implicit operator int(LayerMask mask) => mask.m_Mask;
+        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+
+        /// <summary>The mask of the named layers; names that are not layers add nothing.</summary>
+        public static int GetMask(params string[] layerNames)
+        {
+            int mask = 0;
+            foreach (string name in layerNames)
+                if (NameToLayer(name) >= 0) mask |= 1 << NameToLayer(name);
+            return mask;
+        }
+
         public static int NameToLayer(string layerName) => Array.IndexOf(TagManager.s_Layers, layerName);
         public static string LayerToName(int layer) => TagManager.s_Layers[layer] ?? "";
     }

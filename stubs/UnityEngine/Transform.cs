@@ -67,7 +67,11 @@ namespace UnityEngine
 
         public Vector3 lossyScale => m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale);
 
-        public Vector3 forward => rotation * Vector3.forward;
+        public Vector3 forward
+        {
+            get => rotation * Vector3.forward;
+            set => rotation = Quaternion.LookRotation(value);
+        }
         public Vector3 up
         {
             get => rotation * Vector3.up;
@@ -110,6 +114,14 @@ namespace UnityEngine
 
         public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) =>
             Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
+
+        /// <summary>Turns about the axis through the point, position and rotation both.</summary>
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
+        {
+            Quaternion turn = Quaternion.AngleAxis(angle, axis);
+            position = point + turn * (position - point);
+            rotation = turn * rotation;
+        }
 
         public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
             position += relativeTo == Space.Self ? TransformDirection(translation) : translation;

@@ -11,6 +11,11 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
 
         public static float Sin(float f) => (float)Math.Sin(f);
+        public static float Tan(float f) => (float)Math.Tan(f);
+        public static float Acos(float f) => (float)Math.Acos(f);
+        public static float Exp(float power) => (float)Math.Exp(power);
+        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
         public static float Cos(float f) => (float)Math.Cos(f);
         public static float Min(float a, float b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;

@@ -9,6 +9,9 @@ namespace UnityEngine
         public float m30, m31, m32, m33;
 
         public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
+        public static Matrix4x4 zero => new Matrix4x4();
+
+        public static Matrix4x4 Scale(Vector3 vector) => new Matrix4x4 { m00 = vector.x, m11 = vector.y, m22 = vector.z, m33 = 1f };
 
         /// <summary>Translation, then rotation, then scale, as Unity builds it.</summary>
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
@@ -51,6 +54,24 @@ namespace UnityEngine
                 m30 = r[12], m31 = r[13], m32 = r[14], m33 = r[15],
             };
         }
+
+        /// <summary>A point through the full matrix, divided by w.</summary>
+        public Vector3 MultiplyPoint(Vector3 p)
+        {
+            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
+            return MultiplyPoint3x4(p) / w;
+        }
+
+        public Vector3 MultiplyVector(Vector3 v) => new Vector3(
+            m00 * v.x + m01 * v.y + m02 * v.z,
+            m10 * v.x + m11 * v.y + m12 * v.z,
+            m20 * v.x + m21 * v.y + m22 * v.z);
+
+        public static Vector4 operator *(Matrix4x4 m, Vector4 v) => new Vector4(
+            m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
+            m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
+            m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
+            m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
 
         public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
             m00 * p.x + m01 * p.y + m02 * p.z + m03,

@@ -7,6 +7,16 @@ namespace UnityEngine
 
         public static void InitState(int seed) => s_Random = new System.Random(seed);
 
+        /// <summary>A point inside the circle of radius 1, evenly spread.</summary>
+        public static Vector2 insideUnitCircle
+        {
+            get
+            {
+                double angle = s_Random.NextDouble() * 2 * System.Math.PI, radius = System.Math.Sqrt(s_Random.NextDouble());
+                return new Vector2((float)(radius * System.Math.Cos(angle)), (float)(radius * System.Math.Sin(angle)));
+            }
+        }
+
         /// <summary>A float from min to max, both included.</summary>
         public static float Range(float minInclusive, float maxInclusive) =>
             minInclusive + (float)s_Random.NextDouble() * (maxInclusive - minInclusive);

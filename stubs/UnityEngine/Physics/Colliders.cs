@@ -86,6 +86,22 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>A collider of a mesh's shape; the stand-in's queries test it by its bounds.</summary>
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh { get; set; }
+
+        internal override Shape Shape()
+        {
+            if (sharedMesh == null) return base.Shape();
+            Bounds local = sharedMesh.bounds, world = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
+            for (int i = 0; i < 8; i++)
+                world.Encapsulate(transform.TransformPoint(local.center + Vector3.Scale(local.extents,
+                    new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1))));
+            return new BoxShape(world.center, Quaternion.identity, world.extents);
+        }
+    }
+
     public enum CollisionDetectionMode
     {
         Discrete,

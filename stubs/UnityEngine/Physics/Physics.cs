@@ -40,6 +40,22 @@ namespace UnityEngine
         public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) =>
             Cast(new SegmentShape(point1, point2, radius), direction, out hitInfo, maxDistance, layerMask);
 
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = ~0)
+        {
+            hitInfo = RaycastAll(new Ray(origin, direction), maxDistance, layerMask).OrderBy(h => h.distance).FirstOrDefault();
+            return hitInfo.collider != null;
+        }
+
+        /// <summary>Every collider the ray enters within the distance, in no set order; one it starts inside is not hit.</summary>
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = ~0)
+        {
+            var hits = new List<RaycastHit>();
+            foreach (Collider c in Colliders(layerMask))
+                if (c.Shape().RayRange(ray, out float enter, out _) && enter >= 0f && enter <= maxDistance)
+                    hits.Add(new RaycastHit { point = ray.GetPoint(enter), distance = enter, collider = c });
+            return hits.ToArray();
+        }
+
         static IEnumerable<Collider> Colliders(int layerMask) =>
             PlayerLoop.SceneObjects().Where(go => go.activeInHierarchy && (layerMask & (1 << go.layer)) != 0)
                 .SelectMany(go => go.m_Components.OfType<Collider>()).Where(c => c.enabled);

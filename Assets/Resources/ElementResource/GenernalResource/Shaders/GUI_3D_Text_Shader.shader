@@ -1,0 +1,1 @@
+Shader "GUI/3D Text Shader" {}

@@ -1,0 +1,1 @@
+Shader "Mirrors/Bumped Specular" {}
