@@ -4,7 +4,9 @@ namespace VLabGeneralAbility.LitComp
 {
     /// <summary>
     /// Single-colour light, or white light: it traces its beam as LaserLit does, SingleColorDrawer draws
-    /// each ray, and a light spot stands where each ray ends, which shows on "Screen" objects.
+    /// each ray, and a light spot stands where each ray ends, which shows on "Screen" objects. The spots
+    /// sit beside the light, in a holder under its parent, since the drawer wants only rays among its
+    /// children.
     /// </summary>
     public class SingleColorLit : BaseLit
     {
@@ -14,6 +16,7 @@ namespace VLabGeneralAbility.LitComp
         private Color litColor;
         private readonly ProjectorManager spots = new ProjectorManager();
         private int spotCount;
+        private Transform spotHolder;
 
         public Color LitColor { get { return litColor; } }
 
@@ -48,8 +51,13 @@ namespace VLabGeneralAbility.LitComp
             base.OnAddPoint(_lineId, _info);
             if (_info.m_LinePoints.Count < 2)
                 return;
+            if (spotHolder == null)
+            {
+                spotHolder = new GameObject(name + "Spots") { layer = gameObject.layer }.transform;
+                spotHolder.SetParent(transform.parent, false);
+            }
             for (; spotCount <= _lineId; spotCount++)
-                spots.CreateProjector(transform, litColor);
+                spots.CreateProjector(spotHolder, litColor);
             spots.SetProjectorPosition(_lineId, _info);
             spots.SetProjectorState(_lineId, true);
         }

@@ -72,7 +72,7 @@ namespace UnityEngine
             if (componentType.IsInstanceOfType(transform)) return transform;
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-                    if (required != null && GetComponent(required) == null) AddComponent(required);
+                    if (required != null && !required.IsAbstract && GetComponent(required) == null) AddComponent(required);
             var c = PlayerLoop.Construct(this, componentType);
             if (c is Transform replacement)
             {

@@ -123,7 +123,10 @@ namespace UnityEngine
             set { m_Materials = (Material[])value.Clone(); m_OwnsMaterials = false; }
         }
 
-        /// <summary>This renderer's own copy of its first material, made on first use (a blank one if none).</summary>
+        /// <summary>
+        /// This renderer's own copy of its first material, made when first read after the materials were
+        /// set (a blank one if none), as in Unity.
+        /// </summary>
         public Material material
         {
             get
@@ -134,8 +137,8 @@ namespace UnityEngine
             }
             set
             {
-                OwnMaterials();
                 sharedMaterial = value;
+                m_OwnsMaterials = false;
             }
         }
 
