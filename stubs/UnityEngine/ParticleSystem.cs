@@ -21,7 +21,7 @@ namespace UnityEngine
         [Obsolete("playOnAwake property is deprecated. Use main.playOnAwake instead.")]
         public bool playOnAwake { get; set; } = true;
         [Obsolete("startColor property is deprecated. Use main.startColor instead.")]
-        public Color startColor { get; set; } = new Color(1f, 1f, 1f, 1f);
+        public Color startColor { get => m_StartColor.color; set => m_StartColor = new MinMaxGradient(value); }
         [Obsolete("startSize property is deprecated. Use main.startSize instead.")]
         public float startSize { get => m_StartSize.constant; set => m_StartSize = value; }
 
@@ -131,6 +131,8 @@ namespace UnityEngine
         /// <summary>A start colour picked between two colours.</summary>
         public struct MinMaxGradient
         {
+            public MinMaxGradient(Color color) : this(color, color) { }
+
             public MinMaxGradient(Color min, Color max)
             {
                 colorMin = min;
@@ -139,6 +141,7 @@ namespace UnityEngine
 
             public Color colorMin { get; set; }
             public Color colorMax { get; set; }
+            public Color color => colorMax;
         }
     }
 
