@@ -71,7 +71,7 @@ namespace VLabGeneralAbility
 					}
 
 					//播放导线连上声音
-					AudioManager.Instance.PlayAudioNoLoop("dao_xian_lian_jie");
+					AudioManager.Instance.PlayAudioNoLoop("dao_xian_lian_jie", 1f);
 				}
             }
 
@@ -119,7 +119,7 @@ namespace VLabGeneralAbility
 					}
 
 					//播放导线断开声音
-					AudioManager.Instance.PlayAudioNoLoop("LineBreakLink");
+					AudioManager.Instance.PlayAudioNoLoop("LineBreakLink", 1f);
 				}
             }
         }

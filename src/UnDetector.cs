@@ -16,7 +16,7 @@ namespace VLabGeneralAbility
 
         private float _maxTime = 0f;
 
-        public UnDetector(float maxTime)
+        public UnDetector(float maxTime = 0.1f)
         {
             _maxTime = maxTime;
             _absobedDetectorObjectTimer = new DelayTimer(() =>

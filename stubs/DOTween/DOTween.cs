@@ -1,6 +1,7 @@
-// Stand-in for the third-party DOTween tweening library (DG.Tweening): Transform move tweens with an ease,
-// OnUpdate/OnComplete callbacks, DOKill and Complete. Live tweens advance by Time.deltaTime in the Update of
-// a hidden "[DOTween]" driver object, so they run with PlayerLoop.Step as in Unity.
+// Stand-in for the third-party DOTween tweening library (DG.Tweening): Transform move and rotate tweens
+// with an ease, sequences, OnUpdate/OnComplete callbacks, DOKill and Complete. Live tweens advance by
+// Time.deltaTime in the Update of a hidden "[DOTween]" driver object, so they run with PlayerLoop.Step as
+// in Unity.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,6 +13,13 @@ namespace DG.Tweening
     public enum Ease
     {
         Unset, Linear, InSine, OutSine, InOutSine, OutQuad,
+    }
+
+    /// <summary>Fast turns the shortest way to the end angles; FastBeyond360 turns through every degree between.</summary>
+    public enum RotateMode
+    {
+        Fast,
+        FastBeyond360,
     }
 
     public abstract class Tween
@@ -26,6 +34,9 @@ namespace DG.Tweening
 
         /// <summary>Sets the target's value for an eased fraction (1 sets the end value exactly).</summary>
         internal abstract void Apply(float fraction);
+
+        /// <summary>Whether the tween still has something to move.</summary>
+        internal virtual bool Alive => m_Target;
 
         internal void Advance(float deltaTime)
         {
@@ -42,7 +53,7 @@ namespace DG.Tweening
         /// <summary>Jumps to the end value, calls OnUpdate, kills the tween, then calls OnComplete (no target: just kills).</summary>
         internal void Finish()
         {
-            if (!m_Target)
+            if (!Alive)
             {
                 Kill();
                 return;
@@ -59,7 +70,7 @@ namespace DG.Tweening
             DOTweenDriver.s_Tweens.Remove(this);
         }
 
-        static float Evaluate(Ease ease, float t)
+        internal static float Evaluate(Ease ease, float t)
         {
             switch (ease)
             {
@@ -108,6 +119,50 @@ namespace DG.Tweening
         }
     }
 
+    /// <summary>
+    /// Tweens played as one: each appended tween after those before it, each joined one beside the one
+    /// appended last. The sequence drives them; their own OnUpdate runs with it.
+    /// </summary>
+    public sealed class Sequence : Tween
+    {
+        readonly List<(float start, Tween tween)> m_Items = new List<(float, Tween)>();
+        float m_LastStart;
+
+        internal Sequence()
+        {
+            m_Ease = Ease.Linear;
+            DOTweenDriver.Add(this);
+        }
+
+        internal override bool Alive => true;
+
+        internal Sequence Add(Tween tween, bool join)
+        {
+            DOTweenDriver.s_Tweens.Remove(tween);
+            m_LastStart = join ? m_LastStart : m_Duration;
+            m_Items.Add((m_LastStart, tween));
+            m_Duration = Math.Max(m_Duration, m_LastStart + tween.m_Duration);
+            return this;
+        }
+
+        internal override void Apply(float fraction)
+        {
+            float time = fraction * m_Duration;
+            foreach (var (start, tween) in m_Items)
+            {
+                if (time < start || !tween.Alive) continue;
+                float local = tween.m_Duration > 0f ? Math.Min((time - start) / tween.m_Duration, 1f) : 1f;
+                tween.Apply(local >= 1f ? 1f : Evaluate(tween.m_Ease, local));
+                tween.m_OnUpdate?.Invoke();
+            }
+        }
+    }
+
+    public static class DOTween
+    {
+        public static DG.Tweening.Sequence Sequence() => new DG.Tweening.Sequence();
+    }
+
     /// <summary>The hidden driver: advances every live tween by Time.deltaTime each frame.</summary>
     internal sealed class DOTweenDriver : MonoBehaviour
     {
@@ -131,7 +186,7 @@ namespace DG.Tweening
             foreach (Tween tween in s_Tweens.ToArray())
             {
                 if (tween.m_Killed) continue;
-                if (!tween.m_Target) tween.Kill();
+                if (!tween.Alive) tween.Kill();
                 else tween.Advance(dt);
             }
         }
@@ -144,6 +199,19 @@ namespace DG.Tweening
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>
             new Tweener(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, snapping);
+
+        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false) =>
+            new Tweener(target, () => new Vector3(0f, target.localPosition.y, 0f),
+                v => target.localPosition = new Vector3(target.localPosition.x, v.y, target.localPosition.z), new Vector3(0f, endValue, 0f), duration, snapping);
+
+        /// <summary>Turns the local Euler angles to the end ones: by the shortest way (Fast), or through every degree between.</summary>
+        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        {
+            Vector3 start = target.localEulerAngles, end = endValue;
+            if (mode == RotateMode.Fast)
+                end = start + new Vector3(Mathf.DeltaAngle(start.x, end.x), Mathf.DeltaAngle(start.y, end.y), Mathf.DeltaAngle(start.z, end.z));
+            return new Tweener(target, () => target.localEulerAngles, v => target.localEulerAngles = v, end, duration, false);
+        }
 
         /// <summary>Kills every live tween of the target, completing it first if asked; returns how many.</summary>
         public static int DOKill(this Component target, bool complete = false)
@@ -161,6 +229,9 @@ namespace DG.Tweening
 
     public static class TweenSettingsExtensions
     {
+        public static Sequence Append(this Sequence s, Tween t) => s.Add(t, false);
+        public static Sequence Join(this Sequence s, Tween t) => s.Add(t, true);
+
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween => Set(t, x => x.m_OnComplete = action);
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween => Set(t, x => x.m_OnUpdate = action);
         public static T SetEase<T>(this T t, Ease ease) where T : Tween => Set(t, x => x.m_Ease = ease);

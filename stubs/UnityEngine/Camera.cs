@@ -88,6 +88,28 @@ namespace UnityEngine
             set => m_WorldToCameraMatrix = value;
         }
 
+        /// <summary>A world point in pixels from the bottom left of the camera's rect; z is its distance in front.</summary>
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 view = worldToCameraMatrix.MultiplyPoint3x4(position);
+            Vector4 clip = projectionMatrix * new Vector4(view.x, view.y, view.z, 1f);
+            return new Vector3((clip.x / clip.w + 1f) * 0.5f * PixelWidth, (clip.y / clip.w + 1f) * 0.5f * PixelHeight, -view.z);
+        }
+
+        /// <summary>The world point at a screen point's pixels and distance in front: WorldToScreenPoint undone.</summary>
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            Matrix4x4 p = projectionMatrix;
+            float x = position.x / PixelWidth * 2f - 1f, y = position.y / PixelHeight * 2f - 1f, depth = position.z;
+            Vector3 view = orthographic
+                ? new Vector3((x - p.m03) / p.m00, (y - p.m13) / p.m11, -depth)
+                : new Vector3(x * depth / p.m00, y * depth / p.m11, -depth);
+            return Solve(worldToCameraMatrix, new Vector4(view.x, view.y, view.z, 1f));
+        }
+
+        float PixelWidth => (targetTexture != null ? targetTexture.width : Screen.width) * rect.width;
+        float PixelHeight => (targetTexture != null ? targetTexture.height : Screen.height) * rect.height;
+
         public void ResetProjectionMatrix() => m_ProjectionMatrix = null;
         public void ResetWorldToCameraMatrix() => m_WorldToCameraMatrix = null;
 

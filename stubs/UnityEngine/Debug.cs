@@ -18,8 +18,12 @@ namespace UnityEngine
         public static void Log(object message) => Write(message, LogType.Log);
         public static void LogWarning(object message) => Write(message, LogType.Warning);
         public static void LogError(object message) => Write(message, LogType.Error);
-        /// <summary>Editor drawing aid: the stand-in draws nothing.</summary>
+        /// <summary>Editor drawing aids: the stand-in draws nothing.</summary>
         public static void DrawRay(Vector3 start, Vector3 dir, Color color)
+        {
+        }
+
+        public static void DrawLine(Vector3 start, Vector3 end, Color color)
         {
         }
 

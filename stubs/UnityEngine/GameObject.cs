@@ -107,17 +107,30 @@ namespace UnityEngine
             return default;
         }
 
-        /// <summary>A new object of the primitive's shape: its mesh, a renderer and a collider.</summary>
+        /// <summary>
+        /// A new object of the primitive's shape, its mesh, a renderer and a collider: a quad 1 on a side facing
+        /// -z, or a cylinder 2 high and 1 across along y (its side as 16 faces) with a capsule collider.
+        /// </summary>
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             var go = new GameObject(type.ToString());
             var mesh = new Mesh { name = type.ToString() };
-            mesh.vertices = new[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f), new Vector3(0.5f, 0.5f, 0f) };
-            mesh.triangles = new[] { 0, 2, 1, 2, 3, 1 };
+            if (type == PrimitiveType.Cylinder)
+            {
+                mesh.vertices = Enumerable.Range(0, 32).Select(i => new Vector3(
+                    0.5f * Mathf.Cos(i / 2 * Mathf.PI / 8), i % 2 == 0 ? -1f : 1f, 0.5f * Mathf.Sin(i / 2 * Mathf.PI / 8))).ToArray();
+                mesh.triangles = Enumerable.Range(0, 16).SelectMany(s => new[] { 2 * s, 2 * s + 1, (2 * s + 2) % 32, 2 * s + 1, (2 * s + 3) % 32, (2 * s + 2) % 32 }).ToArray();
+            }
+            else
+            {
+                mesh.vertices = new[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f), new Vector3(0.5f, 0.5f, 0f) };
+                mesh.triangles = new[] { 0, 2, 1, 2, 3, 1 };
+            }
             mesh.RecalculateBounds();
             go.AddComponent<MeshFilter>().sharedMesh = mesh;
             go.AddComponent<MeshRenderer>();
-            go.AddComponent<MeshCollider>().sharedMesh = mesh;
+            if (type == PrimitiveType.Cylinder) go.AddComponent<CapsuleCollider>();
+            else go.AddComponent<MeshCollider>().sharedMesh = mesh;
             return go;
         }
 
@@ -137,6 +150,7 @@ namespace UnityEngine
     /// <summary>The primitive shapes the stand-in can make.</summary>
     public enum PrimitiveType
     {
+        Cylinder = 2,
         Quad = 5,
     }
 

@@ -71,6 +71,9 @@ namespace UnityEngine
         public void DisableKeyword(string keyword) => m_Keywords.Remove(keyword);
         public bool IsKeywordEnabled(string keyword) => m_Keywords.Contains(keyword);
 
+        /// <summary>Makes the material the one to draw with; the stand-in draws nothing, so it only says yes.</summary>
+        public bool SetPass(int pass) => true;
+
         public void SetFloat(string name, float value) => m_Values[name] = value;
         public void SetInt(string name, int value) => m_Values[name] = (float)value;
         public void SetColor(string name, Color value) => m_Values[name] = value;

@@ -8,6 +8,7 @@ namespace UnityEngine
     {
         Vector3[] m_Vertices = new Vector3[0];
         int[] m_Triangles = new int[0];
+        Vector3[] m_Normals = new Vector3[0];
 
         /// <summary>A copy, as in Unity: change it and assign it back.</summary>
         public Vector3[] vertices
@@ -23,6 +24,27 @@ namespace UnityEngine
         }
 
         public int vertexCount => m_Vertices.Length;
+
+        public Vector3[] normals
+        {
+            get => (Vector3[])m_Normals.Clone();
+            set => m_Normals = (Vector3[])(value ?? new Vector3[0]).Clone();
+        }
+
+        /// <summary>Each vertex's normal: the sum of its triangles' normals (area-weighted), normalised.</summary>
+        public void RecalculateNormals()
+        {
+            m_Normals = new Vector3[m_Vertices.Length];
+            for (int i = 0; i + 2 < m_Triangles.Length; i += 3)
+            {
+                int a = m_Triangles[i], b = m_Triangles[i + 1], c = m_Triangles[i + 2];
+                Vector3 n = Vector3.Cross(m_Vertices[b] - m_Vertices[a], m_Vertices[c] - m_Vertices[a]);
+                m_Normals[a] += n;
+                m_Normals[b] += n;
+                m_Normals[c] += n;
+            }
+            for (int i = 0; i < m_Normals.Length; i++) m_Normals[i] = m_Normals[i].normalized;
+        }
         public Bounds bounds { get; set; }
 
         public void Clear()
@@ -184,6 +206,12 @@ namespace UnityEngine
     /// <summary>Editor drawing aids: the stand-in draws nothing.</summary>
     public static class Gizmos
     {
+        public static Color color { get; set; } = Color.white;
+
+        public static void DrawWireMesh(Mesh mesh, Vector3 position, Quaternion rotation, Vector3 scale)
+        {
+        }
+
         public static void DrawSphere(Vector3 center, float radius)
         {
         }

@@ -7,6 +7,21 @@ using System.Threading;
 
 namespace UnityEngine
 {
+    /// <summary>Whether an object is shown in the editor and saved; the stand-in only keeps it.</summary>
+    [Flags]
+    public enum HideFlags
+    {
+        None = 0,
+        HideInHierarchy = 1,
+        HideInInspector = 2,
+        DontSaveInEditor = 4,
+        NotEditable = 8,
+        DontSaveInBuild = 16,
+        DontUnloadUnusedAsset = 32,
+        DontSave = DontSaveInEditor | DontSaveInBuild | DontUnloadUnusedAsset,
+        HideAndDontSave = HideInHierarchy | DontSave | NotEditable,
+    }
+
     public class Object
     {
         static int s_nextId;
@@ -21,6 +36,8 @@ namespace UnityEngine
         }
 
         public int GetInstanceID() => m_InstanceID;
+
+        public HideFlags hideFlags { get; set; }
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_Destroyed;
 

@@ -1,6 +1,6 @@
 // The host side of the engine stand-in. The host calls Init once with the project's Assets folder, then
 // Step for every frame. Step calls Start, FixedUpdate, Update, coroutines, Invoke timers, LateUpdate,
-// end-of-frame coroutines and pending destroys, in Unity's order. Messages are found by name, at any
+// OnRenderObject (the frame's rendering), end-of-frame coroutines and pending destroys, in Unity's order. Messages are found by name, at any
 // access level, up the class chain.
 using System;
 using System.Collections;
@@ -72,6 +72,8 @@ namespace UnityEngine
             });
             RunInvokes();
             RunMessage("LateUpdate");
+            GL.BeginFrame();
+            RunMessage("OnRenderObject");
             Resume(c => c.m_Wait is WaitForEndOfFrame);
             FlushDestroys();
         }

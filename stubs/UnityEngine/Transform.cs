@@ -77,7 +77,11 @@ namespace UnityEngine
             get => rotation * Vector3.up;
             set => rotation = Quaternion.FromToRotation(Vector3.up, value);
         }
-        public Vector3 right => rotation * Vector3.right;
+        public Vector3 right
+        {
+            get => rotation * Vector3.right;
+            set => rotation = Quaternion.FromToRotation(Vector3.right, value);
+        }
 
         public Vector3 TransformPoint(Vector3 p)
         {

@@ -14,7 +14,21 @@ namespace UnityEngine
         public static float Tan(float f) => (float)Math.Tan(f);
         public static float Acos(float f) => (float)Math.Acos(f);
         public static float Exp(float power) => (float)Math.Exp(power);
+        public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+        public static int FloorToInt(float f) => (int)Math.Floor(f);
+
+        /// <summary>Rounds half to even, as Unity does.</summary>
+        public static int RoundToInt(float f) => (int)Math.Round(f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+
+        /// <summary>The shortest difference between two angles in degrees, -180 to 180.</summary>
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = (target - current) % 360f;
+            if (delta > 180f) delta -= 360f;
+            if (delta < -180f) delta += 360f;
+            return delta;
+        }
         public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
         public static float Cos(float f) => (float)Math.Cos(f);
         public static float Min(float a, float b) => a < b ? a : b;

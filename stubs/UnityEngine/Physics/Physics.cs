@@ -69,41 +69,55 @@ namespace UnityEngine
             return count;
         }
 
-        /// <summary>
-        /// Sweeps the shape along the direction, 1 km at most: the first collider it meets, found in 64
-        /// steps and then by halving. As in Unity, a collider that the shape overlaps at its start is not
-        /// hit.
-        /// </summary>
+        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = ~0)
+        {
+            var shape = new PointShape(origin, radius);
+            var hits = new List<RaycastHit>();
+            foreach (Collider c in Colliders(layerMask))
+            {
+                if (Shape.Overlap(shape, c.Shape())) hits.Add(new RaycastHit { point = Vector3.zero, distance = 0f, collider = c });
+                else if (Sweep(shape, direction.normalized, maxDistance, c) is RaycastHit hit) hits.Add(hit);
+            }
+            return hits.ToArray();
+        }
+
+        /// <summary>The nearest collider that the shape meets when swept along the direction (see Sweep).</summary>
         static bool Cast(Shape shape, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default;
             Vector3 dir = direction.normalized;
-            if (dir == Vector3.zero) return false;
-            const int steps = 64;
-            float reach = Math.Min(maxDistance, 1000f), best = float.PositiveInfinity;
             foreach (Collider c in Colliders(layerMask))
-            {
-                Shape target = c.Shape();
-                if (Shape.Overlap(shape, target)) continue;
-                float clear = 0f, touch = -1f;
-                for (int i = 1; i <= steps && touch < 0f; i++)
-                {
-                    float t = reach * i / steps;
-                    if (Shape.Overlap(shape.Moved(dir * t), target)) touch = t;
-                    else clear = t;
-                }
-                if (touch < 0f || touch >= best) continue;
-                for (int i = 0; i < 30; i++)
-                {
-                    float mid = (clear + touch) * 0.5f;
-                    if (Shape.Overlap(shape.Moved(dir * mid), target)) touch = mid;
-                    else clear = mid;
-                }
-                best = touch;
-                Shape moved = shape.Moved(dir * touch);
-                hitInfo = new RaycastHit { point = target.Surface(moved.Nearest(target.center)), distance = touch, collider = c };
-            }
+                if (!Shape.Overlap(shape, c.Shape()) && Sweep(shape, dir, maxDistance, c) is RaycastHit hit && (hitInfo.collider == null || hit.distance < hitInfo.distance))
+                    hitInfo = hit;
             return hitInfo.collider != null;
+        }
+
+        /// <summary>
+        /// Where the shape, swept along the unit direction for 1 km at most, first meets the collider: found
+        /// in 64 steps and then by halving. As in Unity, casts leave out a collider that the shape overlaps
+        /// at its start.
+        /// </summary>
+        static RaycastHit? Sweep(Shape shape, Vector3 dir, float maxDistance, Collider c)
+        {
+            if (dir == Vector3.zero) return null;
+            const int steps = 64;
+            float reach = Math.Min(maxDistance, 1000f), clear = 0f, touch = -1f;
+            Shape target = c.Shape();
+            for (int i = 1; i <= steps && touch < 0f; i++)
+            {
+                float t = reach * i / steps;
+                if (Shape.Overlap(shape.Moved(dir * t), target)) touch = t;
+                else clear = t;
+            }
+            if (touch < 0f) return null;
+            for (int i = 0; i < 30; i++)
+            {
+                float mid = (clear + touch) * 0.5f;
+                if (Shape.Overlap(shape.Moved(dir * mid), target)) touch = mid;
+                else clear = mid;
+            }
+            Shape moved = shape.Moved(dir * touch);
+            return new RaycastHit { point = target.Surface(moved.Nearest(target.center)), distance = touch, collider = c };
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
-// Stand-in for the UnityEngine.Rendering enums that renderers take: probe usage and shadow casting.
+// Stand-in for the UnityEngine.Rendering enums that renderers and materials take: probe usage, shadow
+// casting, blending and culling.
 namespace UnityEngine.Rendering
 {
     public enum ReflectionProbeUsage
@@ -17,5 +18,20 @@ namespace UnityEngine.Rendering
     {
         Off = 0,
         On = 1,
+    }
+
+    public enum BlendMode
+    {
+        Zero = 0,
+        One = 1,
+        SrcAlpha = 5,
+        OneMinusSrcAlpha = 10,
+    }
+
+    public enum CullMode
+    {
+        Off = 0,
+        Front = 1,
+        Back = 2,
     }
 }

@@ -1,0 +1,1 @@
+Shader "Custom/Additive" {}

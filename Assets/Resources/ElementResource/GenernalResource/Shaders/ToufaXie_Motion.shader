@@ -1,0 +1,1 @@
+Shader "ToufaXie/Motion" {}

@@ -1,0 +1,1 @@
+Shader "Particles/Alpha Blended" {}

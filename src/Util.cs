@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace VLabGeneralAbility
+{
+    /// <summary>Small helpers over arrays of hits and over lab objects.</summary>
+    public static class Util
+    {
+        public static T[] FilterObjects<T>(T[] items, Func<T, bool> keep)
+        {
+            return items.Where(keep).ToArray();
+        }
+
+        public static TResult[] PickObjects<T, TResult>(T[] items, Func<T, TResult> pick)
+        {
+            return items.Select(pick).ToArray();
+        }
+
+        /// <summary>The count least items by the comparison, least first.</summary>
+        public static T[] LessObjects<T>(T[] items, int count, Comparison<T> compare)
+        {
+            var sorted = new List<T>(items);
+            sorted.Sort(compare);
+            return sorted.Take(count).ToArray();
+        }
+
+        /// <summary>The lab material of the object, on it or on the nearest parent that has one.</summary>
+        public static T GetLabMaterial<T>(GameObject go) where T : MaterialNode
+        {
+            return go.GetComponentInParent<T>();
+        }
+
+        /// <summary>Puts a transform at its parent's origin, unturned and unscaled.</summary>
+        public static void NormalTransform(Transform transform)
+        {
+            transform.localPosition = Vector3.zero;
+            transform.localRotation = Quaternion.identity;
+            transform.localScale = Vector3.one;
+        }
+
+        public static T GetOrAddComponent<T>(GameObject gameObject) where T : Component
+        {
+            return gameObject.GetOrAddComponent<T>();
+        }
+
+        public static class Debug
+        {
+            /// <summary>Draws, in the editor, a circle of the given screen radius around a screen point at its depth.</summary>
+            public static void DrawScreenCircle(Camera camera, Vector3 screenCenter, float radius, int segments)
+            {
+                Vector3 Around(int i)
+                {
+                    float angle = i * 2 * Mathf.PI / segments;
+                    return camera.ScreenToWorldPoint(screenCenter + new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0) * radius);
+                }
+
+                for (int i = 0; i < segments; i++)
+                {
+                    UnityEngine.Debug.DrawLine(Around(i), Around(i + 1), Color.green);
+                }
+            }
+        }
+    }
+}
