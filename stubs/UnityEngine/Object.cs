@@ -94,6 +94,20 @@ namespace UnityEngine
             return copy;
         }
 
+        /// <summary>A copy at the world pose, then placed under the parent keeping that pose.</summary>
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+        {
+            T copy = Instantiate(original);
+            GameObject go = copy as GameObject ?? (copy as Component)?.gameObject;
+            if (go != null)
+            {
+                go.transform.position = position;
+                go.transform.rotation = rotation;
+                go.transform.SetParent(parent, true);
+            }
+            return copy;
+        }
+
         public static T Instantiate<T>(T original) where T : Object
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");

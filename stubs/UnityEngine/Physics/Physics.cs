@@ -56,6 +56,9 @@ namespace UnityEngine
             return hits.ToArray();
         }
 
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = ~0) =>
+            RaycastAll(new Ray(origin, direction), maxDistance, layerMask);
+
         static IEnumerable<Collider> Colliders(int layerMask) =>
             PlayerLoop.SceneObjects().Where(go => go.activeInHierarchy && (layerMask & (1 << go.layer)) != 0)
                 .SelectMany(go => go.m_Components.OfType<Collider>()).Where(c => c.enabled);
@@ -69,9 +72,15 @@ namespace UnityEngine
             return count;
         }
 
-        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = ~0)
+        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = ~0) =>
+            CastAll(new PointShape(origin, radius), direction, maxDistance, layerMask);
+
+        public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation, float maxDistance = float.PositiveInfinity, int layerMask = ~0) =>
+            CastAll(new BoxShape(center, orientation, halfExtents), direction, maxDistance, layerMask);
+
+        /// <summary>Every collider that the swept shape meets; one it overlaps at the start is hit at distance 0.</summary>
+        static RaycastHit[] CastAll(Shape shape, Vector3 direction, float maxDistance, int layerMask)
         {
-            var shape = new PointShape(origin, radius);
             var hits = new List<RaycastHit>();
             foreach (Collider c in Colliders(layerMask))
             {
