@@ -45,6 +45,27 @@ namespace VLabGeneralAbility
             return gameObject.GetOrAddComponent<T>();
         }
 
+        /// <summary>The box around the renderers of the root and its children; empty at the root's position if there are none.</summary>
+        public static Bounds CaculateBounds(Transform root)
+        {
+            return Encapsulate(root, root.GetComponentsInChildren<Renderer>().Select(r => r.bounds));
+        }
+
+        /// <summary>The box around the colliders of the root and its children; empty at the root's position if there are none.</summary>
+        public static Bounds CaculateColliderBounds(Transform root)
+        {
+            return Encapsulate(root, root.GetComponentsInChildren<Collider>().Select(c => c.bounds));
+        }
+
+        static Bounds Encapsulate(Transform root, IEnumerable<Bounds> boxes)
+        {
+            Bounds[] all = boxes.ToArray();
+            if (all.Length == 0) return new Bounds(root.position, Vector3.zero);
+            Bounds total = all[0];
+            foreach (Bounds box in all) total.Encapsulate(box);
+            return total;
+        }
+
         public static class Debug
         {
             /// <summary>Draws, in the editor, a circle of the given screen radius around a screen point at its depth.</summary>

@@ -15,6 +15,10 @@ namespace VLabFramework
 {
 }
 
+namespace VLabFramework.Vml
+{
+}
+
 namespace AssetBundles
 {
 }

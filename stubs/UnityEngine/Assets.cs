@@ -1,8 +1,9 @@
 // Stand-in for Unity's asset loading. The repo's Assets/ folder stands where a Unity project's does:
 // Resources.Load reads Assets/Resources/<path>.*, and an AssetBundle is a folder of the same kind.
 // A .prefab file is plain text, one GameObject a line, indented two spaces a level:
-// "Name: ComponentType, ComponentType". A .shader file names its shader on its first line. Any other
-// file, empty for missing art, gives a blank asset of the asked type. No file gives null.
+// "Name: ComponentType, ComponentType". A .shader file names its shader on its first line, and a .asset
+// file may name its asset's type on its first line (for loads that ask for no type). Any other file,
+// empty for missing art, gives a blank asset of the asked type. No file gives null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -81,6 +82,8 @@ namespace UnityEngine
             }
             else if (ext == ".shader")
                 asset = type.IsAssignableFrom(typeof(Shader)) ? Shader.FromFile(file) : null;
+            else if (type == typeof(Object) && ext == ".asset" && NamedType(file) is Type named)
+                return Load(file, named);
             else if (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject) || type.IsAbstract)
                 asset = null;
             else if (type == typeof(Object) && NaturalType(ext) != type)
@@ -103,6 +106,14 @@ namespace UnityEngine
                 case ".png": case ".jpg": case ".tga": return typeof(Texture2D);
                 default: return typeof(Object);
             }
+        }
+
+        /// <summary>The type named on the first line of a .asset file, as "TMPro.TMP_FontAsset"; null if none.</summary>
+        static Type NamedType(string file)
+        {
+            string name = File.ReadLines(file).FirstOrDefault()?.Trim();
+            return string.IsNullOrEmpty(name) ? null : AppDomain.CurrentDomain.GetAssemblies()
+                .Select(a => a.GetType(name)).FirstOrDefault(t => t != null && typeof(Object).IsAssignableFrom(t));
         }
 
         static GameObject BuildPrefab(string file)

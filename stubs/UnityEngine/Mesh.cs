@@ -215,5 +215,9 @@ namespace UnityEngine
         public static void DrawSphere(Vector3 center, float radius)
         {
         }
+
+        public static void DrawWireCube(Vector3 center, Vector3 size)
+        {
+        }
     }
 }
