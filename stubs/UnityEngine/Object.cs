@@ -94,16 +94,15 @@ namespace UnityEngine
             return copy;
         }
 
-        /// <summary>A copy at the world pose, then placed under the parent keeping that pose.</summary>
+        /// <summary>A copy placed under the parent at the given world position and rotation.</summary>
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
-            T copy = Instantiate(original);
-            GameObject go = copy as GameObject ?? (copy as Component)?.gameObject;
-            if (go != null)
+            T copy = Instantiate(original, parent);
+            Transform t = (copy as GameObject ?? (copy as Component)?.gameObject)?.transform;
+            if (t != null)
             {
-                go.transform.position = position;
-                go.transform.rotation = rotation;
-                go.transform.SetParent(parent, true);
+                t.position = position;
+                t.rotation = rotation;
             }
             return copy;
         }
