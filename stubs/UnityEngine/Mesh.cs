@@ -215,5 +215,9 @@ namespace UnityEngine
         public static void DrawSphere(Vector3 center, float radius)
         {
         }
+
+        public static void DrawLine(Vector3 from, Vector3 to)
+        {
+        }
     }
 }

@@ -15,7 +15,17 @@ namespace UnityEngine
         public Vector3 extents { get; set; }
         public Vector3 size => extents * 2f;
         public Vector3 min => center - extents;
-        public Vector3 max => center + extents;
+        /// <summary>Setting it moves the top corner and keeps min.</summary>
+        public Vector3 max
+        {
+            get { return center + extents; }
+            set
+            {
+                Vector3 lo = min;
+                center = (lo + value) * 0.5f;
+                extents = (value - lo) * 0.5f;
+            }
+        }
 
         public bool Contains(Vector3 point) =>
             point.x >= min.x && point.x <= max.x && point.y >= min.y && point.y <= max.y && point.z >= min.z && point.z <= max.z;
