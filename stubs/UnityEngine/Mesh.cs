@@ -219,5 +219,9 @@ namespace UnityEngine
         public static void DrawWireCube(Vector3 center, Vector3 size)
         {
         }
+
+        public static void DrawLine(Vector3 from, Vector3 to)
+        {
+        }
     }
 }
