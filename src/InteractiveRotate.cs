@@ -167,7 +167,7 @@ namespace VLabGeneralAbility
                 });
             if (PlatformUtl.IsPSVR())
             {
-                SRPerformanceFacade.GetPerformance<ISRRotateComponent>(ObjId).SetRotateMode(RotateMode.World);
+                SRPerformanceFacade.GetPerformance<ISRRotateComponent>(ObjId).SetRotateMode(SRInputInteractiveLib.RotateMode.World);
 
                 SRPerformanceFacade.CreatePerformance<ISRPointEnterComponent>(element, "", out ObjId);
                 // On PSVR a hover of one second starts ShowTipsMotion. Leaving the element stops

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using VLabGeneralAbility.Constant;
 
 namespace VLabGeneralAbility
 {
@@ -43,6 +44,51 @@ namespace VLabGeneralAbility
         public static T GetOrAddComponent<T>(GameObject gameObject) where T : Component
         {
             return gameObject.GetOrAddComponent<T>();
+        }
+
+        public static class Math
+        {
+            /// <summary>The unit vector of an own axis: X right, Y up, Z forward.</summary>
+            public static Vector3 Axis2Direction(AxisType axis)
+            {
+                return axis == AxisType.X ? Vector3.right : axis == AxisType.Y ? Vector3.up : Vector3.forward;
+            }
+
+            /// <summary>The transform's own axis in world space.</summary>
+            public static Vector3 Axis2WorldDirection(AxisType axis, Transform transform)
+            {
+                return transform.TransformDirection(Axis2Direction(axis));
+            }
+
+            /// <summary>
+            /// The frame of a turning axis: { normal, side, front }, front the next axis (X to Y, Y to Z, Z to X).
+            /// A turn about the normal carries front toward -side: for Y, { up, left, forward }.
+            /// </summary>
+            public static Vector3[] GetTangentSpace(AxisType axis)
+            {
+                Vector3 normal = Axis2Direction(axis);
+                Vector3 front = Axis2Direction((AxisType)(((int)axis + 1) % 3));
+                return new[] { normal, Vector3.Cross(front, normal), front };
+            }
+
+            /// <summary>Where the ray's line meets the plane (behind the origin too).</summary>
+            public static Vector3 RayPointOnPlane(Plane plane, Ray ray)
+            {
+                float t = -(Vector3.Dot(plane.normal, ray.origin) + plane.distance) / Vector3.Dot(plane.normal, ray.direction);
+                return ray.GetPoint(t);
+            }
+
+            /// <summary>The angle from one direction to another, -180..180 degrees: negative when to leans away from side.</summary>
+            public static float SignedAngle(Vector3 from, Vector3 to, Vector3 side)
+            {
+                return Vector3.Angle(from, to) * (Vector3.Dot(to, side) < 0 ? -1 : 1);
+            }
+
+            /// <summary>Whether the angle lies from start up to end, angles taken round the circle (360 apart are one).</summary>
+            public static bool CheckAngleInRange(float angle, float start, float end)
+            {
+                return ((angle - start) % 360 + 360) % 360 <= end - start;
+            }
         }
 
         public static class Debug

@@ -31,6 +31,14 @@ namespace LabFramework
 {
 }
 
+namespace LabFramework.Algorithm
+{
+}
+
+namespace ObjectComponentMechanicRuntime
+{
+}
+
 namespace CepTool
 {
 }

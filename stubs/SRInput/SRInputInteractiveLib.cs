@@ -16,7 +16,7 @@ namespace SRInputInteractiveLib
         WroldAxis = 3,
     }
 
-    /// <summary>How a turn follows the pointer; the library's callers set it on PSVR.</summary>
+    /// <summary>How a turn follows a VR pointer; the rotate performance keeps it, and turns by the drag in either.</summary>
     public enum RotateMode
     {
         World,

@@ -107,6 +107,13 @@ namespace UnityEngine
             return Solve(worldToCameraMatrix, new Vector4(view.x, view.y, view.z, 1f));
         }
 
+        /// <summary>The ray from the near plane through a screen point (pixels), away from the camera.</summary>
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+            return new Ray(near, ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane + 1f)) - near);
+        }
+
         float PixelWidth => (targetTexture != null ? targetTexture.width : Screen.width) * rect.width;
         float PixelHeight => (targetTexture != null ? targetTexture.height : Screen.height) * rect.height;
 

@@ -119,6 +119,13 @@ namespace UnityEngine
         public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) =>
             Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
 
+        /// <summary>Turns by angle degrees about the axis, given in the object's own or in world space.</summary>
+        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
+        {
+            if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
+            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+        }
+
         /// <summary>Turns about the axis through the point, position and rotation both.</summary>
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {

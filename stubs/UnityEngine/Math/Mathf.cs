@@ -9,6 +9,7 @@ namespace UnityEngine
         public const float Rad2Deg = 180f / (float)Math.PI;
         public const float Epsilon = float.Epsilon;
         public const float PI = (float)Math.PI;
+        public const float Infinity = float.PositiveInfinity;
 
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Tan(float f) => (float)Math.Tan(f);

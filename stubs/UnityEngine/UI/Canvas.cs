@@ -1,9 +1,10 @@
-// Stand-in for UnityEngine.Canvas and UnityEngine.CanvasRenderer: a canvas marks the root of a UI tree; a
-// canvas renderer keeps the mesh its graphic last built. Nothing is drawn.
+// Stand-in for UnityEngine.Canvas and UnityEngine.CanvasRenderer: a canvas marks the root of a UI tree and
+// keeps its camera; a canvas renderer keeps the mesh its graphic last built. Nothing is drawn.
 namespace UnityEngine
 {
     public sealed class Canvas : Behaviour
     {
+        public Camera worldCamera { get; set; }
     }
 
     public sealed class CanvasRenderer : Component

@@ -1,0 +1,9 @@
+namespace VLabGeneralAbility
+{
+    /// <summary>
+    /// A lab part that the user turns through the SR input (InteractiveRotate).
+    /// </summary>
+    public interface IInteractiveRotate
+    {
+    }
+}

@@ -1,0 +1,60 @@
+// Stand-in for UnityEngine.EventSystems' drag events: the handler interfaces, the pointer data and
+// ExecuteEvents, with which the host (the user's pointer) delivers a drag to a GameObject's handlers.
+using System.Linq;
+
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler
+    {
+    }
+
+    public interface IBeginDragHandler : IEventSystemHandler
+    {
+        void OnBeginDrag(PointerEventData eventData);
+    }
+
+    public interface IDragHandler : IEventSystemHandler
+    {
+        void OnDrag(PointerEventData eventData);
+    }
+
+    public interface IEndDragHandler : IEventSystemHandler
+    {
+        void OnEndDrag(PointerEventData eventData);
+    }
+
+    /// <summary>A pointer's state for one event: where it is and how far it moved since the last one, in pixels.</summary>
+    public class PointerEventData
+    {
+        public enum InputButton
+        {
+            Left,
+            Right,
+            Middle,
+        }
+
+        public Vector2 position { get; set; }
+        public Vector2 delta { get; set; }
+        public InputButton button { get; set; }
+    }
+
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T>(T handler, PointerEventData eventData);
+
+        public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, e) => h.OnBeginDrag(e);
+        public static EventFunction<IDragHandler> dragHandler { get; } = (h, e) => h.OnDrag(e);
+        public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, e) => h.OnEndDrag(e);
+
+        /// <summary>
+        /// The host's part: gives the event to the target's active and enabled handlers of the kind; false if it
+        /// has none.
+        /// </summary>
+        public static bool Execute<T>(GameObject target, PointerEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        {
+            var handlers = target.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
+            foreach (T handler in handlers) functor(handler, eventData);
+            return handlers.Count > 0;
+        }
+    }
+}
