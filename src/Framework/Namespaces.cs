@@ -35,6 +35,14 @@ namespace LabFramework
 {
 }
 
+namespace LabFramework.Algorithm
+{
+}
+
+namespace ObjectComponentMechanicRuntime
+{
+}
+
 namespace CepTool
 {
 }
