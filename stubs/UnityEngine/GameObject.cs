@@ -46,6 +46,8 @@ namespace UnityEngine
         public bool CompareTag(string tag) => m_Tag == tag;
 
         public bool activeSelf => m_ActiveSelf;
+        [Obsolete("GameObject.active is obsolete. Use activeSelf or activeInHierarchy.")]
+        public bool active => activeInHierarchy;
         public bool activeInHierarchy => m_ActiveSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)

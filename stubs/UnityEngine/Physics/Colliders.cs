@@ -9,6 +9,7 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
+        public PhysicMaterial sharedMaterial { get; set; }
 
         /// <summary>The Rigidbody of this object or of the nearest parent that has one.</summary>
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
