@@ -15,6 +15,10 @@ namespace VLabFramework
 {
 }
 
+namespace VLabFramework.Vml
+{
+}
+
 namespace AssetBundles
 {
 }
@@ -28,6 +32,14 @@ namespace VLabFactory
 }
 
 namespace LabFramework
+{
+}
+
+namespace LabFramework.Algorithm
+{
+}
+
+namespace ObjectComponentMechanicRuntime
 {
 }
 

@@ -215,5 +215,13 @@ namespace UnityEngine
         public static void DrawSphere(Vector3 center, float radius)
         {
         }
+
+        public static void DrawWireCube(Vector3 center, Vector3 size)
+        {
+        }
+
+        public static void DrawLine(Vector3 from, Vector3 to)
+        {
+        }
     }
 }
