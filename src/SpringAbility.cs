@@ -62,6 +62,7 @@ namespace VLabGeneralAbility
             tempHashTable.Add("position", pullPosition);
             tempHashTable.Add("time", 0.5f);
             tempHashTable.Add("easetype", iTween.EaseType.easeOutElastic);
+            tempHashTable.Add("islocal", true);
             iTween.MoveTo(gameObject, tempHashTable);
             tempHashTable.Clear();
 

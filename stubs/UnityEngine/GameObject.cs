@@ -1,8 +1,9 @@
 // Stand-in for UnityEngine.GameObject: components, activation (Awake/OnEnable/OnDisable), tags, layers,
-// scenes and lookups by type (interfaces too), in children and in parents.
+// scenes, lookups by type (interfaces too), in children and in parents, and SendMessage by name.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -105,6 +106,26 @@ namespace UnityEngine
                 if (found != null) return found;
             }
             return default;
+        }
+
+        /// <summary>
+        /// Calls the method of that name, at any access level, on every behaviour of an active object that has
+        /// it: with the value where it takes one of its type, else without. No receiver logs, as in Unity.
+        /// </summary>
+        public void SendMessage(string methodName, object value = null)
+        {
+            if (!activeInHierarchy) return;
+            bool received = false;
+            foreach (MonoBehaviour mb in m_Components.OfType<MonoBehaviour>().Where(mb => mb.m_Awoken && mb).ToList())
+            {
+                MethodInfo m = (value == null ? null : PlayerLoop.FindMethod(mb.GetType(), methodName, value.GetType()))
+                    ?? PlayerLoop.FindMethod(mb.GetType(), methodName);
+                if (m == null) continue;
+                received = true;
+                try { m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { value }); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            }
+            if (!received) Debug.LogError($"SendMessage {methodName} has no receiver!");
         }
 
         /// <summary>

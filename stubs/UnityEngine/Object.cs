@@ -94,6 +94,19 @@ namespace UnityEngine
             return copy;
         }
 
+        /// <summary>A copy under the parent, at the world position and rotation.</summary>
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+        {
+            T copy = Instantiate(original, parent);
+            Transform placed = (copy as GameObject ?? (copy as Component)?.gameObject)?.transform;
+            if (placed != null)
+            {
+                placed.position = position;
+                placed.rotation = rotation;
+            }
+            return copy;
+        }
+
         public static T Instantiate<T>(T original) where T : Object
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");

@@ -56,6 +56,9 @@ namespace UnityEngine
             return hits.ToArray();
         }
 
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = ~0) =>
+            RaycastAll(new Ray(origin, direction), maxDistance, layerMask);
+
         static IEnumerable<Collider> Colliders(int layerMask) =>
             PlayerLoop.SceneObjects().Where(go => go.activeInHierarchy && (layerMask & (1 << go.layer)) != 0)
                 .SelectMany(go => go.m_Components.OfType<Collider>()).Where(c => c.enabled);
