@@ -27,7 +27,7 @@ namespace UnityEngine
         {
             public MonoBehaviour owner;
             public string method;
-            public float time;
+            public double time;
             public float rate;
         }
 
@@ -50,9 +50,9 @@ namespace UnityEngine
                 mb.m_Started = true;
                 Send(mb, "Start");
             }
-            while (Due(Time.fixedTime + Time.fixedDeltaTime))
+            while (Due(Time.s_FixedTime + Time.fixedDeltaTime))
             {
-                Time.fixedTime += Time.fixedDeltaTime;
+                Time.s_FixedTime += Time.fixedDeltaTime;
                 Time.s_InFixedStep = true;
                 try
                 {
@@ -89,7 +89,7 @@ namespace UnityEngine
         }
 
         /// <summary>Whether a moment has come, allowing for the rounding of the summed frame times.</summary>
-        static bool Due(float moment) => moment <= Time.time + 1e-5f;
+        static bool Due(double moment) => moment <= Time.s_Time + 1e-5;
 
         internal static IEnumerable<GameObject> SceneObjects() => s_Objects.Where(go => go).ToList();
 
@@ -331,7 +331,7 @@ namespace UnityEngine
                 if (top.Current is IEnumerator nested) { c.m_Stack.Push(nested); continue; }
                 c.m_Wait = top.Current;
                 c.m_YieldFrame = Time.frameCount;
-                if (c.m_Wait is WaitForSeconds w) c.m_ResumeTime = Time.time + w.m_Seconds;
+                if (c.m_Wait is WaitForSeconds w) c.m_ResumeTime = Time.s_Time + w.m_Seconds;
                 return;
             }
             c.m_Done = true;
@@ -354,7 +354,7 @@ namespace UnityEngine
         }
 
         internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float rate) =>
-            s_Invokes.Add(new Invocation { owner = owner, method = method, time = Time.time + delay, rate = rate });
+            s_Invokes.Add(new Invocation { owner = owner, method = method, time = Time.s_Time + delay, rate = rate });
 
         internal static void CancelInvokes(MonoBehaviour owner, string method) =>
             s_Invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));

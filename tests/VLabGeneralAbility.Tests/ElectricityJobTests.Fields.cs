@@ -11,8 +11,6 @@ namespace VLabGeneralAbility.Tests
 {
     public partial class ElectricityJobTests
     {
-        internal static IGlobalSetting FieldSettings => DependencyInjection.Container.Resolve<IGlobalSetting>();
-
         /// <summary>A field-line drawer at the position, initialised as a lab scene does.</summary>
         internal static ElectricLineCtrl FieldLines(string name, Vector3 position)
         {
@@ -36,8 +34,8 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void FieldLinesHairsAndWireFieldLinesFollowTheirFields()
         {
-            object shown = FieldSettings.GetValue("XianShiDianChangXian");
-            FieldSettings.SetValue("XianShiDianChangXian", true);
+            object shown = Lab.Settings.GetValue("XianShiDianChangXian");
+            Lab.Settings.SetValue("XianShiDianChangXian", true);
             int charge = ElectricfieldEngine.Instance.AddCharge(new Vector3(550, 0, 0), 1e-9f);
             int magnet = MagneticEngine.Instance.AddMagnet(new Vector3(560, 0.05f, 0), new Vector3(560, -0.05f, 0), 1f);
             ElectricLineCtrl plate = FieldLines("plate", new Vector3(550, 0, 0));
@@ -56,9 +54,9 @@ namespace VLabGeneralAbility.Tests
                 Assert.NotEmpty(arrows);
                 Assert.All(arrows, a => Lab.Near(Vector3.up, a.transform.forward));
 
-                FieldSettings.SetValue("XianShiDianChangXian", false);
+                Lab.Settings.SetValue("XianShiDianChangXian", false);
                 Assert.False(line.gameObject.activeSelf);
-                FieldSettings.SetValue("XianShiDianChangXian", true);
+                Lab.Settings.SetValue("XianShiDianChangXian", true);
                 Assert.True(line.gameObject.activeSelf);
                 Assert.Equal(new object[] { false, true }, told);
 
@@ -81,7 +79,7 @@ namespace VLabGeneralAbility.Tests
             }
             finally
             {
-                FieldSettings.SetValue("XianShiDianChangXian", shown);
+                Lab.Settings.SetValue("XianShiDianChangXian", shown);
                 ElectricfieldEngine.Instance.RemoveCharge(charge);
                 MagneticEngine.Instance.RemoveMagnet(magnet);
             }
@@ -104,8 +102,8 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void CurrentScrollsAlongAWireWhileItsSettingIsOn()
         {
-            object shown = FieldSettings.GetValue("XianShiDaoXianDianLiu");
-            FieldSettings.SetValue("XianShiDaoXianDianLiu", true);
+            object shown = Lab.Settings.GetValue("XianShiDaoXianDianLiu");
+            Lab.Settings.SetValue("XianShiDaoXianDianLiu", true);
             var wire = new GameObject("current wire");
             wire.transform.position = new Vector3(520, 0, 0);
             MeshRenderer renderer = wire.AddComponent<MeshRenderer>();
@@ -123,14 +121,14 @@ namespace VLabGeneralAbility.Tests
                 current.SetMatTilling(2);
                 Assert.Equal(new Vector2(6, 1), mat.mainTextureScale);
 
-                FieldSettings.SetValue("XianShiDaoXianDianLiu", false);
+                Lab.Settings.SetValue("XianShiDaoXianDianLiu", false);
                 Assert.Equal(0f, mat.GetFloat("_Switch"));
                 Lab.Step(10);
                 Assert.Equal(1f, mat.mainTextureOffset.x, 4);
             }
             finally
             {
-                FieldSettings.SetValue("XianShiDaoXianDianLiu", shown);
+                Lab.Settings.SetValue("XianShiDaoXianDianLiu", shown);
             }
             ChargeJobTests.Remove(wire.transform);
         }

@@ -13,8 +13,8 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void AFieldLineWithoutADirectionIsSkippedAndArrowsAreSpacedAlongTheOthers()
         {
-            object shown = FieldSettings.GetValue("XianShiDianChangXian");
-            FieldSettings.SetValue("XianShiDianChangXian", true);
+            object shown = Lab.Settings.GetValue("XianShiDianChangXian");
+            Lab.Settings.SetValue("XianShiDianChangXian", true);
             int charge = ElectricfieldEngine.Instance.AddCharge(new Vector3(570, 0, 0), 1e-9f);
             ElectricLineCtrl plate = FieldLines("arrow plate", new Vector3(570, 0, 0));
             try
@@ -33,7 +33,7 @@ namespace VLabGeneralAbility.Tests
             }
             finally
             {
-                FieldSettings.SetValue("XianShiDianChangXian", shown);
+                Lab.Settings.SetValue("XianShiDianChangXian", shown);
                 ElectricfieldEngine.Instance.RemoveCharge(charge);
             }
             ChargeJobTests.Remove(plate);
@@ -42,9 +42,9 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void FieldLinesKeepALocalHideAndWaitForTheirSettingToDraw()
         {
-            object electric = FieldSettings.GetValue("XianShiDianChangXian"), magnetic = FieldSettings.GetValue("XianShiCiGanXian");
-            FieldSettings.SetValue("XianShiDianChangXian", true);
-            FieldSettings.SetValue("XianShiCiGanXian", false);
+            object electric = Lab.Settings.GetValue("XianShiDianChangXian"), magnetic = Lab.Settings.GetValue("XianShiCiGanXian");
+            Lab.Settings.SetValue("XianShiDianChangXian", true);
+            Lab.Settings.SetValue("XianShiCiGanXian", false);
             int charge = ElectricfieldEngine.Instance.AddCharge(new Vector3(575, 0, 0), 1e-9f);
             int magnet = MagneticEngine.Instance.AddMagnet(new Vector3(578, 0.05f, 0), new Vector3(578, -0.05f, 0), 1f);
             ElectricLineCtrl plate = FieldLines("hide plate", new Vector3(575, 0, 0));
@@ -54,33 +54,33 @@ namespace VLabGeneralAbility.Tests
                 plate.DrawElectrofield(new List<Vector3> { new Vector3(575, 0.1f, 0) }, 20, 0.1f);
                 LineRenderer line = plate.transform.Find("Lines/line0").GetComponent<LineRenderer>();
                 plate.Hide(0);
-                FieldSettings.SetValue("XianShiDianChangXian", false);
-                FieldSettings.SetValue("XianShiDianChangXian", true);
+                Lab.Settings.SetValue("XianShiDianChangXian", false);
+                Lab.Settings.SetValue("XianShiDianChangXian", true);
                 Assert.False(line.gameObject.activeSelf);
                 plate.Show(0);
                 Assert.True(line.gameObject.activeSelf);
 
-                FieldSettings.SetValue("XianShiDianChangXian", false);
+                Lab.Settings.SetValue("XianShiDianChangXian", false);
                 plate.Show(0);
                 Assert.False(line.gameObject.activeSelf);
                 plate.DrawElectrofield(new List<Vector3> { new Vector3(575, 0, 0.1f) }, 20, 0.1f);
                 Assert.False(line.gameObject.activeSelf);
-                FieldSettings.SetValue("XianShiDianChangXian", true);
+                Lab.Settings.SetValue("XianShiDianChangXian", true);
                 Assert.True(line.gameObject.activeSelf);
                 Lab.Near(new Vector3(0, 0, 0.1f), line.GetPosition(0));
 
                 bar.DrawMagneticfield(new List<Vector3> { new Vector3(578.1f, 0, 0) }, 100, 0.01f);
                 Transform poles = bar.transform.Find("Lines");
                 Assert.Equal(0, poles.childCount);
-                FieldSettings.SetValue("XianShiCiGanXian", true);
+                Lab.Settings.SetValue("XianShiCiGanXian", true);
                 Assert.True(poles.Find("line0").gameObject.activeSelf);
                 bar.Hide(1);
                 Assert.False(poles.Find("line0").gameObject.activeSelf);
             }
             finally
             {
-                FieldSettings.SetValue("XianShiDianChangXian", electric);
-                FieldSettings.SetValue("XianShiCiGanXian", magnetic);
+                Lab.Settings.SetValue("XianShiDianChangXian", electric);
+                Lab.Settings.SetValue("XianShiCiGanXian", magnetic);
                 ElectricfieldEngine.Instance.RemoveCharge(charge);
                 MagneticEngine.Instance.RemoveMagnet(magnet);
             }
@@ -143,8 +143,8 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void AWireCurrentNeedsItsPathAFlowAndItsSetting()
         {
-            object shown = FieldSettings.GetValue("XianShiDaoXianDianLiu");
-            FieldSettings.SetValue("XianShiDaoXianDianLiu", false);
+            object shown = Lab.Settings.GetValue("XianShiDaoXianDianLiu");
+            Lab.Settings.SetValue("XianShiDaoXianDianLiu", false);
             var wire = new GameObject("current wire 2");
             wire.transform.position = new Vector3(524, 0, 0);
             MeshRenderer core = ChargeJobTests.Child(wire, "Core").AddComponent<MeshRenderer>();
@@ -165,7 +165,7 @@ namespace VLabGeneralAbility.Tests
                 Lab.Step(10);
                 Assert.Equal(Vector2.zero, mat.mainTextureOffset);
 
-                FieldSettings.SetValue("XianShiDaoXianDianLiu", true);
+                Lab.Settings.SetValue("XianShiDaoXianDianLiu", true);
                 Assert.Equal(1f, mat.GetFloat("_Switch"));
                 Lab.Step(10);
                 Assert.Equal(0.2f, mat.mainTextureOffset.x, 4);
@@ -174,7 +174,7 @@ namespace VLabGeneralAbility.Tests
             }
             finally
             {
-                FieldSettings.SetValue("XianShiDaoXianDianLiu", shown);
+                Lab.Settings.SetValue("XianShiDaoXianDianLiu", shown);
             }
             ChargeJobTests.Remove(wire.transform);
         }

@@ -204,10 +204,9 @@ namespace VLabGeneralAbility.Tests
             Vector3[] rest = rope.filer.mesh.vertices;
             rope.SetHandOfLineShock(1, 5, 0, false, 1f);
             rope.StartZhenDong();
-            float start = Time.fixedTime;
             Lab.Step(12);
 
-            float time = Time.fixedTime - start;
+            float time = 12 * Time.fixedDeltaTime;
             Vector3[] moved = rope.filer.mesh.vertices;
             for (int v = 0; v < moved.Length; v++)
             {

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
+using Autofac;
+using RalvoRo.LabFramework;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +24,28 @@ namespace VLabGeneralAbility.Tests
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
             while (!File.Exists(Path.Combine(dir.FullName, "ProjectSettings", "TagManager.txt"))) dir = dir.Parent;
             return dir.FullName;
+        }
+
+        /// <summary>The lab's own settings store, from the program's container.</summary>
+        public static IGlobalSetting Settings => DependencyInjection.Container.Resolve<IGlobalSetting>();
+
+        /// <summary>Runs act as the host of a build that ships no assets: an empty Assets folder beside the project's settings.</summary>
+        public static void InAnEmptyBuild(Action act)
+        {
+            string project = Directory.CreateTempSubdirectory("build").FullName;
+            Directory.CreateDirectory(Path.Combine(project, "Assets"));
+            Directory.CreateDirectory(Path.Combine(project, "ProjectSettings"));
+            File.Copy(Path.Combine(Root, "ProjectSettings", "TagManager.txt"), Path.Combine(project, "ProjectSettings", "TagManager.txt"));
+            PlayerLoop.Init(Path.Combine(project, "Assets"));
+            try
+            {
+                act();
+            }
+            finally
+            {
+                PlayerLoop.Init(Path.Combine(Root, "Assets"));
+                Directory.Delete(project, true);
+            }
         }
 
         public static void Step(int frames = 1, float deltaTime = 0.02f)

@@ -11,8 +11,6 @@ namespace VLabGeneralAbility.Tests
     /// <summary>One test a job of mechanics and interaction (A6), through the player loop, the lab's container and files.</summary>
     public partial class MechanicsJobTests
     {
-        internal static IGlobalSetting Settings => DependencyInjection.Container.Resolve<IGlobalSetting>();
-
         /// <summary>A tracked object with its ball and the ghost template, set up as a lab scene does.</summary>
         internal static PathTrackCtrl Tracked(string name, Vector3 position)
         {
@@ -28,7 +26,7 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void AMovingObjectLeavesATrailAsALineOrAsGhosts()
         {
-            Settings.SetValue("TrajactoryType", 1);
+            Lab.Settings.SetValue("TrajactoryType", 1);
             try
             {
                 PathTrackCtrl track = Tracked("trail", new Vector3(800, 0, 0));
@@ -48,7 +46,7 @@ namespace VLabGeneralAbility.Tests
                 Assert.Equal(10, line.positionCount);
                 Assert.Equal(801f, line.GetPosition(9).x, 3);
 
-                Settings.SetValue("TrajactoryType", 0);
+                Lab.Settings.SetValue("TrajactoryType", 0);
                 LabMsg.SendUI("ShowMotionTrail", null);
                 Assert.False(line.enabled);
                 Transform root = DependencyInjection.Container.Resolve<IVLabCommon>().RootTransform;
@@ -59,7 +57,7 @@ namespace VLabGeneralAbility.Tests
             }
             finally
             {
-                Settings.SetValue("TrajactoryType", 0);
+                Lab.Settings.SetValue("TrajactoryType", 0);
             }
         }
 

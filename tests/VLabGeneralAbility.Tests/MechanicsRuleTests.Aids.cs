@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -8,27 +7,6 @@ namespace VLabGeneralAbility.Tests
 {
     public partial class MechanicsRuleTests
     {
-        /// <summary>Runs act as the host of a build that ships none of the aids' prefabs: an empty Assets folder.</summary>
-        static void InABuildWithoutAidPrefabs(Action act)
-        {
-            // The local loader reads its path table once, from the lab's own Assets folder.
-            Assert.NotNull(ResourceHelper.Load<GameObject>("LineUI/AssistantLine"));
-            string project = Directory.CreateTempSubdirectory("aids").FullName;
-            Directory.CreateDirectory(Path.Combine(project, "Assets"));
-            Directory.CreateDirectory(Path.Combine(project, "ProjectSettings"));
-            File.Copy(Path.Combine(Lab.Root, "ProjectSettings", "TagManager.txt"), Path.Combine(project, "ProjectSettings", "TagManager.txt"));
-            PlayerLoop.Init(Path.Combine(project, "Assets"));
-            try
-            {
-                act();
-            }
-            finally
-            {
-                PlayerLoop.Init(Path.Combine(Lab.Root, "Assets"));
-                Directory.Delete(project, true);
-            }
-        }
-
         [Fact]
         public void AnUnknownMountPathLogsAndPutsTheLineOnItsOwnerWithTheRawTypeAsUnit()
         {
@@ -59,7 +37,9 @@ namespace VLabGeneralAbility.Tests
             var line = ruler.AddComponent<AssistantLineCtrl>();
             var holder = new GameObject("guides-missing");
             holder.transform.position = new Vector3(784, 0, 5);
-            InABuildWithoutAidPrefabs(() =>
+            // The local loader reads its path table once, from the lab's own Assets folder.
+            Assert.NotNull(ResourceHelper.Load<GameObject>("LineUI/AssistantLine"));
+            Lab.InAnEmptyBuild(() =>
             {
                 using (var log = new LogCapture())
                 {

@@ -16,26 +16,26 @@ namespace VLabGeneralAbility.Tests
             {
                 tracks[0].SetLineWidth(0);
                 Assert.True(log.Has(LogType.Error, "轨迹线宽度参数错误，不能小于等于0"));
-                MechanicsJobTests.Settings.SetValue("TrajactoryColorType", 9);
-                MechanicsJobTests.Settings.SetValue("TrajactoryType", 7);
+                Lab.Settings.SetValue("TrajactoryColorType", 9);
+                Lab.Settings.SetValue("TrajactoryType", 7);
                 RalvoRo.LabEvent.LabMsg.SendUI("ShowMotionTrail", null);
                 Assert.True(log.Has(LogType.Error, "invalid color type"));
                 Assert.True(log.Has(LogType.Error, "invalid TrajactoryType"));
             }
-            MechanicsJobTests.Settings.SetValue("TrajactoryColorType", 0);
-            MechanicsJobTests.Settings.SetValue("TrajactoryType", 0);
+            Lab.Settings.SetValue("TrajactoryColorType", 0);
+            Lab.Settings.SetValue("TrajactoryType", 0);
 
             foreach (PathTrackCtrl track in tracks) track.SetCurrentActive();
             Assert.True(tracks[3]._activeStatus && tracks[1]._activeStatus);
             Assert.False(tracks[0]._activeStatus);
 
             tracks[3].StartDrawTrack();
-            MechanicsJobTests.Settings.SetValue("YunDongGuiJi", false);
+            Lab.Settings.SetValue("YunDongGuiJi", false);
             Assert.False(tracks[3]._activeStatus);
             tracks[2].StartDrawTrack();
             tracks[2].StopDrawTrack();
             Assert.Equal(0, tracks[2].CurrentRL);
-            MechanicsJobTests.Settings.SetValue("YunDongGuiJi", true);
+            Lab.Settings.SetValue("YunDongGuiJi", true);
             ChargeJobTests.Remove(tracks);
         }
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Autofac;
 using RalvoRo.LabFramework;
@@ -13,27 +12,6 @@ namespace VLabGeneralAbility.Tests
 {
     public partial class OpticsRuleTests
     {
-        /// <summary>Runs act as the host of a build that ships no shaders: an Assets folder without them.</summary>
-        static void InABuildWithoutShaders(Action act)
-        {
-            // The local loader reads its path table once, from the lab's own Assets folder.
-            Assert.NotNull(ResourceHelper.LoadShader("Interference/Red"));
-            string project = Directory.CreateTempSubdirectory("optics").FullName;
-            Directory.CreateDirectory(Path.Combine(project, "Assets"));
-            Directory.CreateDirectory(Path.Combine(project, "ProjectSettings"));
-            File.Copy(Path.Combine(Lab.Root, "ProjectSettings", "TagManager.txt"), Path.Combine(project, "ProjectSettings", "TagManager.txt"));
-            PlayerLoop.Init(Path.Combine(project, "Assets"));
-            try
-            {
-                act();
-            }
-            finally
-            {
-                PlayerLoop.Init(Path.Combine(Lab.Root, "Assets"));
-                Directory.Delete(project, true);
-            }
-        }
-
         [Fact]
         public void TheLensFocalLengthSetsTheClipPlanesAndAMissingScreenKeepsTheBlur()
         {
@@ -173,7 +151,9 @@ namespace VLabGeneralAbility.Tests
             VirtualImageCamera bare = null;
             using (var log = new LogCapture())
             {
-                InABuildWithoutShaders(() => bare = Reflector("bare"));
+                // The local loader reads its path table once, from the lab's own Assets folder.
+                Assert.NotNull(ResourceHelper.LoadShader("Interference/Red"));
+                Lab.InAnEmptyBuild(() => bare = Reflector("bare"));
                 Assert.True(log.Has(LogType.Warning, "VirtualImageCamera, no found the opaqueMaterial"));
                 Assert.True(log.Has(LogType.Warning, "VirtualImageCamera, no found the paticleShader"));
             }
@@ -297,7 +277,9 @@ namespace VLabGeneralAbility.Tests
             Projector projector = lamp.GetComponent<Projector>();
             using (var log = new LogCapture())
             {
-                InABuildWithoutShaders(() => light.InitInterference(1, 5f, true));
+                // The local loader reads its path table once, from the lab's own Assets folder.
+                Assert.NotNull(ResourceHelper.LoadShader("Interference/Red"));
+                Lab.InAnEmptyBuild(() => light.InitInterference(1, 5f, true));
                 Assert.True(log.Has(LogType.Error, "InterferenceCtrl error ： Shader is null"));
             }
             light.SetProjectorSwitch(false);

@@ -11,8 +11,6 @@ namespace VLabGeneralAbility.Tests
     public class ResourceJobTests
     {
         static IVLabCommon Common => DependencyInjection.Container.Resolve<IVLabCommon>();
-        static IGlobalSetting Settings => DependencyInjection.Container.Resolve<IGlobalSetting>();
-
         [Fact]
         public void AssetsLoadByLogicalPathFromResourcesOrFromTheBundle()
         {
@@ -61,14 +59,14 @@ namespace VLabGeneralAbility.Tests
             AudioSource played = manager.PlayAudio("burnOut");
             Assert.True(played.isPlaying);
             Assert.Equal("burnOut", played.clip.name);
-            Settings.SetValue("QiDongYinXiao", false);
+            Lab.Settings.SetValue("QiDongYinXiao", false);
             try
             {
                 Assert.Null(manager.PlayAudio("burnOut"));
             }
             finally
             {
-                Settings.SetValue("QiDongYinXiao", true);
+                Lab.Settings.SetValue("QiDongYinXiao", true);
             }
             Object.Destroy(parent.gameObject);
             Object.Destroy(second.gameObject);
@@ -91,9 +89,9 @@ namespace VLabGeneralAbility.Tests
             Assert.Equal(0.5f, bg.volume);
             Assert.Equal("xiu_fu", bg.clip.name);
 
-            Settings.SetValue("QiDongYinXiao", false);
+            Lab.Settings.SetValue("QiDongYinXiao", false);
             Assert.All(sfx.sfxSources, s => Assert.True(s.mute));
-            Settings.SetValue("QiDongYinXiao", true);
+            Lab.Settings.SetValue("QiDongYinXiao", true);
             Assert.All(sfx.sfxSources, s => Assert.False(s.mute));
 
             ctrl.StopAudio("bg");
@@ -129,13 +127,13 @@ namespace VLabGeneralAbility.Tests
             var particles = new GameObject("sparks");
             ParticleSystem ps = particles.AddComponent<ParticleSystem>();
             var controller = particles.AddComponent<ParticleSystemController>();
-            Settings.SetValue("SuoFangBiLi", 2f);
+            Lab.Settings.SetValue("SuoFangBiLi", 2f);
             var clock = DependencyInjection.Container.Resolve<IRunningStateControl>();
             try
             {
                 controller.Init(particles);
                 Lab.Near(new Vector3(2, 2, 2), particles.transform.localScale);
-                Settings.SetValue("SuoFangBiLi", 0.5f);
+                Lab.Settings.SetValue("SuoFangBiLi", 0.5f);
                 Lab.Near(new Vector3(0.5f, 0.5f, 0.5f), particles.transform.localScale);
 
                 controller.SetUseVirtualtime(true);
@@ -150,7 +148,7 @@ namespace VLabGeneralAbility.Tests
             finally
             {
                 clock.SpeedRate = 1;
-                Settings.SetValue("SuoFangBiLi", 1f);
+                Lab.Settings.SetValue("SuoFangBiLi", 1f);
                 Object.Destroy(particles);
                 Lab.Step();
             }
