@@ -6,6 +6,7 @@ using SRInputPerformanceLib;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using EnhancedUI.EnhancedScroller;
 using VLabFramework;
 using VLabFramework.ElementsLib;
 

@@ -19,6 +19,10 @@ namespace VLabFramework.Vml
 {
 }
 
+namespace VLabFramework.ElementsLib
+{
+}
+
 namespace AssetBundles
 {
 }

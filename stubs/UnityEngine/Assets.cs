@@ -128,7 +128,8 @@ namespace UnityEngine
                     int depth = (line.Length - line.TrimStart(' ').Length) / 2;
                     string[] parts = line.Trim().Split(':', 2);
                     var go = new GameObject(parts[0].Trim());
-                    if (depth > 0) go.transform.SetParent(levels[depth - 1], false);
+                    // Through the GameObject: a RectTransform added to the parent has taken its plain Transform's place.
+                    if (depth > 0) go.transform.SetParent(levels[depth - 1].gameObject.transform, false);
                     levels.RemoveRange(depth, levels.Count - depth);
                     levels.Add(go.transform);
                     if (parts.Length > 1)

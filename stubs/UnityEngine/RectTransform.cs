@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.RectTransform: a Transform that also keeps its anchors. Adding one to an object
-// puts it in the place of the object's plain Transform, as in Unity.
+// Stand-in for UnityEngine.RectTransform: a Transform that also keeps its anchors and size. Adding one to an
+// object puts it in the place of the object's plain Transform, as in Unity. Its rectangle is its size about a
+// centred pivot, and its anchored position is its local position (anchors at the parent's origin).
 namespace UnityEngine
 {
     public sealed class RectTransform : Transform
@@ -9,6 +10,9 @@ namespace UnityEngine
 
         public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
         public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
+        [field: SerializeField] public Vector2 sizeDelta { get; set; }
+        public Rect rect => new Rect(-sizeDelta.x / 2f, -sizeDelta.y / 2f, sizeDelta.x, sizeDelta.y);
+        public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
     }
 
     /// <summary>Components of these types are added first when one of this type is added.</summary>

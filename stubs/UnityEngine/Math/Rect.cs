@@ -15,5 +15,8 @@ namespace UnityEngine
         public float y { get; set; }
         public float width { get; set; }
         public float height { get; set; }
+
+        /// <summary>Whether the point lies inside, the lower edges included and the upper ones not.</summary>
+        public bool Contains(Vector2 point) => point.x >= x && point.x < x + width && point.y >= y && point.y < y + height;
     }
 }

@@ -72,9 +72,10 @@ namespace UnityEngine.UI
     {
     }
 
-    /// <summary>An image; a filled one shows the part fillAmount of it, clockwise or not.</summary>
+    /// <summary>An image of a sprite; a filled one shows the part fillAmount of it, clockwise or not.</summary>
     public class Image : MaskableGraphic
     {
+        [field: SerializeField] public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
         public bool fillClockwise { get; set; } = true;
     }
