@@ -52,3 +52,8 @@ namespace CepTool
 namespace LitEngine
 {
 }
+
+// The maker's maths namespace, imported by ScrollBarRotateDisPlay for no type it uses.
+namespace Dvtb.Math
+{
+}

@@ -130,10 +130,11 @@ namespace UnityEngine
                     var go = new GameObject(parts[0].Trim());
                     if (depth > 0) go.transform.SetParent(levels[depth - 1], false);
                     levels.RemoveRange(depth, levels.Count - depth);
-                    levels.Add(go.transform);
                     if (parts.Length > 1)
                         foreach (string typeName in parts[1].Split(',', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries))
                             go.AddComponent(ComponentType(typeName));
+                    // After the components, as a RectTransform takes the place of the plain Transform.
+                    levels.Add(go.transform);
                 }
                 return levels[0].gameObject;
             }

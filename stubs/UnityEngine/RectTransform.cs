@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.RectTransform: a Transform that also keeps its anchors. Adding one to an object
-// puts it in the place of the object's plain Transform, as in Unity.
+// Stand-in for UnityEngine.RectTransform: a Transform that also keeps its anchors, pivot and size, and gives its
+// rect. Adding one to an object puts it in the place of the object's plain Transform, as in Unity.
 namespace UnityEngine
 {
     public sealed class RectTransform : Transform
@@ -9,6 +9,24 @@ namespace UnityEngine
 
         public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
         public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
+
+        [SerializeField] Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+        [SerializeField] Vector2 m_SizeDelta = new Vector2(100f, 100f);
+
+        public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
+        public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
+
+        /// <summary>Its rectangle in its own space, around the pivot: sizeDelta plus the anchors' share of the parent's size.</summary>
+        public Rect rect
+        {
+            get
+            {
+                Rect outer = parent is RectTransform p ? p.rect : default;
+                float width = m_SizeDelta.x + (m_AnchorMax.x - m_AnchorMin.x) * outer.width;
+                float height = m_SizeDelta.y + (m_AnchorMax.y - m_AnchorMin.y) * outer.height;
+                return new Rect(-m_Pivot.x * width, -m_Pivot.y * height, width, height);
+            }
+        }
     }
 
     /// <summary>Components of these types are added first when one of this type is added.</summary>

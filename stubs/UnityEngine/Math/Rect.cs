@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rect: a rectangle by its corner and size.
+// Stand-in for UnityEngine.Rect: a rectangle by its corner and size, and whether it holds a point.
 namespace UnityEngine
 {
     public struct Rect
@@ -15,5 +15,8 @@ namespace UnityEngine
         public float y { get; set; }
         public float width { get; set; }
         public float height { get; set; }
+
+        /// <summary>True if the point is inside, its low edges included and its high edges not.</summary>
+        public bool Contains(Vector2 point) => point.x >= x && point.x < x + width && point.y >= y && point.y < y + height;
     }
 }

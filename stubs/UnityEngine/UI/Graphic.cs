@@ -75,7 +75,10 @@ namespace UnityEngine.UI
     /// <summary>An image; a filled one shows the part fillAmount of it, clockwise or not.</summary>
     public class Image : MaskableGraphic
     {
-        public float fillAmount { get; set; } = 1f;
+        [SerializeField] float m_FillAmount = 1f;
+
+        /// <summary>Clamped to 0..1.</summary>
+        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
         public bool fillClockwise { get; set; } = true;
     }
 }
