@@ -56,3 +56,8 @@ namespace CepTool
 namespace LitEngine
 {
 }
+
+// The maker's maths namespace, imported by ScrollBarRotateDisPlay for no type it uses.
+namespace Dvtb.Math
+{
+}

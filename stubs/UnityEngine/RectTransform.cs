@@ -1,6 +1,5 @@
-// Stand-in for UnityEngine.RectTransform: a Transform that also keeps its anchors and size. Adding one to an
-// object puts it in the place of the object's plain Transform, as in Unity. Its rectangle is its size about a
-// centred pivot, and its anchored position is its local position (anchors at the parent's origin).
+// Stand-in for UnityEngine.RectTransform: a Transform that also keeps its anchors, pivot and size, and gives its
+// rect. Adding one to an object puts it in the place of the object's plain Transform, as in Unity.
 namespace UnityEngine
 {
     public sealed class RectTransform : Transform
@@ -10,8 +9,25 @@ namespace UnityEngine
 
         public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
         public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
-        [field: SerializeField] public Vector2 sizeDelta { get; set; }
-        public Rect rect => new Rect(-sizeDelta.x / 2f, -sizeDelta.y / 2f, sizeDelta.x, sizeDelta.y);
+
+        [SerializeField] Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+        [SerializeField] Vector2 m_SizeDelta = new Vector2(100f, 100f);
+
+        public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
+        public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
+
+        /// <summary>Its rectangle in its own space, around the pivot: sizeDelta plus the anchors' share of the parent's size.</summary>
+        public Rect rect
+        {
+            get
+            {
+                Rect outer = parent is RectTransform p ? p.rect : default;
+                float width = m_SizeDelta.x + (m_AnchorMax.x - m_AnchorMin.x) * outer.width;
+                float height = m_SizeDelta.y + (m_AnchorMax.y - m_AnchorMin.y) * outer.height;
+                return new Rect(-m_Pivot.x * width, -m_Pivot.y * height, width, height);
+            }
+        }
+
         public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
     }
 

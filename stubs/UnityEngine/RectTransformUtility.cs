@@ -1,23 +1,20 @@
-// Stand-in for UnityEngine.RectTransformUtility: where a screen point falls on a UI rectangle's plane.
+// Stand-in for UnityEngine.RectTransformUtility: where a screen point falls in a RectTransform's plane.
 namespace UnityEngine
 {
     public static class RectTransformUtility
     {
         /// <summary>
-        /// The point in the rectangle's local space under the screen point: without a camera (a screen space
-        /// overlay canvas) the point's pixels are world units, seen straight along z; false if the rectangle's
-        /// plane is edge-on to the view.
+        /// The screen point in the rect's own space, through the camera's ray; with no camera (an overlay canvas,
+        /// laid out in pixels) the ray runs along +z from in front of the screen. False if it misses the plane.
         /// </summary>
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
-            var plane = new Plane(rect.rotation * Vector3.back, rect.position);
-            Ray ray = cam != null ? cam.ScreenPointToRay(new Vector3(screenPoint.x, screenPoint.y, 0f)) : new Ray(new Vector3(screenPoint.x, screenPoint.y, 0f), Vector3.forward);
             localPoint = Vector2.zero;
-            if (Mathf.Approximately(Vector3.Dot(ray.direction, plane.normal), 0f))
-                return false;
-            float along = -plane.GetDistanceToPoint(ray.origin) / Vector3.Dot(ray.direction, plane.normal);
-            Vector3 local = rect.InverseTransformPoint(ray.GetPoint(along));
-            localPoint = new Vector2(local.x, local.y);
+            var screen = new Vector3(screenPoint.x, screenPoint.y, 0f);
+            Ray ray = cam != null ? cam.ScreenPointToRay(screen) : new Ray(screen + Vector3.back * 100f, Vector3.forward);
+            var plane = new Plane(rect.rotation * Vector3.back, rect.position);
+            if (!plane.Raycast(ray, out float enter)) return false;
+            localPoint = rect.InverseTransformPoint(ray.GetPoint(enter));
             return true;
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rect: a rectangle by its corner and size.
+// Stand-in for UnityEngine.Rect: a rectangle by its corner and size, and whether it holds a point.
 namespace UnityEngine
 {
     public struct Rect

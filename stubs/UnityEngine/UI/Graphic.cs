@@ -76,7 +76,10 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         [field: SerializeField] public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1f;
+        [SerializeField] float m_FillAmount = 1f;
+
+        /// <summary>Clamped to 0..1.</summary>
+        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
         public bool fillClockwise { get; set; } = true;
     }
 }
