@@ -52,3 +52,8 @@ namespace CepTool
 namespace LitEngine
 {
 }
+
+// PhoneScreenComp imports DOTween's easing namespace and uses nothing from it.
+namespace DG.Tweening.Core.Easing
+{
+}

@@ -657,7 +657,7 @@ namespace VLabGeneralAbility.PhoneScreenComp
                 return;
             var node = GetAddressItem();
             node.name = _phoneName;
-            node.GetComponentInChildren<Text>().text = _phoneName;
+            node.GetComponentInChildren<Text>(true).text = _phoneName;
             // Adding a name already listed throws here, since Dictionary.Add rejects duplicate
             // keys.
             scenePool.Add(_phoneName, node);

@@ -61,6 +61,8 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public InputButton button { get; set; }
+        /// <summary>What the pointer is over.</summary>
+        public RaycastResult pointerCurrentRaycast { get; set; }
     }
 
     public static class ExecuteEvents
