@@ -61,3 +61,8 @@ namespace LitEngine
 namespace Dvtb.Math
 {
 }
+
+// PhoneScreenComp imports DOTween's easing namespace and uses nothing from it.
+namespace DG.Tweening.Core.Easing
+{
+}

@@ -535,7 +535,7 @@ namespace VLabGeneralAbility.PhoneScreenComp
                 return;
             if (Operate(OperateType.CloseDialing, otherName) == 0)
             {
-                if (this.IsInvoking("NowAnswer"))
+                if (this.IsInvoking("NoAnwer"))
                 {
                     this.CancelInvoke("NoAnwer");
                 }
@@ -558,6 +558,7 @@ namespace VLabGeneralAbility.PhoneScreenComp
             otherName = _name;
             if(Operate(OperateType.Dialing, otherName) == 0)
             {
+                this.Invoke("NoAnwer", waitAnswerTime);
                 dialingAction?.Invoke();
             }
         }
@@ -657,7 +658,7 @@ namespace VLabGeneralAbility.PhoneScreenComp
                 return;
             var node = GetAddressItem();
             node.name = _phoneName;
-            node.GetComponentInChildren<Text>().text = _phoneName;
+            node.GetComponentInChildren<Text>(true).text = _phoneName;
             // Adding a name already listed throws here, since Dictionary.Add rejects duplicate
             // keys.
             scenePool.Add(_phoneName, node);

@@ -29,6 +29,13 @@ namespace UnityEngine
         }
 
         public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
+
+        /// <summary>The pivot's place from the anchors: with centred anchors and pivots, the local x and y.</summary>
+        public Vector2 anchoredPosition
+        {
+            get => new Vector2(localPosition.x, localPosition.y);
+            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
+        }
     }
 
     /// <summary>Components of these types are added first when one of this type is added.</summary>
