@@ -183,7 +183,7 @@ namespace VLabGeneralAbility
                     Matrix trans = Matrix.Identity;
                     // Unlike the box branch, this uses world pose made relative to the container,
                     // so nesting depth does not matter.
-                    Quaternion localRotation = mc.transform.rotation * Quaternion.Inverse(this.transform.rotation);
+                    Quaternion localRotation = Quaternion.Inverse(this.transform.rotation) * mc.transform.rotation;
                     BulletSharp.Math.Quaternion rotate = localRotation.ToBullet();
                     Matrix.RotationQuaternion(ref rotate, out trans);
                     Vector3 localPos = this.transform.InverseTransformPoint(mc.transform.position);

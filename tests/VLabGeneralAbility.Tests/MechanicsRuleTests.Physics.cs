@@ -57,6 +57,8 @@ namespace VLabGeneralAbility.Tests
             Transform floor = container.transform.Find("Coll/Floor");
             floor.localPosition = new Vector3(-0.45f, 0, 0);
             floor.localScale = new Vector3(0.1f, 1, 1);
+            // Turned about its thin axis, the floor stays a floor only if its turn is taken relative to the container.
+            floor.localRotation = Quaternion.Euler(90, 0, 0);
             container.transform.rotation = Quaternion.Euler(0, 0, 90);
             var system = container.AddComponent<PhysicsSystem>();
             Assert.True(system.InitPhysicsSystem("Coll", 1, 0.5f));
