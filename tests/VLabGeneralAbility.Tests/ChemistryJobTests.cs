@@ -220,6 +220,8 @@ namespace VLabGeneralAbility.Tests
             Assert.Equal(2, material.GetInt("_R"));
             Assert.Equal("Powder1_03", material.GetTexture("_BlendTex").name);
             Assert.Equal("Powder_White", material.GetTexture("_PowderTex1").name);
+            heap.SetTexture(powders, new[] { 0.8f, 0.2f });
+            Assert.Equal("Powder1_02", model.GetComponent<MeshRenderer>().material.GetTexture("_BlendTex").name);
 
             var jar = new GameObject("jar");
             jar.AddComponent<MeshFilter>().sharedMesh = Box();

@@ -139,7 +139,16 @@ namespace VLabGeneralAbility.Tests
             Lab.Step(15);
             Assert.Equal(0.01f, nut.localPosition.y, 1e-6f);
             Assert.True(post.isRisen);
-            ChargeJobTests.Remove(post);
+
+            // In crocodile-clip mode a linked post shows the plier instead of the line effects.
+            JieXianZhu clip = TerminalPost("clip post", new Vector3(472, 0, 0));
+            clip.SetLeapShowState(1);
+            clip.mConnectPoint.AdsorbDaoXianTou(44);
+            Lab.Step(15);
+            Assert.Equal(LeapFeedbackState.HaveLink, clip.GetCurrentLeapState());
+            Assert.True(LinkEffect(clip, "plier").activeSelf);
+            Assert.False(LinkEffect(clip, "haveLink").activeSelf);
+            ChargeJobTests.Remove(post, clip);
         }
 
         [Fact]

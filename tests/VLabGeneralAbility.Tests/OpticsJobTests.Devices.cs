@@ -172,6 +172,8 @@ namespace VLabGeneralAbility.Tests
             GameObject second = DrawnPart("B", Vector3.right, clock);
             var display = clock.AddComponent<TextureDisplay>();
             Assert.True(display.BindTexture('1', "Textures/ShuZi/1"));
+            Assert.True(display.BindTexture('0', "Textures/ShuZi/0"));
+            Assert.True(display.BindTexture('9', "Textures/ShuZi/9"));
             Assert.True(display.CreateDisplay("time", 2));
             Assert.True(display.BindDisplay("time", 1, "A"));
             Assert.True(display.BindDisplay("time", 2, "B"));
@@ -180,6 +182,10 @@ namespace VLabGeneralAbility.Tests
             Assert.Same(Resources.Load<Texture>("Textures/ShuZi/1"), first.GetComponent<MeshRenderer>().sharedMaterial.GetTexture("_MainTex"));
             Assert.True(first.activeSelf);
             Assert.False(second.activeSelf);
+            display.ShowDisplay("time", "09");
+            Assert.Same(Resources.Load<Texture>("Textures/ShuZi/0"), first.GetComponent<MeshRenderer>().sharedMaterial.GetTexture("_MainTex"));
+            Assert.Same(Resources.Load<Texture>("Textures/ShuZi/9"), second.GetComponent<MeshRenderer>().sharedMaterial.GetTexture("_MainTex"));
+            Assert.True(second.activeSelf);
             ChargeJobTests.Remove(clock.transform);
         }
     }

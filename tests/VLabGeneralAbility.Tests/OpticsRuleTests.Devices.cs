@@ -388,8 +388,8 @@ namespace VLabGeneralAbility.Tests
                 Assert.True(display.BindTexture('1', "Textures/ShuZi/1"));
                 Assert.False(display.BindTexture('1', "Textures/ShuZi/2"));
                 Assert.True(log.Has(LogType.Error, "TextureDisplay::BindTexture, key repeat, key = 1"));
-                Assert.False(display.BindTexture('3', "Textures/ShuZi/3"));
-                Assert.True(log.Has(LogType.Error, "no found texture, path = Textures/ShuZi/3"));
+                Assert.False(display.BindTexture('3', "Textures/ShuZi/none"));
+                Assert.True(log.Has(LogType.Error, "no found texture, path = Textures/ShuZi/none"));
                 Assert.True(display.CreateDisplay("time", 2));
                 Assert.False(display.CreateDisplay("time", 3));
                 Assert.False(display.CreateDisplay("none", 0));
