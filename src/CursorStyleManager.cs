@@ -319,9 +319,8 @@ namespace VLabGeneralAbility
 				return;
 			for (int i = 0; i < styleIDs.Length; i++)
 			{
-				// Indexes the dictionary directly, so a style id with no entry throws
-				// KeyNotFoundException.
-				styleInstanceIds[styleIDs[i]].Remove(instanceId);
+				if (styleInstanceIds.ContainsKey(styleIDs[i]))
+					styleInstanceIds[styleIDs[i]].Remove(instanceId);
 			}
 			OnCursorStyleChange();
 		}

@@ -418,7 +418,7 @@ namespace VLabGeneralAbility
                         return new Vector3(0, distance, value);
 
                     case 2:
-                        return new Vector3(0, VertexDictance + distance, 0);
+                        return new Vector3(0, value + distance, 0);
                 }
             }
             else if (LineDict == "x")
@@ -432,7 +432,7 @@ namespace VLabGeneralAbility
                         return new Vector3(distance, 0, value);
 
                     case 2:
-                        return new Vector3(distance, VertexDictance, 0);
+                        return new Vector3(distance, value, 0);
                 }
             } else if (LineDict == "z")
             {
@@ -445,7 +445,7 @@ namespace VLabGeneralAbility
                         return new Vector3(0, 0, value + distance);
 
                     case 2:
-                        return new Vector3(0, VertexDictance, distance);
+                        return new Vector3(0, value, distance);
                 }
             }
 

@@ -40,6 +40,7 @@ namespace VLabGeneralAbility
                 textObj.layer = 8;
                 m_text = textObj.AddComponent<TextMeshPro>();
                 m_text.alignment = TextAlignmentOptions.Center;
+                m_text.font = fontAsset;
             }
         }
         /// <summary>

@@ -232,12 +232,12 @@ namespace VLabGeneralAbility.LitComp {
                 colorRefraction.Add(LitUtils.LitColorType.BLUE, _BLUE);
                 colorRefraction.Add(LitUtils.LitColorType.INDIGO, _INDIGO);
                 colorRefraction.Add(LitUtils.LitColorType.PURPLE, _PURPLE);
+                // White light is one beam of its own and takes the index quoted at the yellow line.
+                colorRefraction.Add(LitUtils.LitColorType.WHITE, _YELLOW);
             }
 
             //获取该种物质的各种颜色的折射率
             public float getRefraction(LitUtils.LitColorType _type) {
-                // This throws KeyNotFoundException for any colour outside the ten filled in by the
-                // constructor.
                 return colorRefraction[_type];
             }
         }

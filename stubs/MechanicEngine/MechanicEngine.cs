@@ -1,5 +1,5 @@
 // Stand-in for the lab maker's mechanic engine (VlabMechanicEngine): a registry of simulated objects whose
-// components (such as the rope wave ChangShengBoXing) the engine advances on each Update once the
+// components (such as the rope wave ChangShengBoXing) the engine advances once a fixed step, on the first Update in it, once the
 // simulation has started. VlabMechanicEngine.RunningState is the library's own (src/RunningState.cs).
 using System;
 using System.Collections.Generic;
@@ -14,6 +14,7 @@ namespace VlabMechanicEngine
         readonly Dictionary<int, MechanicObject> m_Objects = new Dictionary<int, MechanicObject>();
         int m_NextId;
         bool m_Simulating;
+        float m_LastStep = -1f;
 
         /// <summary>The one engine, made on first use.</summary>
         public static MechanicEngine GetInstance() => s_Instance ?? (s_Instance = new MechanicEngine());
@@ -41,11 +42,12 @@ namespace VlabMechanicEngine
             m_Simulating = true;
         }
 
-        /// <summary>Advances every simulated object by deltaTime seconds (nothing before StartSimulation);
-        /// objects whose GameObject was destroyed leave the engine.</summary>
+        /// <summary>Advances every simulated object by deltaTime seconds (nothing before StartSimulation), once a
+        /// fixed step however many callers ask in it; objects whose GameObject was destroyed leave the engine.</summary>
         public void Update(float deltaTime)
         {
-            if (!m_Simulating) return;
+            if (!m_Simulating || Time.fixedTime == m_LastStep) return;
+            m_LastStep = Time.fixedTime;
             var gone = new List<int>();
             foreach (KeyValuePair<int, MechanicObject> pair in m_Objects)
             {

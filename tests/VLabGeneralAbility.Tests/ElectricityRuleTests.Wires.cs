@@ -197,6 +197,28 @@ namespace VLabGeneralAbility.Tests
         }
 
         [Fact]
+        public void TwoStringsKeepTheWaveSpeedAndALengthwiseShakeMovesTheHand()
+        {
+            LongLineAbility across = VibratingString(new Vector3(492, 0, 0));
+            across.Init("y", 1);
+            LongLineAbility along = VibratingString(new Vector3(497, 0, 0));
+            along.Init("y", 2);
+            foreach (LongLineAbility rope in new[] { across, along })
+            {
+                rope.SetHandOfLineShock(0, 5, 0, false, 1f);
+                rope.StartZhenDong();
+            }
+            Lab.Step(12);
+
+            float time = 12 * Time.fixedDeltaTime;
+            Lab.Near(new Vector3(Wave(time, 0), 0, 0), across.GetHandofPosition(0));
+            Lab.Near(new Vector3(0, Wave(time, 0), 0), along.GetHandofPosition(0));
+            across.StopZhenDong();
+            along.StopZhenDong();
+            ChargeJobTests.Remove(across, along);
+        }
+
+        [Fact]
         public void ATailWaveStartsAtTheFarEndOfTheString()
         {
             LongLineAbility rope = VibratingString(new Vector3(495, 0, 0));

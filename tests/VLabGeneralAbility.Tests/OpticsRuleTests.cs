@@ -37,6 +37,33 @@ namespace VLabGeneralAbility.Tests
         }
 
         [Fact]
+        public void WhiteLightTakesTheYellowPathThroughGlassToTheScreen()
+        {
+            var glass = Body<ReLitObj>("glass", new Vector3(330, 0, 0));
+            glass.transform.rotation = Quaternion.Euler(0, 20, 0);
+            var screen = Body<ReLitObj>("screen", new Vector3(330, 0, 3), 0f, 0f);
+            screen.gameObject.layer = LayerMask.NameToLayer("Screen");
+            var white = Beam<SingleColorLit>("white", new Vector3(330, 0, -2));
+            white.Init(Color.white, LitUtils.LitColorType.WHITE);
+            var yellow = Beam<SingleColorLit>("yellow", new Vector3(330, 0, -2));
+            yellow.Init(Color.yellow, LitUtils.LitColorType.YELLOW);
+            foreach (SingleColorLit lamp in new[] { white, yellow })
+            {
+                lamp.SetLitRay(Vector3.zero, Vector3.forward);
+                lamp.SetOnOff(true);
+            }
+            Lab.Step();
+
+            Vector3[][] paths = yellow.GetComponentsInChildren<LineRenderer>().Select(l => Points(l.transform)).ToArray();
+            Assert.Equal(6, paths.Length);
+            Assert.Equal(paths, white.GetComponentsInChildren<LineRenderer>().Select(l => Points(l.transform)));
+            Projector spot = GameObject.Find("whiteSpots").GetComponentsInChildren<Projector>()[5];
+            Assert.True(spot.gameObject.activeSelf);
+            Assert.Equal(2.5f, spot.transform.position.z, 3);
+            ChargeJobTests.Remove(glass, screen, white, yellow, spot.transform.parent, GameObject.Find("yellowSpots").transform);
+        }
+
+        [Fact]
         public void BodiesAndBeamSettingsAreKeptInTheirRanges()
         {
             var glass = new GameObject("glass").AddComponent<ReLitObj>();

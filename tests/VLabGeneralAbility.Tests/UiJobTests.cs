@@ -66,6 +66,7 @@ namespace VLabGeneralAbility.Tests
             TextMeshPro text = holder.transform.Find("GameObject").GetComponent<TextMeshPro>();
             Assert.Equal(8, text.gameObject.layer);
             Assert.Equal(TextAlignmentOptions.Center, text.alignment);
+            Assert.Equal("MicrosoftYaHeiSDF(Clone)", text.font.name);
             Assert.Equal("5 V", text.text);
             Lab.Near(new Vector3(0, 0.1f, 0), text.transform.localPosition);
             Lab.Near(new Vector3(0, 90, 0), text.transform.localEulerAngles);

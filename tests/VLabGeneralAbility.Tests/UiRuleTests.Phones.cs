@@ -239,6 +239,16 @@ namespace VLabGeneralAbility.Tests
                 ExecuteEvents.Execute(lid, left, ExecuteEvents.beginDragHandler);
                 ExecuteEvents.Execute(lid, left, ExecuteEvents.endDragHandler);
                 Assert.Same(cursors.GetCursorTexture2D("hand"), Cursor.texture);
+
+                // Its end style was never asked for; switching it off still releases the others.
+                GameObject crane = ChargeJobTests.Child(desk, "crane");
+                cursors.SetCursorInOperateObj(crane.transform, "hand", "drag", "normal");
+                ExecuteEvents.Execute(lid, left, ExecuteEvents.pointerExitHandler);
+                ExecuteEvents.Execute(crane, left, ExecuteEvents.pointerEnterHandler);
+                ExecuteEvents.Execute(crane, left, ExecuteEvents.beginDragHandler);
+                ExecuteEvents.Execute(crane, left, ExecuteEvents.endDragHandler);
+                crane.SetActive(false);
+                Assert.Same(cursors.GetCursorTexture2D("normal"), Cursor.texture);
             }
             finally
             {
