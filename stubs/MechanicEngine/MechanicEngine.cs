@@ -1,6 +1,7 @@
 // Stand-in for the lab maker's mechanic engine (VlabMechanicEngine): a registry of simulated objects whose
-// components (such as the rope wave ChangShengBoXing) the engine advances once a fixed step, on the first Update in it, once the
-// simulation has started. VlabMechanicEngine.RunningState is the library's own (src/RunningState.cs).
+// components (such as the rope wave ChangShengBoXing) the engine advances once a fixed step, on the first
+// Update in it, once the simulation has started. VlabMechanicEngine.RunningState is the library's own
+// (src/RunningState.cs).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
