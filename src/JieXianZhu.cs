@@ -399,8 +399,7 @@ public class JieXianZhu : MonoBehaviour
 		bool haveLink = CheckLinkLineHead();
         if (effectEnable)
         {
-            // In Eyujia mode the plier effects are used instead of the line effects; they are null
-            // if the plier prefab was missing, so this branch would throw.
+            // In Eyujia mode the plier effects are used instead of the line effects.
             if (SLeapShowState == LeapShowState.Eyujia)
             {
                 effectPlierGhost.gameObject.SetActive((state == LeapFeedbackState.CanLink) && !haveLink && IsConnectEnable);
