@@ -178,7 +178,12 @@ public class iTween : MonoBehaviour
         Renderer[] renderers = m_Args["includechildren"] is false ? GetComponents<Renderer>() : GetComponentsInChildren<Renderer>();
         Func<float, object>[] runs = renderers.Select(r => r.material)
             .Select(m => Run(() => m.color, c => m.color = c, end, from)).ToArray();
-        return p => runs.Select(run => run(p)).LastOrDefault();
+        return p =>
+        {
+            object last = null;
+            foreach (Func<float, object> run in runs) last = run(p);
+            return last;
+        };
     }
 
     Color Painted(Color c) => m_Args["color"] is Color given ? given
@@ -383,7 +388,7 @@ public class iTween : MonoBehaviour
     }
 
     /// <summary>A texture of the colour; the stand-in's textures keep no pixels, so it is a blank one.</summary>
-    public static Texture2D CameraTexture(Color color) => (Texture2D)Activator.CreateInstance(typeof(Texture2D), true);
+    public static Texture2D CameraTexture(Color color) => new Texture2D(1, 1);
 
     public static void DrawLine(Vector3[] line)
     {
