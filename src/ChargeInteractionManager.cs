@@ -26,19 +26,14 @@ namespace VLabGeneralAbility
         /// </summary>
         void DoChargeInteraction()
         {
-            BaseChargeComponent[] components = FindObjectsOfType<BaseChargeComponent>();
-            foreach (BaseChargeComponent self in components)
+            BaseChargeComponent[] charged = System.Array.FindAll(FindObjectsOfType<BaseChargeComponent>(), c => c.HasCharge());
+            foreach (BaseChargeComponent self in charged)
             {
-                if (!self.HasCharge())
-                {
-                    continue;
-                }
-
                 Vector3 center = self.transform.position;
                 float torque = 0;
-                foreach (BaseChargeComponent other in components)
+                foreach (BaseChargeComponent other in charged)
                 {
-                    if (other == self || !other.HasCharge() || GetDistanceByXZ(center, other.transform.position) > MAX_EFFECT_DISTANCE)
+                    if (other == self || GetDistanceByXZ(center, other.transform.position) > MAX_EFFECT_DISTANCE)
                     {
                         continue;
                     }

@@ -43,6 +43,20 @@ namespace VLabGeneralAbility.Phenomenon
         }
     }
 
+    /// <summary>A parameter whose value must be a number.</summary>
+    public abstract class NumberParams : Params
+    {
+        protected NumberParams(GameObject go, string paramName) : base(go, paramName)
+        {
+        }
+
+        public override bool Check(string value)
+        {
+            float number;
+            return float.TryParse(value, out number);
+        }
+    }
+
     /// <summary>A number applied to every particle system under the object.</summary>
     public abstract class ParticleParams : Params
     {
@@ -260,16 +274,10 @@ namespace VLabGeneralAbility.Phenomenon
     }
 
     /// <summary>The volume, 0 to 1, of the object's AudioSource.</summary>
-    public class SoundVolumeParams : Params
+    public class SoundVolumeParams : NumberParams
     {
         public SoundVolumeParams(GameObject go, string paramName) : base(go, paramName)
         {
-        }
-
-        public override bool Check(string value)
-        {
-            float volume;
-            return float.TryParse(value, out volume);
         }
 
         public override void Process(string value, Dictionary<string, string> allParams)
@@ -313,16 +321,10 @@ namespace VLabGeneralAbility.Phenomenon
     }
 
     /// <summary>The flame's size: a uniform scale of the current flame.</summary>
-    public class HuoYanScaleParams : Params
+    public class HuoYanScaleParams : NumberParams
     {
         public HuoYanScaleParams(GameObject go, string paramName) : base(go, paramName)
         {
-        }
-
-        public override bool Check(string value)
-        {
-            float scale;
-            return float.TryParse(value, out scale);
         }
 
         public override void Process(string value, Dictionary<string, string> allParams)
@@ -362,16 +364,10 @@ namespace VLabGeneralAbility.Phenomenon
     }
 
     /// <summary>The 3D bubbles' starting speed.</summary>
-    public class QiPao3D_SpeedParams : Params
+    public class QiPao3D_SpeedParams : NumberParams
     {
         public QiPao3D_SpeedParams(GameObject go, string paramName) : base(go, paramName)
         {
-        }
-
-        public override bool Check(string value)
-        {
-            float speed;
-            return float.TryParse(value, out speed);
         }
 
         public override void Process(string value, Dictionary<string, string> allParams)
@@ -381,16 +377,10 @@ namespace VLabGeneralAbility.Phenomenon
     }
 
     /// <summary>The oil layer's strength, 0 to 1.</summary>
-    public class OilYeDi_EmitParams : Params
+    public class OilYeDi_EmitParams : NumberParams
     {
         public OilYeDi_EmitParams(GameObject go, string paramName) : base(go, paramName)
         {
-        }
-
-        public override bool Check(string value)
-        {
-            float power;
-            return float.TryParse(value, out power);
         }
 
         public override void Process(string value, Dictionary<string, string> allParams)
