@@ -21,7 +21,7 @@ namespace Nd.Lab.CircuitSDK
         public double[] YDataArray { get; private set; } = new double[0];
 
         /// <summary>How many samples the arrays hold.</summary>
-        public int ArraySize { get; private set; }
+        public int ArraySize => XDataArray.Length;
 
         /// <summary>On (the default): fed samples show at once. Turning it on shows a waiting set.</summary>
         public bool AutoUpdate
@@ -47,7 +47,6 @@ namespace Nd.Lab.CircuitSDK
             }
             Array.Copy(x, XDataArray, x.Length);
             Array.Copy(y, YDataArray, y.Length);
-            ArraySize = x.Length;
         }
 
         /// <summary>The host's part: a new sample set (copied), equal lengths, at most Capacity samples.</summary>

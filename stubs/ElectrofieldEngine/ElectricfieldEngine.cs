@@ -25,9 +25,6 @@ namespace Nd.Vlab.ElectrofieldEngine
         /// <summary>The host's part: removes a charge; false for an unknown id.</summary>
         public bool RemoveCharge(int id) => m_Charges.Remove(id);
 
-        /// <summary>The host's part: removes every charge.</summary>
-        public void ClearCharges() => m_Charges.Clear();
-
         /// <summary>The field (N/C) at a point: the sum of k q r / |r|^3 over the charges.</summary>
         public Vector3 GetElectricField(Vector3 position) =>
             FieldLineTracer.Field(Charges(), position) * (float)k_Coulomb;

@@ -16,8 +16,6 @@ namespace HighlightingSystem
         Color m_FlashingColor2;
         float m_FlashingFrequency;
 
-        /// <summary>True while a constant or flashing highlight is on.</summary>
-        public bool IsOn => m_Constant || m_Flashing;
         public bool IsConstant => m_Constant;
         public bool IsFlashing => m_Flashing;
         public Color ConstantColor => m_ConstantColor;

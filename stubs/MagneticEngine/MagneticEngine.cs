@@ -23,9 +23,6 @@ namespace VLMagneticEngine
         /// <summary>The host's part: removes a magnet; false for an unknown id.</summary>
         public bool RemoveMagnet(int id) => m_Magnets.Remove(id);
 
-        /// <summary>The host's part: removes every magnet.</summary>
-        public void ClearMagnets() => m_Magnets.Clear();
-
         /// <summary>
         /// A field line from each start point (world space): at most maxPoints points, stepDistance apart,
         /// pointing the way the field does, from north poles to south poles.

@@ -2,7 +2,6 @@
 // over a duration, at an even pace (spherical interpolation of the rotation). Live tweens advance by
 // Time.deltaTime in the Update of a hidden "[NdGui.Tweening]" driver object, so they run with
 // PlayerLoop.Step. A new DORotate on a transform replaces a rotation tween still running on it.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -40,28 +39,7 @@ namespace NdGui.Tweening
                 m_Killed = true;
                 return;
             }
-            m_Target.rotation = Slerp(m_Start, m_End, m_Elapsed / m_Duration);
-        }
-
-        static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            double dot = a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-            if (dot < 0)
-            {
-                // The shorter way round.
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-                dot = -dot;
-            }
-            double wa = 1 - t, wb = t;
-            if (dot < 0.9995)
-            {
-                double angle = Math.Acos(dot), sin = Math.Sin(angle);
-                wa = Math.Sin((1 - t) * angle) / sin;
-                wb = Math.Sin(t * angle) / sin;
-            }
-            var q = new Quaternion((float)(wa * a.x + wb * b.x), (float)(wa * a.y + wb * b.y),
-                (float)(wa * a.z + wb * b.z), (float)(wa * a.w + wb * b.w));
-            return Quaternion.Normalize(q);
+            m_Target.rotation = Quaternion.Slerp(m_Start, m_End, m_Elapsed / m_Duration);
         }
     }
 

@@ -127,10 +127,6 @@ namespace TMPro
 
     public class TextMeshProUGUI : TMP_Text
     {
-        protected override void Awake()
-        {
-            base.Awake();
-        }
     }
 
     public class TextMeshPro : TMP_Text

@@ -78,7 +78,6 @@ namespace UnityEngine
     public sealed class AnimationState
     {
         internal AnimationClip m_Clip;
-        internal WrapMode m_WrapMode;
         internal float m_Time;
         internal bool m_Enabled;
 
@@ -88,25 +87,16 @@ namespace UnityEngine
     public sealed class Animation : MonoBehaviour
     {
         readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
-        WrapMode m_WrapMode = WrapMode.Once;
 
-        /// <summary>Setting it sets every state's wrap mode too.</summary>
-        public WrapMode wrapMode
-        {
-            get => m_WrapMode;
-            set
-            {
-                m_WrapMode = value;
-                foreach (AnimationState state in m_States.Values) state.m_WrapMode = value;
-            }
-        }
+        /// <summary>The wrap mode of every state.</summary>
+        public WrapMode wrapMode { get; set; } = WrapMode.Once;
 
         public AnimationState this[string name] => m_States.TryGetValue(name, out AnimationState state) ? state : null;
 
         public AnimationClip GetClip(string name) => this[name]?.m_Clip;
 
         public void AddClip(AnimationClip clip, string newName) =>
-            m_States[newName] = new AnimationState { m_Clip = clip, m_WrapMode = m_WrapMode };
+            m_States[newName] = new AnimationState { m_Clip = clip };
 
         /// <summary>A new clip of the frames first to last (at 60 frames a second), with their events.</summary>
         public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame)
@@ -169,7 +159,7 @@ namespace UnityEngine
                 Raise(clip, from, to);
                 if (to >= clip.length)
                 {
-                    if (state.m_WrapMode != WrapMode.Loop || clip.length <= 0f)
+                    if (wrapMode != WrapMode.Loop || clip.length <= 0f)
                     {
                         Sample(clip, clip.length);
                         Rewind(state);

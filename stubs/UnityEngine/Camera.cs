@@ -56,9 +56,8 @@ namespace UnityEngine
             get
             {
                 if (m_Aspect.HasValue) return m_Aspect.Value;
-                float width = (targetTexture != null ? targetTexture.width : Screen.width) * rect.width;
-                float height = (targetTexture != null ? targetTexture.height : Screen.height) * rect.height;
-                return height > 0f ? width / height : 1f;
+                float height = PixelHeight;
+                return height > 0f ? PixelWidth / height : 1f;
             }
             set => m_Aspect = value;
         }

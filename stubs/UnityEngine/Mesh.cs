@@ -188,13 +188,7 @@ namespace UnityEngine
             get
             {
                 Mesh mesh = GetComponent<MeshFilter>()?.sharedMesh;
-                if (mesh == null) return new Bounds(transform.position, Vector3.zero);
-                Bounds local = mesh.bounds;
-                var world = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
-                for (int i = 0; i < 8; i++)
-                    world.Encapsulate(transform.TransformPoint(local.center + Vector3.Scale(local.extents,
-                        new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1))));
-                return world;
+                return mesh == null ? new Bounds(transform.position, Vector3.zero) : transform.TransformBounds(mesh.bounds);
             }
         }
     }

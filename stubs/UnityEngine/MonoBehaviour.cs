@@ -11,12 +11,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => PlayerLoop.StartCoroutine(this, routine);
 
-        public Coroutine StartCoroutine(string methodName) =>
-            PlayerLoop.Call(this, methodName) is IEnumerator routine ? StartCoroutine(routine) : null;
-
         public void StopCoroutine(Coroutine routine) => PlayerLoop.StopCoroutines(this, c => c == routine);
-        public void StopCoroutine(IEnumerator routine) => PlayerLoop.StopCoroutines(this, c => c.m_Root == routine);
-        public void StopCoroutine(string methodName) => PlayerLoop.StopCoroutines(this, c => c.m_MethodName == methodName);
         public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this, c => true);
 
         public void Invoke(string methodName, float time) => PlayerLoop.AddInvoke(this, methodName, time, -1f);

@@ -73,9 +73,12 @@ namespace UnityEngine
         [Obsolete("use Object.Destroy instead.")]
         public static void DestroyObject(Object obj) => Destroy(obj);
 
+        /// <summary>The object itself if it is a GameObject, else the GameObject a component is on.</summary>
+        static GameObject OwnerOf(Object o) => o as GameObject ?? (o as Component)?.gameObject;
+
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            GameObject go = OwnerOf(target);
             if (go) go.transform.root.gameObject.m_SceneName = "DontDestroyOnLoad";
         }
 
@@ -89,7 +92,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             T copy = Instantiate(original);
-            GameObject go = copy as GameObject ?? (copy as Component)?.gameObject;
+            GameObject go = OwnerOf(copy);
             go?.transform.SetParent(parent, false);
             return copy;
         }
@@ -98,7 +101,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
             T copy = Instantiate(original, parent);
-            Transform t = (copy as GameObject ?? (copy as Component)?.gameObject)?.transform;
+            Transform t = OwnerOf(copy)?.transform;
             if (t != null)
             {
                 t.position = position;
@@ -110,7 +113,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
+            GameObject source = OwnerOf(original);
             if (ReferenceEquals(source, null))
             {
                 var copy = (T)original.MemberwiseClone();

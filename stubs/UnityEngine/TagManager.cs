@@ -55,6 +55,5 @@ namespace UnityEngine
         }
 
         public static int NameToLayer(string layerName) => Array.IndexOf(TagManager.s_Layers, layerName);
-        public static string LayerToName(int layer) => TagManager.s_Layers[layer] ?? "";
     }
 }

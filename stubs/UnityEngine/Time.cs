@@ -13,7 +13,6 @@ namespace UnityEngine
         internal static double s_Time, s_FixedTime;
 
         public static float time => (float)s_Time;
-        public static float unscaledTime { get; private set; }
         public static float fixedTime => (float)s_FixedTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
@@ -26,7 +25,6 @@ namespace UnityEngine
             unscaledDeltaTime = dt;
             s_DeltaTime = dt * timeScale;
             s_Time += s_DeltaTime;
-            unscaledTime += dt;
             realtimeSinceStartup += dt;
         }
     }

@@ -127,6 +127,16 @@ namespace UnityEngine
             else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
         }
 
+        /// <summary>The world box around the corners of a box in this transform's space.</summary>
+        internal Bounds TransformBounds(Bounds local)
+        {
+            var world = new Bounds(TransformPoint(local.center), Vector3.zero);
+            for (int i = 0; i < 8; i++)
+                world.Encapsulate(TransformPoint(local.center + Vector3.Scale(local.extents,
+                    new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1))));
+            return world;
+        }
+
         /// <summary>Turns about the axis through the point, position and rotation both.</summary>
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {

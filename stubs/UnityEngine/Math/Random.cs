@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         static System.Random s_Random = new System.Random();
 
-        public static void InitState(int seed) => s_Random = new System.Random(seed);
-
         /// <summary>A point inside the circle of radius 1, evenly spread.</summary>
         public static Vector2 insideUnitCircle
         {

@@ -95,10 +95,7 @@ namespace UnityEngine
         internal override Shape Shape()
         {
             if (sharedMesh == null) return base.Shape();
-            Bounds local = sharedMesh.bounds, world = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
-            for (int i = 0; i < 8; i++)
-                world.Encapsulate(transform.TransformPoint(local.center + Vector3.Scale(local.extents,
-                    new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1))));
+            Bounds world = transform.TransformBounds(sharedMesh.bounds);
             return new BoxShape(world.center, Quaternion.identity, world.extents);
         }
     }

@@ -82,10 +82,12 @@ namespace UnityEngine
         static RaycastHit[] CastAll(Shape shape, Vector3 direction, float maxDistance, int layerMask)
         {
             var hits = new List<RaycastHit>();
+            Vector3 dir = direction.normalized;
             foreach (Collider c in Colliders(layerMask))
             {
-                if (Shape.Overlap(shape, c.Shape())) hits.Add(new RaycastHit { point = Vector3.zero, distance = 0f, collider = c });
-                else if (Sweep(shape, direction.normalized, maxDistance, c) is RaycastHit hit) hits.Add(hit);
+                Shape target = c.Shape();
+                if (Shape.Overlap(shape, target)) hits.Add(new RaycastHit { point = Vector3.zero, distance = 0f, collider = c });
+                else if (Sweep(shape, dir, maxDistance, c, target) is RaycastHit hit) hits.Add(hit);
             }
             return hits.ToArray();
         }
@@ -96,22 +98,24 @@ namespace UnityEngine
             hitInfo = default;
             Vector3 dir = direction.normalized;
             foreach (Collider c in Colliders(layerMask))
-                if (!Shape.Overlap(shape, c.Shape()) && Sweep(shape, dir, maxDistance, c) is RaycastHit hit && (hitInfo.collider == null || hit.distance < hitInfo.distance))
+            {
+                Shape target = c.Shape();
+                if (!Shape.Overlap(shape, target) && Sweep(shape, dir, maxDistance, c, target) is RaycastHit hit && (hitInfo.collider == null || hit.distance < hitInfo.distance))
                     hitInfo = hit;
+            }
             return hitInfo.collider != null;
         }
 
         /// <summary>
-        /// Where the shape, swept along the unit direction for 1 km at most, first meets the collider: found
-        /// in 64 steps and then by halving. As in Unity, casts leave out a collider that the shape overlaps
+        /// Where the shape, swept along the unit direction for 1 km at most, first meets the collider of the
+        /// target shape: found in 64 steps and then by halving. As in Unity, casts leave out a collider that the shape overlaps
         /// at its start.
         /// </summary>
-        static RaycastHit? Sweep(Shape shape, Vector3 dir, float maxDistance, Collider c)
+        static RaycastHit? Sweep(Shape shape, Vector3 dir, float maxDistance, Collider c, Shape target)
         {
             if (dir == Vector3.zero) return null;
             const int steps = 64;
             float reach = Math.Min(maxDistance, 1000f), clear = 0f, touch = -1f;
-            Shape target = c.Shape();
             for (int i = 1; i <= steps && touch < 0f; i++)
             {
                 float t = reach * i / steps;
@@ -140,11 +144,12 @@ namespace UnityEngine
         {
             var colliders = Colliders(~0).ToList();
             var touching = new List<(Collider, Collider)>();
+            var shapes = new Shape[colliders.Count];
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
-                    if ((a.isTrigger || b.isTrigger) && a.attachedRigidbody != b.attachedRigidbody && Shape.Overlap(a.Shape(), b.Shape()))
+                    if ((a.isTrigger || b.isTrigger) && a.attachedRigidbody != b.attachedRigidbody && Shape.Overlap(shapes[i] ??= a.Shape(), shapes[j] ??= b.Shape()))
                         touching.Add(a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a));
                 }
             foreach (var pair in touching)
