@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Autofac;
 using RalvoRo.LabFramework;
 using UnityEngine;
 using Xunit;
@@ -141,8 +140,6 @@ namespace VLabGeneralAbility.Tests
         public void TypeIdsPickTheirTransferRules()
         {
             var holder = Charged<BaseChargeComponent>("holder", new Vector3(52, 0, 0));
-            Child(holder.gameObject, "Door");
-            Child(holder.gameObject, "Lid");
             holder.LabObjType = 12345;
             holder.LabObjType = Type("JinShuWangZhao");
             Assert.IsType<SimpleChargeTransferRole>(holder.ChargeTransferRole);
@@ -362,15 +359,14 @@ namespace VLabGeneralAbility.Tests
             Assert.Equal((ParticleSystemShapeType.MeshRenderer, bodyRenderer, 0.2f, false),
                 (particles.shape.shapeType, particles.shape.meshRenderer, particles.shape.normalOffset, particles.shape.useMeshColors));
 
-            var settings = DependencyInjection.Container.Resolve<IGlobalSetting>();
-            settings.SetValue("SuoFangBiLi", 2f);
+            Lab.Settings.SetValue("SuoFangBiLi", 2f);
             try
             {
                 Lab.Near(Vector3.one, particles.transform.localScale);
             }
             finally
             {
-                settings.SetValue("SuoFangBiLi", 1f);
+                Lab.Settings.SetValue("SuoFangBiLi", 1f);
             }
             Lab.Near(Vector3.one * 0.5f, particles.transform.localScale);
             Remove(plate, body.transform);

@@ -290,7 +290,7 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void BlowingIntoTheMicrophoneRunsTheQueuedActions()
         {
-            var eye = new GameObject("eye", typeof(Camera)) { tag = "MainCamera" };
+            var eye = Lab.MainCamera();
             Microphone.Connect("mic", true);
             int blown = 0;
             var blow = new BlowData { cb = () => blown++ };
@@ -304,7 +304,7 @@ namespace VLabGeneralAbility.Tests
             {
                 BlowCtrl.Instance.RemoveFromQueue(blow);
                 Microphone.Connect("mic", false);
-                ChargeJobTests.Remove(eye.transform, BlowCtrl.Instance);
+                ChargeJobTests.Remove(eye, BlowCtrl.Instance);
             }
         }
     }

@@ -303,7 +303,7 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void BlowingNeedsAMicrophoneIgnoresRepeatsAndOnlyLowersItsThreshold()
         {
-            var eye = new GameObject("eye", typeof(Camera)) { tag = "MainCamera" };
+            var eye = Lab.MainCamera();
             using (var log = new LogCapture())
             {
                 BlowCtrl first = BlowCtrl.Instance;
@@ -327,7 +327,7 @@ namespace VLabGeneralAbility.Tests
             finally
             {
                 Microphone.Connect("mic", false);
-                ChargeJobTests.Remove(eye.transform, BlowCtrl.Instance);
+                ChargeJobTests.Remove(eye, BlowCtrl.Instance);
             }
         }
     }

@@ -76,8 +76,7 @@ namespace VLabGeneralAbility.Tests
             Thread.Sleep(80);
             Lab.Step(10);
             Assert.Equal(new[] { 2, 2 }, repeated);
-            Object.Destroy(manager.gameObject);
-            Lab.Step();
+            ChargeJobTests.Remove(manager);
         }
 
         [Fact]
@@ -168,8 +167,7 @@ namespace VLabGeneralAbility.Tests
             var joint = root.GetOrAddComponent<LabFixedJoint>();
             Assert.Same(joint, root.GetOrAddComponent<LabFixedJoint>());
             Assert.True(root.InScene());
-            Object.Destroy(root);
-            Lab.Step();
+            ChargeJobTests.Remove(root.transform);
         }
 
         [Fact]
@@ -202,9 +200,7 @@ namespace VLabGeneralAbility.Tests
             follower.connectedBody.transform.position = new Vector3(1, 2, 3);
             Lab.Step();
             Lab.Near(new Vector3(1, 2, 3), follower.transform.position);
-            foreach (var go in new[] { parent.gameObject, child.gameObject, follower.gameObject, follower.connectedBody })
-                Object.Destroy(go);
-            Lab.Step();
+            ChargeJobTests.Remove(parent, child, follower, follower.connectedBody.transform);
         }
 
         [Fact]
@@ -215,8 +211,7 @@ namespace VLabGeneralAbility.Tests
             Assert.Equal(node.GetInstanceID(), node.Id);
             Assert.Equal(MaterialType.DaoXianTou, node.Type);
 
-            Object.Destroy(node.gameObject);
-            Lab.Step();
+            ChargeJobTests.Remove(node);
             Assert.Null(LabObjectManager.daoXianTouManager.Get(node.GetInstanceID()));
         }
     }

@@ -17,8 +17,7 @@ namespace VLabGeneralAbility.Tests
                 manager.RemoveTimer(99);
                 Assert.True(log.Has(LogType.Error, "RemoveTimer ERROR : 移除任务错误，找不到ID为99的任务"));
             }
-            UnityEngine.Object.Destroy(manager.gameObject);
-            Lab.Step();
+            ChargeJobTests.Remove(manager);
         }
 
         [Fact]
@@ -136,8 +135,7 @@ namespace VLabGeneralAbility.Tests
             FindUtility.FindChildren(root.transform, ref found, "panel/", "missing");
             Assert.Equal("panel", found[0].name);
             Assert.Null(found[1]);
-            UnityEngine.Object.Destroy(root);
-            Lab.Step();
+            ChargeJobTests.Remove(root.transform);
         }
 
         public class LabSingleton : MonoSingleton<LabSingleton>
@@ -209,9 +207,7 @@ namespace VLabGeneralAbility.Tests
             follower.connectedBody.SetActive(false);
             Lab.Step();
             Lab.Near(Vector3.zero, follower.transform.position);
-            foreach (var go in new[] { parent.gameObject, child.gameObject, follower.gameObject, follower.connectedBody })
-                UnityEngine.Object.Destroy(go);
-            Lab.Step();
+            ChargeJobTests.Remove(parent, child, follower, follower.connectedBody.transform);
         }
 
         [Fact]
@@ -226,9 +222,7 @@ namespace VLabGeneralAbility.Tests
             Assert.Same(post, registry.GetAllData()[post.Id]);
             Assert.Null(registry.Get(glass.Id));
             Assert.Null(LabObjectManager.daoXianTouManager.Get(glass.Id));
-            UnityEngine.Object.Destroy(post.gameObject);
-            UnityEngine.Object.Destroy(glass.gameObject);
-            Lab.Step();
+            ChargeJobTests.Remove(post, glass);
             Assert.Equal(count - 1, registry.GetAll().Length);
         }
     }

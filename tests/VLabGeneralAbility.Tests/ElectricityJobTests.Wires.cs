@@ -7,14 +7,6 @@ namespace VLabGeneralAbility.Tests
 {
     public partial class ElectricityJobTests
     {
-        /// <summary>The scene's main camera at the given place, looking along +z.</summary>
-        internal static Camera WireCamera(Vector3 position)
-        {
-            var eye = new GameObject("eye", typeof(Camera)) { tag = "MainCamera" };
-            eye.transform.position = position;
-            return eye.GetComponent<Camera>();
-        }
-
         /// <summary>A terminal post with its nut "XuanNiu" (1 cm up), binding post "TongSi" and "ConnectPoint", set up by Init.</summary>
         internal static JieXianZhu TerminalPost(string name, Vector3 position)
         {
@@ -63,7 +55,7 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void ADraggedWireEndSnapsToATerminalPost()
         {
-            Camera eye = WireCamera(new Vector3(450, 0, -10));
+            Camera eye = Lab.MainCamera(new Vector3(450, 0, -10));
             JieXianZhu post = TerminalPost("post", new Vector3(450, 0.5f, 0));
             DaoXianConnectPoint point = post.mConnectPoint;
             DaoXianTou end = WireEnd(new Vector3(450, 0, 0));

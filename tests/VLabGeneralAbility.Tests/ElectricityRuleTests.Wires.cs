@@ -41,7 +41,7 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void ADraggedEndGuidesOnlyToTheNearestPostInRangeAndHoverLapsesWhenItLeaves()
         {
-            Camera eye = WireCamera(new Vector3(420, 0, -10));
+            Camera eye = Lab.MainCamera(new Vector3(420, 0, -10));
             // 10 units in front of the camera, 1 unit is 93.5 pixels: guide within 50, hover within 150.
             JieXianZhu upper = TerminalPost("upper", new Vector3(420, 0.2f, 0));
             JieXianZhu lower = TerminalPost("lower", new Vector3(420, -0.4f, 0));

@@ -4,6 +4,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using Autofac;
 using RalvoRo.LabFramework;
+using RalvoRo.LabFramework.Device;
 using UnityEngine;
 using Xunit;
 
@@ -46,6 +47,30 @@ namespace VLabGeneralAbility.Tests
                 PlayerLoop.Init(Path.Combine(Root, "Assets"));
                 Directory.Delete(project, true);
             }
+        }
+
+        /// <summary>Runs act as the lab on PSVR, then sets it back to PC.</summary>
+        public static void OnPsvr(Action act)
+        {
+            IVLabCommon common = DependencyInjection.Container.Resolve<IVLabCommon>();
+            common.ApplicationType = ApplicationType.PSVR;
+            try
+            {
+                act();
+            }
+            finally
+            {
+                common.ApplicationType = ApplicationType.PC;
+            }
+        }
+
+        /// <summary>The scene's main camera "eye", placed and turned.</summary>
+        public static Camera MainCamera(Vector3 position = default, Vector3 euler = default)
+        {
+            var eye = new GameObject("eye", typeof(Camera)) { tag = "MainCamera" };
+            eye.transform.position = position;
+            eye.transform.eulerAngles = euler;
+            return eye.GetComponent<Camera>();
         }
 
         public static void Step(int frames = 1, float deltaTime = 0.02f)

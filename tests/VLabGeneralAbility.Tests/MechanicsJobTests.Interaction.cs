@@ -11,15 +11,6 @@ namespace VLabGeneralAbility.Tests
 {
     public partial class MechanicsJobTests
     {
-        /// <summary>The main camera, placed and turned.</summary>
-        internal static Camera PointerEye(Vector3 position, Vector3 euler)
-        {
-            var eye = new GameObject("eye", typeof(Camera)) { tag = "MainCamera" };
-            eye.transform.position = position;
-            eye.transform.eulerAngles = euler;
-            return eye.GetComponent<Camera>();
-        }
-
         /// <summary>The user's pointer: the mouse over a world point, then a drag event of the kind to the object.</summary>
         internal static void PointerDrag<T>(GameObject target, Vector3 point, ExecuteEvents.EventFunction<T> kind) where T : IEventSystemHandler
         {
@@ -69,7 +60,7 @@ namespace VLabGeneralAbility.Tests
             part.GetComponent<SRPartSliderPerformance>().Slide("k", -0.4f);
             Assert.Equal(0.3f, Assert.Single(drags), 5);
 
-            Camera eye = PointerEye(new Vector3(730, 0, -10), Vector3.zero);
+            Camera eye = Lab.MainCamera(new Vector3(730, 0, -10));
             GameObject dial = ChargeJobTests.Child(stand, "dial");
             dial.transform.position = new Vector3(730, 0, 0);
             dial.AddComponent<SlideRotate>();

@@ -80,12 +80,11 @@ namespace VLabGeneralAbility.Tests
             var entity = new GameObject("entity").AddComponent<InteractionObj>();
             entity.Create(42);
             target.transform.SetParent(entity.transform, true);
-            var eye = new GameObject("eye", typeof(Camera)) { tag = "MainCamera" };
-            eye.transform.position = new Vector3(810, 0, -1);
+            var eye = Lab.MainCamera(new Vector3(810, 0, -1));
             Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
             Assert.Equal(new ulong[] { 42 }, ViewInteraction.ViewInteraction.ViewRayInteraction(Camera.main, 100));
             Assert.Empty(ViewInteraction.ViewInteraction.ViewRayInteraction(Camera.main, 100, "Nope"));
-            ChargeJobTests.Remove(entity, inspection, eye.transform);
+            ChargeJobTests.Remove(entity, inspection, eye);
         }
 
         [Fact]

@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using Autofac;
-using RalvoRo.LabFramework;
-using RalvoRo.LabFramework.Device;
 using SRInputInteractiveLib;
 using SRInputPerformanceLib;
 using UnityEngine;
@@ -62,7 +59,7 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void AFollowingKnobSnapsToItsGearsMiddleAndKeepsItsPoseOutOfRange()
         {
-            Camera eye = PointerEye(new Vector3(723, 10, 0), new Vector3(90, 0, 0));
+            Camera eye = Lab.MainCamera(new Vector3(723, 10, 0), new Vector3(90, 0, 0));
             var knob = new GameObject("knob").AddComponent<FollowRotate>();
             knob.transform.position = new Vector3(723, 0, 0);
             Vector3 At(float degrees) => knob.transform.position + Quaternion.AngleAxis(degrees, Vector3.up) * Vector3.forward;
@@ -85,7 +82,7 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void ADraggedObjectStaysWhereNoTableIsUnderThePointer()
         {
-            Camera eye = PointerEye(new Vector3(738, 10, 0), new Vector3(90, 0, 0));
+            Camera eye = Lab.MainCamera(new Vector3(738, 10, 0), new Vector3(90, 0, 0));
             GameObject floor = ChargeJobTests.Box("Floor", new Vector3(738, -0.5f, 0));
             var cup = new GameObject("cup").AddComponent<LabTableDrag>();
             cup.transform.position = new Vector3(738, 1, 0);
@@ -153,18 +150,9 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void OnPSVRAKnobTurnsInWorldModeAndTakesHoverInsteadOfClicks()
         {
-            var common = DependencyInjection.Container.Resolve<IVLabCommon>();
             var knob = new GameObject("knob");
             knob.transform.position = new Vector3(728, 0, 0);
-            common.ApplicationType = ApplicationType.PSVR;
-            try
-            {
-                knob.AddComponent<InteractiveRotate>().InitInteractive(knob, "m", true, RotateType.SelfUp, 180, null, null);
-            }
-            finally
-            {
-                common.ApplicationType = ApplicationType.PC;
-            }
+            Lab.OnPsvr(() => knob.AddComponent<InteractiveRotate>().InitInteractive(knob, "m", true, RotateType.SelfUp, 180, null, null));
             Assert.Equal(RotateMode.World, knob.GetComponent<SRRotatePerformance>().Mode);
             Assert.Equal(2, knob.GetComponent<SRPointEnterPerformance>().TriggerType);
             Assert.Null(SRPerformanceFacade.GetPerformance<ISRClickComponent>(knob));

@@ -1,6 +1,4 @@
-using Autofac;
 using BulletSharp;
-using RalvoRo.LabFramework;
 using UnityEngine;
 using Xunit;
 
@@ -142,17 +140,16 @@ namespace VLabGeneralAbility.Tests
             var system = container.AddComponent<PhysicsSystem>();
             system.InitPhysicsSystem("Coll", 0, 0.5f);
             Lab.Near(new Vector3(0.5f, 0.51f, 0.5f), system.GetBounds().extents);
-            var settings = Autofac.DependencyInjection.Container.Resolve<IGlobalSetting>();
-            object scale = settings.GetValue("SuoFangBiLi");
+            object scale = Lab.Settings.GetValue("SuoFangBiLi");
             try
             {
                 container.transform.Find("Coll").localScale = Vector3.one * 2;
-                settings.SetValue("SuoFangBiLi", 2f);
+                Lab.Settings.SetValue("SuoFangBiLi", 2f);
                 Lab.Near(new Vector3(1, 1.01f, 1), system.GetBounds().extents);
             }
             finally
             {
-                settings.SetValue("SuoFangBiLi", scale);
+                Lab.Settings.SetValue("SuoFangBiLi", scale);
             }
             ChargeJobTests.Remove(system);
         }

@@ -56,13 +56,12 @@ namespace VLabGeneralAbility.Tests
             entity.Create(7);
             other.transform.SetParent(entity.transform, true);
             other.tag = "GeneralAbilityContant";
-            var eye = new GameObject("eye", typeof(Camera)) { tag = "MainCamera" };
-            eye.transform.position = new Vector3(812, 0, -1);
+            var eye = Lab.MainCamera(new Vector3(812, 0, -1));
             Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
             Assert.Equal(new ulong[] { 7 }, ViewInteraction.ViewInteraction.ViewSphereInteraction(Camera.main, eye.transform, Vector3.zero, 0.1f, 20, "GeneralAbilityContant"));
             Assert.Equal(new ulong[] { 7 }, ViewInteraction.ViewInteraction.ViewBoxInteraction(Camera.main, eye.transform, Vector3.zero, Vector3.one * 0.05f, Quaternion.identity, 20));
             Assert.Empty(ViewInteraction.ViewInteraction.ViewSphereInteraction(Camera.main, eye.transform, Vector3.zero, 0.1f, 20, "Nope"));
-            ChargeJobTests.Remove(entity, inspection, eye.transform, bare.transform);
+            ChargeJobTests.Remove(entity, inspection, eye, bare.transform);
         }
 
         [Fact]
@@ -70,9 +69,9 @@ namespace VLabGeneralAbility.Tests
         {
             var part = new GameObject("part").AddComponent<BreakDownAbility>();
             part.InitParams(null, 0.1f);
-            int repairs = SoundResourcesAPI.GetInstance().sfxSources.Count(s => s.isPlaying && s.clip.name == "xiu_fu");
+            int repairs = ElectricityJobTests.SoundsPlaying("xiu_fu");
             part.Recovery(true);
-            Assert.Equal(repairs, SoundResourcesAPI.GetInstance().sfxSources.Count(s => s.isPlaying && s.clip.name == "xiu_fu"));
+            Assert.Equal(repairs, ElectricityJobTests.SoundsPlaying("xiu_fu"));
 
             part.Break();
             Lab.Step(3);

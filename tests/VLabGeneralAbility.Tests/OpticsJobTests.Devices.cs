@@ -87,8 +87,7 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void TheCameraIsReportedAndTakenToTheBestViewingAngleAndBack()
         {
-            var eye = new GameObject("eye", typeof(Camera)) { tag = "MainCamera" };
-            eye.transform.position = new Vector3(250, 1, 0);
+            var eye = Lab.MainCamera(new Vector3(250, 1, 0));
             var info = new GameObject("info").AddComponent<CameraInfoCtrl>();
             info.Init();
             Lab.Near(new Vector3(250, 1, 0), info.GetCameraPosition());
@@ -106,7 +105,7 @@ namespace VLabGeneralAbility.Tests
             BestCameraAngle.Instance.ExitBestAngle();
             Lab.Near(new Vector3(250, 1, 0), info.GetCameraPosition());
             Lab.Near(Vector3.forward, eye.transform.forward);
-            ChargeJobTests.Remove(eye.transform, info, element.transform);
+            ChargeJobTests.Remove(eye, info, element.transform);
         }
 
         [Fact]

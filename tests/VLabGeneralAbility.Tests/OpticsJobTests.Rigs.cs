@@ -1,6 +1,4 @@
 using System.Linq;
-using Autofac;
-using RalvoRo.LabFramework;
 using UnityEngine;
 using Xunit;
 
@@ -60,8 +58,7 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void APlaneMirrorDrawsInHeightOrderAndReflectsThroughItsCamera()
         {
-            var eye = new GameObject("eye", typeof(Camera)) { tag = "MainCamera" };
-            eye.transform.position = new Vector3(150, 0, -3);
+            var eye = Lab.MainCamera(new Vector3(150, 0, -3));
             var high = new GameObject("mirrorHigh", typeof(MeshRenderer));
             high.transform.position = new Vector3(150, 1, 2);
             var upper = high.AddComponent<PingMianJingAbility>();
@@ -84,9 +81,9 @@ namespace VLabGeneralAbility.Tests
             Camera virtualCam = high.transform.Find("VirtualCamera").GetComponent<Camera>();
             Assert.True(virtualCam.gameObject.activeSelf);
             Assert.Equal(1 << LayerMask.NameToLayer("LabObject"), virtualCam.cullingMask);
-            Lab.Near(eye.GetComponent<Camera>().worldToCameraMatrix.MultiplyPoint(new Vector3(150, 1, -1)),
+            Lab.Near(eye.worldToCameraMatrix.MultiplyPoint(new Vector3(150, 1, -1)),
                 virtualCam.worldToCameraMatrix.MultiplyPoint(new Vector3(150, 1, 5)));
-            ChargeJobTests.Remove(upper, lower, eye.transform);
+            ChargeJobTests.Remove(upper, lower, eye);
         }
 
         [Fact]
@@ -108,9 +105,7 @@ namespace VLabGeneralAbility.Tests
             Assert.Equal(100f, screenPlane.localEulerAngles.z, 3);
             Assert.Equal(350f, inputCam.transform.localEulerAngles.z, 3);
 
-            var eye = new GameObject("eye", typeof(Camera)) { tag = "MainCamera" };
-            eye.transform.position = new Vector3(160, 0, 3);
-            eye.transform.rotation = Quaternion.Euler(0, 180, 0);
+            var eye = Lab.MainCamera(new Vector3(160, 0, 3), new Vector3(0, 180, 0));
             var display = new GameObject("hologram");
             display.transform.position = new Vector3(160, 0, 2);
             display.AddComponent<MeshFilter>().sharedMesh = ChemistryJobTests.Box();
@@ -120,7 +115,7 @@ namespace VLabGeneralAbility.Tests
             eye.transform.rotation = Quaternion.Euler(0, 200, 0);
             Lab.Step();
             Assert.Equal(0f, hologram.ProjectorMat.color.a, 4);
-            ChargeJobTests.Remove(rig, inputCam, hologram, eye.transform);
+            ChargeJobTests.Remove(rig, inputCam, hologram, eye);
         }
 
         /// <summary>
@@ -166,7 +161,6 @@ namespace VLabGeneralAbility.Tests
             Assert.True(new Vector4(0.3f, 0.5f, 0, 0) == waveMat.GetVector("waveSource"));
 
             WaterInterfereCtrl tank = RippleTank(180, out Camera eye);
-            IGlobalSetting settings = DependencyInjection.Container.Resolve<IGlobalSetting>();
             tank.InitWater("GS", "Ball_L", "Ball_R", "YS", "Ball_M", "rippleEye", "Water", "LabObject");
             tank.SetStatus(true, true, false, false);
             tank.SetHzValue(2);
@@ -176,8 +170,8 @@ namespace VLabGeneralAbility.Tests
             Assert.False(balls.Find("Ball_R").gameObject.activeSelf || balls.Find("Ball_M").gameObject.activeSelf);
             Assert.Equal(2f, balls.Find("Ball_L").GetComponent<BallAutoMove>().M_VelocityY);
             Assert.Equal(2f, balls.Find("Ball_R").GetComponent<BallAutoMove>().M_VelocityY);
-            object scale = settings.GetValue("SuoFangBiLi");
-            settings.SetValue("SuoFangBiLi", 2f);
+            object scale = Lab.Settings.GetValue("SuoFangBiLi");
+            Lab.Settings.SetValue("SuoFangBiLi", 2f);
             try
             {
                 Camera[] pushCams = tank.GetComponentsInChildren<Camera>().Where(c => c.orthographic).ToArray();
@@ -186,7 +180,7 @@ namespace VLabGeneralAbility.Tests
             }
             finally
             {
-                settings.SetValue("SuoFangBiLi", scale);
+                Lab.Settings.SetValue("SuoFangBiLi", scale);
             }
             ChargeJobTests.Remove(light, wall.transform, wave, tank, eye);
         }

@@ -30,6 +30,13 @@ namespace VLabGeneralAbility.Tests
             return body;
         }
 
+        internal static T Beam<T>(string name, Vector3 position) where T : BaseLit
+        {
+            var lit = new GameObject(name).AddComponent<T>();
+            lit.transform.position = position;
+            return lit;
+        }
+
         internal static Vector3[] Points(Transform line)
         {
             var renderer = line.GetComponent<LineRenderer>();
@@ -39,11 +46,10 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void ALaserBeamIsTracedThroughGlassWithItsAngles()
         {
-            var eye = new GameObject("eye", typeof(Camera)) { tag = "MainCamera" };
+            var eye = Lab.MainCamera();
             var glass = Body<ReLitObj>("glass", new Vector3(300, 0, 0));
             glass.transform.rotation = Quaternion.Euler(0, 30, 0);
-            var laser = new GameObject("laser").AddComponent<LaserLit>();
-            laser.transform.position = new Vector3(300, 0, -2);
+            var laser = Beam<LaserLit>("laser", new Vector3(300, 0, -2));
             laser.Init(Color.red);
             laser.SetLineWidth();
             laser.SetLitRay(Vector3.zero, Vector3.forward);
@@ -56,7 +62,7 @@ namespace VLabGeneralAbility.Tests
             string[] labels = laser.GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).ToArray();
             Assert.Contains("30°", labels);
             Assert.Contains("18°", labels);
-            ChargeJobTests.Remove(eye.transform, glass, laser);
+            ChargeJobTests.Remove(eye, glass, laser);
         }
 
         [Fact]
@@ -64,8 +70,7 @@ namespace VLabGeneralAbility.Tests
         {
             var screen = Body<ReLitObj>("screen", new Vector3(320, 0, 0), 0f, 0f);
             screen.gameObject.layer = LayerMask.NameToLayer("Screen");
-            var lamp = new GameObject("lamp").AddComponent<SingleColorLit>();
-            lamp.transform.position = new Vector3(320, 0, -2);
+            var lamp = Beam<SingleColorLit>("lamp", new Vector3(320, 0, -2));
             lamp.Init(new Color(1, 0, 0, 0.8f));
             lamp.SetLitRay(Vector3.zero, Vector3.forward);
             lamp.SetOnOff(true);

@@ -1,7 +1,4 @@
-using Autofac;
 using HighlightingSystem;
-using RalvoRo.LabFramework;
-using RalvoRo.LabFramework.Device;
 using UnityEngine;
 using Xunit;
 using static VLabGeneralAbility.Tests.OpticsJobTests;
@@ -209,17 +206,11 @@ namespace VLabGeneralAbility.Tests
             Assert.Equal(40f, info.GetCameraFieldOfView());
             Lab.Near(new Vector3(0, 90, 0), info.GetCameraEulerAngles());
 
-            IVLabCommon common = DependencyInjection.Container.Resolve<IVLabCommon>();
-            try
+            Lab.OnPsvr(() =>
             {
-                common.ApplicationType = ApplicationType.PSVR;
                 info.Init();
                 Assert.Equal(60f, info.GetCameraFieldOfView());
-            }
-            finally
-            {
-                common.ApplicationType = ApplicationType.PC;
-            }
+            });
             ChargeJobTests.Remove(info, ui.transform, off.transform, lab.transform);
         }
 

@@ -125,8 +125,7 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void AMirrorCameraRedrawsLabObjectsAndWithoutItsShadersWarnsAndStillReflects()
         {
-            var eye = new GameObject("eye", typeof(Camera)) { tag = "MainCamera" };
-            eye.transform.position = new Vector3(135, 0, -3);
+            var eye = Lab.MainCamera(new Vector3(135, 0, -3));
             var plane = new GameObject("mirrorPlane");
             plane.transform.position = new Vector3(135, 0, 2);
             var onTable = new GameObject("onTable", typeof(MeshRenderer)) { layer = LayerMask.NameToLayer("LabObject") };
@@ -159,9 +158,9 @@ namespace VLabGeneralAbility.Tests
             }
             Camera reflecting = bare.GetComponent<Camera>();
             Assert.Empty(reflecting.GetCommandBuffers(CameraEvent.AfterForwardAlpha).Single().draws);
-            Lab.Near(eye.GetComponent<Camera>().worldToCameraMatrix.MultiplyPoint(new Vector3(135, 0, -1)),
+            Lab.Near(eye.worldToCameraMatrix.MultiplyPoint(new Vector3(135, 0, -1)),
                 reflecting.worldToCameraMatrix.MultiplyPoint(new Vector3(135, 0, 5)));
-            ChargeJobTests.Remove(eye.transform, plane.transform, onTable.transform, elsewhere.transform);
+            ChargeJobTests.Remove(eye, plane.transform, onTable.transform, elsewhere.transform);
         }
 
         [Fact]
@@ -200,9 +199,7 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void AHologramFadesBetweenItsAngleLimitsAndTakesFieldsOfViewFrom1To180()
         {
-            var eye = new GameObject("eye", typeof(Camera)) { tag = "MainCamera" };
-            eye.transform.position = new Vector3(145, 0, 3);
-            eye.transform.rotation = Quaternion.Euler(0, 188, 12);
+            var eye = Lab.MainCamera(new Vector3(145, 0, 3), new Vector3(0, 188, 12));
             var display = new GameObject("hologram");
             display.transform.position = new Vector3(145, 0, 2);
             display.AddComponent<MeshFilter>().sharedMesh = ChemistryJobTests.Box();
@@ -216,7 +213,7 @@ namespace VLabGeneralAbility.Tests
                 Assert.True(hologram.SetCamFieldOfView(asked));
                 Assert.Equal(got, inputCam.fieldOfView);
             }
-            ChargeJobTests.Remove(hologram, eye.transform);
+            ChargeJobTests.Remove(hologram, eye);
         }
 
         [Fact]

@@ -11,13 +11,6 @@ namespace VLabGeneralAbility.Tests
     /// <summary>The rules, branches and error paths that the optics jobs rest on.</summary>
     public partial class OpticsRuleTests
     {
-        static T Beam<T>(string name, Vector3 position) where T : BaseLit
-        {
-            var lit = new GameObject(name).AddComponent<T>();
-            lit.transform.position = position;
-            return lit;
-        }
-
         [Fact]
         public void RaysReflectAndRefractByTheIndicesOfTheirMedium()
         {
@@ -93,7 +86,7 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void SwitchingOffClearsTheLinesAndTheAngleSettingHidesLabels()
         {
-            var eye = new GameObject("eye", typeof(Camera)) { tag = "MainCamera" };
+            var eye = Lab.MainCamera();
             var glass = Body<ReLitObj>("glass", new Vector3(344, 0, 0));
             glass.transform.rotation = Quaternion.Euler(0, 30, 0);
             var laser = Beam<LaserLit>("laser", new Vector3(344, 0, -2));
@@ -115,7 +108,7 @@ namespace VLabGeneralAbility.Tests
             Assert.NotEmpty(laser.GetComponentsInChildren<TextMeshProUGUI>());
             laser.SetOnOff(false);
             Assert.Empty(laser.GetComponentsInChildren<LineRenderer>());
-            ChargeJobTests.Remove(eye.transform, glass, laser);
+            ChargeJobTests.Remove(eye, glass, laser);
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 using System.Linq;
 using Autofac;
 using RalvoRo.LabFramework;
-using RalvoRo.LabFramework.Device;
 using UnityEngine;
 using Xunit;
 
@@ -68,9 +67,7 @@ namespace VLabGeneralAbility.Tests
             {
                 Lab.Settings.SetValue("QiDongYinXiao", true);
             }
-            Object.Destroy(parent.gameObject);
-            Object.Destroy(second.gameObject);
-            Lab.Step();
+            ChargeJobTests.Remove(parent, second);
         }
 
         [Fact]
@@ -100,8 +97,7 @@ namespace VLabGeneralAbility.Tests
             Assert.Null(AudioManager.Instance.GetItem("bg"));
             Lab.Step();
             Assert.False(bg);
-            Object.Destroy(ctrl.gameObject);
-            Lab.Step();
+            ChargeJobTests.Remove(ctrl);
         }
 
         [Fact]
@@ -117,8 +113,7 @@ namespace VLabGeneralAbility.Tests
             Assert.Equal(0.5f, listener.GetMaxSoundStrength(4, 0));
             source.Stop();
             Assert.Equal(0f, listener.GetAverageSoundStrength(4, 0));
-            Object.Destroy(listener.gameObject);
-            Lab.Step();
+            ChargeJobTests.Remove(listener);
         }
 
         [Fact]
@@ -149,8 +144,7 @@ namespace VLabGeneralAbility.Tests
             {
                 clock.SpeedRate = 1;
                 Lab.Settings.SetValue("SuoFangBiLi", 1f);
-                Object.Destroy(particles);
-                Lab.Step();
+                ChargeJobTests.Remove(particles.transform);
             }
         }
 
@@ -158,15 +152,7 @@ namespace VLabGeneralAbility.Tests
         public void PlatformCheckReadsTheApplicationType()
         {
             Assert.False(PlatformUtl.IsPSVR());
-            Common.ApplicationType = ApplicationType.PSVR;
-            try
-            {
-                Assert.True(PlatformUtl.IsPSVR());
-            }
-            finally
-            {
-                Common.ApplicationType = ApplicationType.PC;
-            }
+            Lab.OnPsvr(() => Assert.True(PlatformUtl.IsPSVR()));
         }
     }
 }

@@ -88,8 +88,7 @@ namespace VLabGeneralAbility.Tests
             Assert.True(controller.GetIsPlaying());
             controller.Stop();
             Assert.True(controller.GetIsStopped());
-            Object.Destroy(particles);
-            Lab.Step();
+            ChargeJobTests.Remove(particles.transform);
         }
     }
 }

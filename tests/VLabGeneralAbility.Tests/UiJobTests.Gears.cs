@@ -27,6 +27,8 @@ namespace VLabGeneralAbility.Tests
             return map;
         }
 
+        internal static readonly Dictionary<string, object> TwoGears = Gears(("档1", new Vector3(0, 0, 90)), ("档2", Vector3.zero));
+
         internal static Transform GearList(GameObject lab) => lab.transform.Find("Scroller/GearSelectItem(Clone)");
 
         internal static GameObject GearCell(GameObject lab, int cell) => GearList(lab).Find("Canvas/ScrollView/Container/Cell " + cell).gameObject;
@@ -49,7 +51,7 @@ namespace VLabGeneralAbility.Tests
         {
             GameObject lab = GearPart("gear-dial", 920);
             var dial = lab.AddComponent<UIGearSelectCtrl>();
-            dial.InitPath("UI", "Scroller", "Part", 0, -90, 90, Gears(("档1", new Vector3(0, 0, 90)), ("档2", Vector3.zero)));
+            dial.InitPath("UI", "Scroller", "Part", 0, -90, 90, TwoGears);
             var chosen = new List<Vector3>();
             var events = new List<string>();
             dial.SetUIGearSelectCallback(chosen.Add);

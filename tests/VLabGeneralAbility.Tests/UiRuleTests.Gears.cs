@@ -1,21 +1,17 @@
 using System.Collections.Generic;
-using Autofac;
 using EnhancedUI.EnhancedScroller;
-using RalvoRo.LabFramework;
-using RalvoRo.LabFramework.Device;
 using SRInputInteractiveLib;
 using SRInputPerformanceLib;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static VLabGeneralAbility.Tests.UiJobTests;
 
 namespace VLabGeneralAbility.Tests
 {
     public partial class UiRuleTests
     {
-        static readonly Dictionary<string, object> TwoGears = UiJobTests.Gears(("档1", new Vector3(0, 0, 90)), ("档2", Vector3.zero));
-
         [Fact]
         public void GearListsRefuseAnEmptyPathABadAxisAndAReversedRange()
         {
@@ -147,18 +143,12 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void OnPsvrAGearPartGetsNoListAndTheDialTurnsOnlyInItsRange()
         {
-            var common = DependencyInjection.Container.Resolve<IVLabCommon>();
             GameObject lab = UiJobTests.GearPart("gear-psvr", 930);
-            common.ApplicationType = ApplicationType.PSVR;
-            try
+            Lab.OnPsvr(() =>
             {
                 lab.AddComponent<UIGearSelectCtrl>().InitPath("UI", "Scroller", "Part", 0, -90, 90, TwoGears);
                 lab.AddComponent<UIGearSliderCtrl>().InitPath("UI", "Scroller", "Part", 0, 0, 1, TwoGears);
-            }
-            finally
-            {
-                common.ApplicationType = ApplicationType.PC;
-            }
+            });
             Transform part = lab.transform.Find("Part");
             Assert.Equal(0, lab.transform.Find("UI").childCount + lab.transform.Find("Scroller").childCount);
             Assert.Null(part.GetComponent<SRClickPerformance>());
