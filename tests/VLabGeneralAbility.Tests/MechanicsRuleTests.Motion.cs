@@ -128,6 +128,19 @@ namespace VLabGeneralAbility.Tests
         }
 
         [Fact]
+        public void AColourTweenTintsEveryRendererUnderTheObject()
+        {
+            var rig = new GameObject("tintRig");
+            GameObject a = ChargeJobTests.Child(rig, "A"), b = ChargeJobTests.Child(a, "B");
+            var renderers = new[] { a.AddComponent<MeshRenderer>(), b.AddComponent<MeshRenderer>() };
+            foreach (var r in renderers) r.material = new Material(Shader.Find("Standard"));
+            rig.AddComponent<AbilityITween>().ColorTo(a, new ArrayList { "color", "time" }, new ArrayList { Color.red, 0.1f });
+            Lab.Step(10);
+            foreach (var r in renderers) Assert.Equal(Color.red, r.material.color);
+            ChargeJobTests.Remove(rig.transform);
+        }
+
+        [Fact]
         public void TweenCallbacksRunOnceEachAndAStepWithoutATweenIsLogged()
         {
             var rig = new GameObject("tweenRig");
