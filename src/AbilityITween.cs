@@ -49,10 +49,11 @@ namespace VLabGeneralAbility
         /// </summary>
         List<bool> itweenpauseList = new List<bool>();
         /// <summary>
-        /// Holds the callback ids handed out by GetHashtable, one ArrayList per call. RemoveData
+        /// Holds the callback ids handed out by GetHashtable, one ArrayList per tracked tween. RemoveData
         /// uses them to drop those callbacks from the helper components.
         /// </summary>
         List<ArrayList> ActionList = new List<ArrayList>();
+        ArrayList lastActionId = new ArrayList();
 
         /// <summary>
         /// path is relative to this object's transform. If no child matches, Find returns null and
@@ -477,8 +478,8 @@ namespace VLabGeneralAbility
                     itwees.Add(haskey[i].ToString(), hasvalue[i]);
                 }
             }
-            // An entry is stored even when no callback keys were given; it is then an empty list.
-            ActionList.Add(actionId);
+            // The ids are kept for GetLastITween; the list is empty when no callback keys were given.
+            lastActionId = actionId;
             return itwees;
         }
 
@@ -505,6 +506,7 @@ namespace VLabGeneralAbility
         IEnumerator GetLastITween(GameObject obj)
         {
             iTween[] itlist = obj.GetComponents<iTween>();
+            ArrayList actionId = lastActionId;
             yield return null;
             if (itlist.Length != 0)
             {
@@ -514,6 +516,7 @@ namespace VLabGeneralAbility
                 itweentimeList.Add(itlist[itlist.Length - 1].time);
                 itweenpauseList.Add(itlist[itlist.Length - 1].isPaused);
                 objList.Add(obj);
+                ActionList.Add(actionId);
             }
             else
             {

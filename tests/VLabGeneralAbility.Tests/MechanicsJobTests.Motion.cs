@@ -58,6 +58,13 @@ namespace VLabGeneralAbility.Tests
                 Lab.Step(25);
                 Assert.True(arrived);
                 Lab.Near(new Vector3(761, 0, 0), child.transform.position);
+
+                // A tween the rig does not follow keeps its callback when a followed one ends.
+                bool tinted = false;
+                tweens.ColorTo(child, new ArrayList { "color", "time", "oncomplete" }, new ArrayList { Color.red, 0.5f, (Action)(() => tinted = true) });
+                tweens.MoveTo("Child", new ArrayList { "position", "time" }, new ArrayList { new Vector3(760, 0, 0), 0.1f });
+                Lab.Step(30);
+                Assert.True(tinted);
             }
             finally
             {
