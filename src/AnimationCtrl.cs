@@ -27,6 +27,7 @@ namespace VLabGeneralAbility
 
         private float _curspeed = 1.0f;
         private float _prespeed = 0.0f;
+        private bool _suspended = false;
         private Animation anim;
         private IRunningStateControl runningStateControl;
 
@@ -125,6 +126,7 @@ namespace VLabGeneralAbility
             }
             else{
                 actions[clipName][time] = action;
+                return;
             }
             
             // clip is null when clipName is not on this Animation, so this line throws. The
@@ -162,6 +164,12 @@ namespace VLabGeneralAbility
                     {
                         anim[kvp.Key].speed = 0f;
                     }
+                    _suspended = true;
+                }
+                else if (_suspended)
+                {
+                    _suspended = false;
+                    _prespeed = float.NaN;
                 }
 
                 _curspeed = runningStateControl.SpeedRate;

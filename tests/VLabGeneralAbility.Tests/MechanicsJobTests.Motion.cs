@@ -65,6 +65,13 @@ namespace VLabGeneralAbility.Tests
                 tweens.MoveTo("Child", new ArrayList { "position", "time" }, new ArrayList { new Vector3(760, 0, 0), 0.1f });
                 Lab.Step(30);
                 Assert.True(tinted);
+
+                clock.RunState = RunningState.RUNNING_STATE_SUSPENDED;
+                Lab.Step();
+                Assert.Equal(0f, door["Open"].speed);
+                clock.RunState = RunningState.Simulation;
+                Lab.Step();
+                Assert.Equal(2f, door["Open"].speed);
             }
             finally
             {
