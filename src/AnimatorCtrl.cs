@@ -157,6 +157,7 @@ namespace VLabGeneralAbility
                     else
                     {
                         actions[clipName][time] =  action;
+                        return;
                     }
 
                     clips[inner].AddEvent(ae);
