@@ -116,18 +116,34 @@ namespace VLabGeneralAbility
         /// </summary>
         public virtual void ChangeStyle(string _name)
         {
+            if (isEnter)
+            {
+                CursorStyleManager.Instance.RemoveInstanceId(enterCursorStyleID, GetInstanceID());
+            }
             enterCursorStyleName = _name;
 
             // Throws if the name is not registered in CursorTypeDic.
             enterCursorStyleID = CursorStyleManager.Instance.CursorTypeDic[enterCursorStyleName];
+            if (isEnter)
+            {
+                CursorStyleManager.Instance.AddInstanceId(enterCursorStyleID, GetInstanceID());
+            }
         }
 
         public virtual void ChangeStyle(int _id)
         {
+            if (isEnter)
+            {
+                CursorStyleManager.Instance.RemoveInstanceId(enterCursorStyleID, GetInstanceID());
+            }
             enterCursorStyleID = _id;
 
             // Throws if the ID is not registered in CursorStyleDic.
             enterCursorStyleName = CursorStyleManager.Instance.CursorStyleDic[_id].name;
+            if (isEnter)
+            {
+                CursorStyleManager.Instance.AddInstanceId(enterCursorStyleID, GetInstanceID());
+            }
         }
 
         public int GetID()
