@@ -144,9 +144,9 @@ namespace VLabGeneralAbility
                 {
                     _sampleVoice.Clear();
                     count = 0;
-                    // Callbacks run while iterating _queue; a callback that adds or removes nodes
-                    // makes the enumeration throw.
-                    foreach (var item in _queue)
+                    // Callbacks run over a snapshot of _queue, so a callback may add or remove
+                    // nodes.
+                    foreach (var item in _queue.ToArray())
                     {
                         item.cb.Invoke();
                     }

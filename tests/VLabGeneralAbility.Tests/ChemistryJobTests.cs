@@ -293,7 +293,10 @@ namespace VLabGeneralAbility.Tests
             var eye = Lab.MainCamera();
             Microphone.Connect("mic", true);
             int blown = 0;
+            BlowData once = null;
+            once = new BlowData { cb = () => BlowCtrl.Instance.RemoveFromQueue(once) };
             var blow = new BlowData { cb = () => blown++ };
+            BlowCtrl.Instance.AddToQueue(once);
             BlowCtrl.Instance.AddToQueue(blow);
             try
             {
