@@ -33,7 +33,7 @@ namespace VLabGeneralAbility
 			{
 				mat *= Matrix4x4.Scale(new Vector3(1, -1, 1));
 			}
-			if (!leftRightFlip)
+			if (leftRightFlip)
 			{
 				mat *= Matrix4x4.Scale(new Vector3(-1, 1, 1));
 			}
@@ -44,12 +44,21 @@ namespace VLabGeneralAbility
 		{
 			// A negative scale reverses triangle winding, so culling is inverted only for this
 			// camera.
-			GL.invertCulling = true;
+			GL.invertCulling = upDownFlip != leftRightFlip;
 		}
 
 		void OnPostRender()
 		{
 			GL.invertCulling = false;
+		}
+
+		void OnEnable()
+		{
+			Camera camera = gameObject.GetComponent<Camera>();
+			if (camera)
+			{
+				FlipCamera(camera);
+			}
 		}
 
 		void OnDisable()

@@ -89,7 +89,7 @@ namespace VLabGeneralAbility.Tests
             int quiet = ExceptionsInAFrame();
             var bare = new GameObject("bare").AddComponent<CameraFlip>();
             Assert.Equal(quiet, ExceptionsInAFrame());
-            Assert.Equal(plain * Matrix4x4.Scale(new Vector3(1, -1, 1)) * Matrix4x4.Scale(new Vector3(-1, 1, 1)), camera.projectionMatrix);
+            Assert.Equal(plain * Matrix4x4.Scale(new Vector3(1, -1, 1)), camera.projectionMatrix);
             flip.enabled = false;
             Assert.Equal(plain, camera.projectionMatrix);
             // OnDisable, which destroying runs, resets the camera it expects to find.
