@@ -147,9 +147,9 @@ namespace VLabGeneralAbility
         /// <returns></returns>
         public static float ChargeQuantityToVoltage(float chargeQuantity, float capacitance = 0.00000001f)
         {
-            // Uses a 1e-6 factor, not CHARGE_QUANTITY_UNIT, so it is not the inverse of
+            // Uses CHARGE_QUANTITY_UNIT, so it is the inverse of
             // VoltageToChargeQuantity; a zero capacitance yields infinity or NaN.
-            return chargeQuantity * 0.000001f / capacitance;
+            return chargeQuantity * CHARGE_QUANTITY_UNIT / capacitance;
         }
 
         /// <summary>
