@@ -55,8 +55,10 @@ public class ChargeEffectGenerator {
 
                 // Totals are summed in the same order as the controllers so each controller's
                 // share in Play matches its setting.
-                closerTotalChargeCount += closerChargeEffectSettings[i].maxChargeCount;
-                closerTotalChargeCountForInduction += closerChargeEffectSettings[i].maxChargeCountForInduction;
+                if (closerChargeEffectSettings[i] != null) {
+                    closerTotalChargeCount += closerChargeEffectSettings[i].maxChargeCount;
+                    closerTotalChargeCountForInduction += closerChargeEffectSettings[i].maxChargeCountForInduction;
+                }
             }
         }
 
@@ -71,8 +73,10 @@ public class ChargeEffectGenerator {
                 this.furtherChargeControllers[i] = 
                     GenerateChargeEffectController(furtherChargeEffectSettings[i]);
 
-                furtherTotalChargeCount += furtherChargeEffectSettings[i].maxChargeCount;
-                furtherTotalChargeCountForInduction += furtherChargeEffectSettings[i].maxChargeCountForInduction;
+                if (furtherChargeEffectSettings[i] != null) {
+                    furtherTotalChargeCount += furtherChargeEffectSettings[i].maxChargeCount;
+                    furtherTotalChargeCountForInduction += furtherChargeEffectSettings[i].maxChargeCountForInduction;
+                }
             }
         }
 
@@ -166,12 +170,15 @@ public class ChargeEffectGenerator {
         // With one controller the whole count goes to it, and it is played in electrostatic mode
         // even when isInductionCharge is true.
         if (cecs.Length == 1) {
-            cecs[0].Play(chargeCount, false);
+            if (cecs[0] != null) {
+                cecs[0].Play(chargeCount, false);
+            }
             return;
         }
 
         int leftCount = chargeCount;
         for (int i = 0, length = cecs.Length ; i < length ;++i) {
+            if (cecs[i] == null) continue;
             if (i != length -1 ) {
                 float percent = (float)(isInductionCharge ? cecs[i].EffectSetting.maxChargeCountForInduction : cecs[i].EffectSetting.maxChargeCount) / total;
                 int cc = (int)(percent * chargeCount);
