@@ -191,7 +191,7 @@ namespace VLabGeneralAbility
 
                 if (value == false)
                 {
-                    OnInductionCharge(0, Vector3.zero, true);
+                    ForceNotifyInductionCharge(0, Vector3.zero, true);
                 }
             }
         }
@@ -847,10 +847,13 @@ namespace VLabGeneralAbility
         {
             ClearAllTouchChargeTriggerableSets();
             ResetCalculateVars();
-            // Only this object's settings decide grounding here. The rest of the touching group is
-            // cleared through ResetCalculateChargeQuantity with zeros.
+            // When any member of the touching group is grounded, the whole group is cleared
+            // through ResetCalculateChargeQuantity with zeros.
             FindTouchedTriggerable(this);
-            ChargeDistributions();
+            if (Grounded || allTouchedTriggerables.Exists(t => t.Grounded))
+                ResetCalculateChargeQuantity(0, 0, 0, 0);
+            else
+                ChargeDistributions();
             ClearAllTouchChargeTriggerableSets();
         }
 

@@ -108,6 +108,8 @@ namespace VLabGeneralAbility.Tests
             a.Enable_CTC_Grounded(ia, true);
             Assert.Equal(0f, a.GetChargeQuantity());
             Assert.Equal(0f, b.GetChargeQuantity());
+            b.touchChargeTriggerables[0].SetChargeQuantity(3f);
+            Assert.Equal(0f, a.GetChargeQuantity() + b.GetChargeQuantity());
             Remove(a, b);
         }
 

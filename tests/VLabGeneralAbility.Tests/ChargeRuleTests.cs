@@ -257,7 +257,7 @@ namespace VLabGeneralAbility.Tests
             Assert.Equal(3f, part.InductionChargeQuantity);
             plate.Enable_CTC_BeInductByOthers(0, false);
             part.OnInductionCharge(4f, Vector3.one);
-            Assert.Equal(new[] { 2f }, reported);
+            Assert.Equal(new[] { 2f, 0f }, reported);
 
             var bare = new GameObject("bare").AddComponent<ConductorChargeComponent>();
             Child(bare.gameObject, "Part");
