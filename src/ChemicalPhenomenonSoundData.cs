@@ -69,7 +69,7 @@ public class ChemicalPhenomenonSoundData : IChemicalPhenomenonSoundDataRead,IChe
         string sql = "Replace into TbSound (ResID, Path, TypeName, Data) values (@resId, @path, @typename, @data)";
         SqliteParameter[]  param = new SqliteParameter[] {
             new SqliteParameter("@resId", DbType.String),
-            new SqliteParameter("@path", DbType.Single),
+            new SqliteParameter("@path", DbType.String),
             new SqliteParameter("@typename", DbType.String),
             new SqliteParameter("@data", DbType.String),
         };
