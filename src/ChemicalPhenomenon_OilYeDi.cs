@@ -56,5 +56,11 @@ namespace VLabGeneralAbility
         {
             _sys.SetMaskScaleValue(maskScale);
         }
+        public override void OnDestroy()
+        {
+            base.OnDestroy();
+            if (null != OilObj) GameObject.Destroy(OilObj);
+            if (null != _bubbleMat) GameObject.Destroy(_bubbleMat);
+        }
     }
 }
