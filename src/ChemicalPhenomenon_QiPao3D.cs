@@ -139,7 +139,7 @@ namespace VLabGeneralAbility
             else if (value.Equals("Middle") || value.Equals("Middle")) qipaoCounts = 150;
             else if (value.Equals("Little") || value.Equals("Week")) qipaoCounts = 80;
             else qipaoCounts = int.Parse(value);
-            _sys.qipaoCounts = qipaoCounts;
+            if (_sys != null) _sys.qipaoCounts = qipaoCounts;
             if (_initFlag) {
                 SetContainerRippleStrength(0.05f);
                 _sys.DestroyUnnecessaryParticle();
