@@ -19,7 +19,7 @@ namespace VLabGeneralAbility
         public List<Component> removeCom = new List<Component>();
         private static object lockList = new object();
         /// <summary>
-        /// Maps each touching ColInfo to the last frame it was seen in a trigger callback.
+        /// Maps each touching ColInfo to the last physics step it was seen in a trigger callback.
         /// </summary>
         private Dictionary<ColInfo, int> list = new Dictionary<ColInfo, int>();
         private List<ColInfo> remove = new List<ColInfo>();
@@ -118,7 +118,7 @@ namespace VLabGeneralAbility
             // Enter fires only for a new contact; a repeat enter while still listed is ignored.
             if (!(list.ContainsKey(col)))
             {
-                list.Add(col, Time.frameCount);
+                list.Add(col, _CurrentFrameCount);
                 OnEnter?.Invoke(col.EntityID, col.Path, Path);
                 col.OnEnter?.Invoke(EntityID, Path, col.Path);
                 // A single exit-watching coroutine runs per toucher while contacts exist.
@@ -190,6 +190,11 @@ namespace VLabGeneralAbility
             list.Clear();
         }
 
+        void FixedUpdate()
+        {
+            _CurrentFrameCount++;
+        }
+
         void OnTriggerStay(Collider collision)
         {
             if (!(collision.CompareTag("GeneralAbilityContant")))
@@ -206,14 +211,14 @@ namespace VLabGeneralAbility
             {
                 // Refreshing the frame stamp keeps the contact alive; only contacts already
                 // entered get stay callbacks.
-                list[col] = Time.frameCount;
+                list[col] = _CurrentFrameCount;
                 OnStay?.Invoke(col.EntityID, col.Path, Path);
                 col.OnStay?.Invoke(EntityID, Path, col.Path);
             }
         }
 
         /// <summary>
-        /// Exit is inferred from silence: a contact not refreshed for more than 5 frames is treated
+        /// Exit is inferred from silence: a contact not refreshed for more than 5 physics steps is treated
         /// as ended. The loop stops itself when no contacts remain.
         /// </summary>
         IEnumerator CoDetectctExit()
@@ -224,7 +229,7 @@ namespace VLabGeneralAbility
                 remove.Clear();
                 foreach (ColInfo key in list.Keys)
                 {
-                    if ((Time.frameCount - list[key]) > 5)
+                    if ((_CurrentFrameCount - list[key]) > 5)
                     {
                         remove.Add(key);
                     }
