@@ -252,9 +252,9 @@ namespace VLabGeneralAbility
             m_imageProjBack = new GameObject("Back imageProj", typeof(Projector), typeof(ShadowClipper));
             m_imageProjBack.transform.parent = parent;
             m_imageProjBack.transform.position = parent.position;
-            // This is a fixed world rotation. The front projector instead copies the parent's
-            // rotation.
-            m_imageProjBack.transform.rotation = Quaternion.Euler(new Vector3(0, 180, 0));
+            // This rotation is relative to the parent. The front projector instead copies the
+            // parent's rotation.
+            m_imageProjBack.transform.localRotation = Quaternion.Euler(new Vector3(0, 180, 0));
             m_imageProjBack.layer = LayerMask.NameToLayer("LabObject");
 
             Projector proj = m_imageProjFront.GetComponent<Projector>();
@@ -423,7 +423,7 @@ namespace VLabGeneralAbility
                 {
                     rend = _goLaZhu.GetComponentInChildren<Renderer>();
                 }
-                if (!rend)
+                if (!_goLaZhu || !rend)
                 {
                     // Returning here also skips the blur update below.
                     return;
