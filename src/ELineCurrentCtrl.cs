@@ -25,6 +25,8 @@ namespace VLabGeneralAbility
 
         bool _onoff = false;
 
+        bool _listenerAdded = false;
+
         float _scale=1;
         public float Speed {
             get {
@@ -61,8 +63,13 @@ namespace VLabGeneralAbility
         /// </summary>
         private void InitSwitchListener()
         {
+            if (_listenerAdded)
+            {
+                return;
+            }
             IGlobalSetting globalSetting = Autofac.DependencyInjection.Container.Resolve<IGlobalSetting>();
             globalSetting.AddListener("XianShiDaoXianDianLiu", XSDXDLSystemSettingListener);
+            _listenerAdded = true;
         }
         /// <summary>
         /// 设置显示/不显示导线电流方向
@@ -70,6 +77,10 @@ namespace VLabGeneralAbility
         /// <param name="obj"></param>
         private  void XSDXDLSystemSettingListener(object obj)
         {
+            if (this == null)
+            {
+                return;
+            }
             //获取主开关状态
             bool val = (bool)obj;
             ONOFF = val;
