@@ -357,6 +357,14 @@ namespace VLabGeneralAbility
                         float lerpValue = (dis - (NowDis - distance)) / dis;
                         Vector3 pos = data[i][j - 1] + (data[i][j] - data[i][j - 1]) * lerpValue;
                         NowDis -= distance;
+                        if (t >= lineList[line].Count)
+                        {
+                            var extra = GetLineRenderer("arrow", line.transform, arrowStartWidth, arrowEndWidth, arrowTex);
+                            extra.SetVertexCount(2);
+                            extra.SetPositions(new Vector3[] { new Vector3(0, 0, 0), new Vector3(0, 0, arrowEndWidth) });
+                            extra.useWorldSpace = false;
+                            lineList[line].Add(extra);
+                        }
                         LineRenderer arrow = lineList[line][t];
                         // Arrows are placed in world space before the points are converted below,
                         // so this must come first.
