@@ -16,6 +16,8 @@ namespace VLabGeneralAbility
         /// 摩擦
         /// </summary>
         private Vector3 preVection;
+        //每个摩擦对象上一次采样的位置
+        private Dictionary<FrictionInfo, Vector3> preVectionList = new Dictionary<FrictionInfo, Vector3>();
         //开始摩擦
         private Action<ulong, string, string> OnBenginFriction;
         //摩擦
@@ -145,9 +147,9 @@ namespace VLabGeneralAbility
                 {
                     StartCoroutine(CoDetectctExit());
                 }
-                // preVection is shared by all partners, so with several partners each check moves
-                // it for the others.
+                // Each partner keeps its own previous sample position.
                 preVection = transform.position;
+                preVectionList.Add(col, transform.position);
             }
         }
         /// <summary>
@@ -197,7 +199,7 @@ namespace VLabGeneralAbility
                 {
                     prelist[col] = list[col];
                     //静止为运动停止
-                    if (Vector3.Distance(preVection, transform.position) == 0)
+                    if (Vector3.Distance(preVectionList[col], transform.position) == 0)
                     {
                         //静止为运动停止
                         frictionCount[col] = 0;
@@ -211,7 +213,7 @@ namespace VLabGeneralAbility
                         }
                     }
                     //如果当前移动方向与上次相反,那么就计数摩擦
-                    Vector3 vection = transform.position - preVection;
+                    Vector3 vection = transform.position - preVectionList[col];
                     // At the first sample dict holds Vector3.zero. Vector3.Angle with a zero
                     // vector returns 0, so that sample never counts as a reversal.
                     if (Vector3.Angle(vection, dict[col]) > 90)
@@ -250,8 +252,8 @@ namespace VLabGeneralAbility
 
                     }
                     //记录本次移动向量
-                    dict[col] = transform.position - preVection;
-                    preVection = transform.position;
+                    dict[col] = transform.position - preVectionList[col];
+                    preVectionList[col] = transform.position;
                 }
             }
         }
@@ -359,6 +361,7 @@ namespace VLabGeneralAbility
                     //开始摩擦物体列表中移除
                     if (list.ContainsKey(remove[i])) list.Remove(remove[i]);
                     if (prelist.ContainsKey(remove[i])) prelist.Remove(remove[i]);
+                    if (preVectionList.ContainsKey(remove[i])) preVectionList.Remove(remove[i]);
                     if (action.ContainsKey(remove[i]))
                     {
                         //如果摩擦状态还在摩擦，那么摩擦突然结束了
