@@ -195,19 +195,18 @@ namespace VLabGeneralAbility.GL_Line
 		/// </summary>
 		void DrawLine(CircuitInput _ci)
 		{
-			// Both arrays must be empty to skip; if only one is empty, indexing element 0 below
-			// throws.
+			// Either array being empty skips the trace, since element 0 of both is read below.
 			if (_ci.x_Voltage.Length == 0
-				&& _ci.y_Voltage.Length == 0)
+				|| _ci.y_Voltage.Length == 0)
 				return;
 			// Brightness scales only the alpha, which the SrcAlpha blend in the material turns
 			// into fading.
 			GL.Color(color * new Vector4(1, 1, 1, Brightness));
 			Vector3 oldPos = new Vector3((float)_ci.x_Voltage[0], (float)_ci.y_Voltage[0], 0);
 			Vector3 oldEnhancePos = Operation(oldPos);
-			// The loop runs to array_Size, not the array lengths, so array_Size must not exceed
-			// either array.
-			for (int i = 0; i != _ci.array_Size; i++)
+			// The loop runs to array_Size, capped at the length of the shorter array.
+			int count = Math.Min(_ci.array_Size, Math.Min(_ci.x_Voltage.Length, _ci.y_Voltage.Length));
+			for (int i = 0; i < count; i++)
 			{
 				Vector3 newPos = new Vector3((float)_ci.x_Voltage[i], (float)_ci.y_Voltage[i], 0);
 				Vector3 newEnhancePos = Operation(newPos);
