@@ -113,7 +113,12 @@ public class GhostComponent : MonoBehaviour
 
         // Destroys the object at once rather than at the end of the frame, so the ghost is gone
         // before this returns.
+        var combinedMesh = ghostComponent.GetComponent<MeshFilter>().sharedMesh;
         DestroyImmediate(ghostComponent.gameObject);
+        if (combinedMesh != null)
+        {
+            DestroyImmediate(combinedMesh);
+        }
     }
 }
 }
