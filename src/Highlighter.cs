@@ -38,7 +38,7 @@ namespace VLabGeneralAbility
 
         /// <summary>
         /// Static, so once any camera is found with a renderer, no instance scans the cameras
-        /// again.
+        /// again while that renderer still exists.
         /// </summary>
         private static bool bHasHighlightingRenderer = false;
 
@@ -48,6 +48,7 @@ namespace VLabGeneralAbility
             // the VRTK outline.
             if (Application.platform != RuntimePlatform.WindowsPlayer && Application.platform != RuntimePlatform.WindowsEditor)
             {
+                mHighLighted = isOn;
                 VRTK_Highlight(isOn, color);
                 return;
             }
@@ -222,7 +223,8 @@ namespace VLabGeneralAbility
         {
             // Stays false if no camera renders the LabObject layer, so the cameras are scanned
             // again on the next call.
-            if (bHasHighlightingRenderer) return;
+            if (bHasHighlightingRenderer && FindObjectOfType<HighlightingRenderer>() != null) return;
+            bHasHighlightingRenderer = false;
 
             Camera[] cams = Camera.allCameras;
 
