@@ -16,6 +16,7 @@ namespace VLabGeneralAbility
     public class InteractiveRotate : MonoBehaviour, IInteractiveRotate
     {
         private int ObjId;
+        private int rotateObjId;
         private float currentAmount;
         private string strAxisKeyName;
         private bool isLimitAngle;
@@ -122,6 +123,7 @@ namespace VLabGeneralAbility
             // ObjId is written again by later CreatePerformance calls. After that, ObjId points to
             // the click or point-enter component, not the rotate one.
             SRPerformanceFacade.CreatePerformance<ISRRotateComponent>(element, "", out ObjId);
+            rotateObjId = ObjId;
             SRPerformanceFacade.GetPerformance<ISRRotateComponent>(ObjId).SetRotateAxies(rotateType);
             if (isLimitAngle)
             {
@@ -207,17 +209,18 @@ namespace VLabGeneralAbility
 
         private void RemoveInput()
         {
-            SRPerformanceFacade.DelPerformance<ISRRotateComponent>(ObjId);
+            SRPerformanceFacade.DelPerformance<ISRRotateComponent>(rotateObjId);
             SRPerformanceFacade.DelPerformance<ISRPointEnterComponent>(ObjId);
             SRPerformanceFacade.DelPerformance<ISRClickComponent>(ObjId);
         }
 
         public void SetInteractiveEnable(bool enable)
         {
-            // This uses the current ObjId for both components. See the note on ObjId reuse in
+            // The rotate component uses its own stored id. See the note on ObjId reuse in
             // RegisterInput.
-            SRPerformanceFacade.GetPerformance<ISRRotateComponent>(ObjId).SetEnableCtrl(enable);
-            SRPerformanceFacade.GetPerformance<ISRClickComponent>(ObjId).SetEnableCtrl(enable);
+            SRPerformanceFacade.GetPerformance<ISRRotateComponent>(rotateObjId).SetEnableCtrl(enable);
+            if (!PlatformUtl.IsPSVR())
+                SRPerformanceFacade.GetPerformance<ISRClickComponent>(ObjId).SetEnableCtrl(enable);
         }
 
         IEnumerator ShowTipsMotion()
@@ -314,7 +317,7 @@ namespace VLabGeneralAbility
         /// </summary>
         public void ChangeInputRotateOffset(float anlge)
         {
-            SRPerformanceFacade.GetPerformance<ISRRotateComponent>(ObjId).SetRotateOffset(anlge);
+            SRPerformanceFacade.GetPerformance<ISRRotateComponent>(rotateObjId).SetRotateOffset(anlge);
         }
         public void Remove()
         {
