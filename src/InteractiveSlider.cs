@@ -148,9 +148,8 @@ namespace VLabGeneralAbility
                     transform.localPosition += new Vector3(0, 0, value * AmountValue);
                     break;
             }
-            // currentAount keeps the sign of the flipped value, so with a reversed range it moves
-            // the opposite way from the bar.
-            currentAount += value;
+            // currentAount follows the bar's change in progress, not the sign of the flipped value.
+            currentAount += (EndValue < StartValue) ? -value : value;
         }
 
         public void EndDrag()
