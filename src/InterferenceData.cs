@@ -165,6 +165,7 @@ namespace VLabGeneralAbility
 
         public void SetSourceWidth(float width)
         {
+            if (wave == null) return;
             wave.SetFloat("diffraction_waveLenght", width);
         }
 
