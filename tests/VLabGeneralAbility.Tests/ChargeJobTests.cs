@@ -167,7 +167,7 @@ namespace VLabGeneralAbility.Tests
             Assert.Equal(3f, role.GetTotalTransferableChargeQuantity(whole));
             Assert.Equal(0f, role.GetTotalEffectForInductionChargeQuantity(door));
             role.SetChargeQuantity(door, 3f);
-            Assert.Equal(6f, door.ChargeQuantity);
+            Assert.Equal(3f, door.ChargeQuantity);
             role.SetChargeQuantity(whole, 3f);
             Assert.Equal(3f, whole.ChargeQuantity);
             Assert.IsType<SimpleChargeTransferRole>(ConcreteTransferRole.GetTransferRole(cage, 12345));
