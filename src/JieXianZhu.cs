@@ -61,7 +61,7 @@ public class JieXianZhu : MonoBehaviour
                 _bIsShowWireColling = value;
 				// The binding-post object is shown only when this flag and a linked wire head are
 				// both present.
-				ShowLeapBingdingEffect(value);
+				ShowLeapBingdingEffect(HaveLineHead);
 			}
         }
     }
