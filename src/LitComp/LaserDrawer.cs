@@ -146,9 +146,9 @@ namespace VLabGeneralAbility.LitComp
                 usedLineIds.Add(index);
             }
             //对新对象初始化显示
-            line.material = LaserLineMat;
+            line.sharedMaterial = LaserLineMat;
             // The laser colour's own alpha is replaced by the line's alpha, not multiplied by it.
-            line.material.color = new Color(laserLit.LaserColor.r, laserLit.LaserColor.g, laserLit.LaserColor.b, _lineInfo.m_Alpha);
+            SetRendererColor(line, new Color(laserLit.LaserColor.r, laserLit.LaserColor.g, laserLit.LaserColor.b, _lineInfo.m_Alpha));
             line.transform.SetParent(parent);
             return line;
         }
@@ -183,8 +183,8 @@ namespace VLabGeneralAbility.LitComp
                 dottedLineCache.Add(line);
             }
             //对新对象初始化显示
-            line.material = NormalLineMat;
-            line.material.color = laserLit.NormalColor;
+            line.sharedMaterial = NormalLineMat;
+            SetRendererColor(line, laserLit.NormalColor);
             line.transform.SetParent(parent);
  
             return line;
@@ -224,8 +224,8 @@ namespace VLabGeneralAbility.LitComp
                 circlesCache.Add(circle);
             }
             //对新对象初始化显示
-            circle.material = CircleMat;
-            circle.material.color = laserLit.AngleColor;
+            circle.sharedMaterial = CircleMat;
+            SetRendererColor(circle, laserLit.AngleColor);
             circle.transform.SetParent(parent);
             // cal also places the angle label; when it fails, the circle goes back to the pool and
             // null is returned.
@@ -299,6 +299,14 @@ namespace VLabGeneralAbility.LitComp
             }
         }
         
+
+        private void SetRendererColor(Renderer _renderer, Color _color)
+        {
+            MaterialPropertyBlock block = new MaterialPropertyBlock();
+            _renderer.GetPropertyBlock(block);
+            block.SetColor("_Color", _color);
+            _renderer.SetPropertyBlock(block);
+        }
 
         /// <summary>
         /// 重置数据
