@@ -65,7 +65,7 @@ namespace VLabGeneralAbility.LitComp
         private float GetParentPolarizerAlpha(LitEngine _litEngine, LitEngine.CustomRay _cray)
         {
             if (_cray.m_parent == -1)
-                return 1;
+                return a;
             var obj = _litEngine.GetRaysDic[_cray.m_parent].m_relitObj;
             if (obj != null && obj is PolarizerObj)
             {
