@@ -69,10 +69,11 @@ namespace VLabGeneralAbility.LitComp
                 usedLineIds.Add(index);
             }
             //对新对象初始化显示
-            line.material = SingleColorMat;
+            if (line.sharedMaterial == null)
+                line.sharedMaterial = new Material(SingleColorMat);
             // Unlike the laser, the colour's alpha is multiplied by the line alpha, for example
             // 0.8 × 0.5 = 0.4.
-            line.material.color = new Color(singleLit.LitColor.r, singleLit.LitColor.g, singleLit.LitColor.b, singleLit.LitColor.a*_lineInfo.m_Alpha);
+            line.sharedMaterial.color = new Color(singleLit.LitColor.r, singleLit.LitColor.g, singleLit.LitColor.b, singleLit.LitColor.a*_lineInfo.m_Alpha);
             line.transform.SetParent(parent);
 
             // Walks every child of the parent after each new line is attached. The last child gets
