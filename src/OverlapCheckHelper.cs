@@ -64,16 +64,21 @@ namespace VLabGeneralAbility
     public class OverlapBoxChecker : BaseOverlapChecker
     {
         private Vector3 _halfExtents;
+        private Vector3 _center;
 
         public OverlapBoxChecker(Transform centerTransform, int layerMask, Vector3 halfExtents) : base(centerTransform, layerMask) {
             _halfExtents = halfExtents;
+        }
+
+        public OverlapBoxChecker(Transform centerTransform, int layerMask, Vector3 halfExtents, Vector3 center) : this(centerTransform, layerMask, halfExtents) {
+            _center = center;
         }
 
         public override Collider[] Overlap(float viewRatio = 1, Vector3 viewPosition = default(Vector3))
         {
             // A viewRatio other than 1 switches to a scaled check around viewPosition; otherwise
             // the live transform is used. The default viewPosition is the origin.
-            var position = Mathf.Abs(viewRatio - 1f) > ViewRatioThreshold ? viewPosition : centerTransform.position;
+            var position = Mathf.Abs(viewRatio - 1f) > ViewRatioThreshold ? viewPosition : centerTransform.TransformPoint(_center);
             // Half-extents: scaled by extendTimes, padded by extendSize, then scaled by viewRatio.
             // Example: (0.5,0.5,0.5) with times 2, size 0.1 and ratio 1 gives 1.1 on each axis.
             return Physics.OverlapBox(position, (_halfExtents * extendTimes + new Vector3(extendSize, extendSize, extendSize)) * viewRatio, centerTransform.rotation, layerMask);
@@ -81,7 +86,7 @@ namespace VLabGeneralAbility
 
         public override int OverlapNonAlloc(Collider[] results, float viewRatio = 1, Vector3 viewPosition = default(Vector3))
         {
-            var position = Mathf.Abs(viewRatio - 1f) > ViewRatioThreshold ? viewPosition : centerTransform.position;
+            var position = Mathf.Abs(viewRatio - 1f) > ViewRatioThreshold ? viewPosition : centerTransform.TransformPoint(_center);
             // Writes at most results.Length hits and returns the count. Extra overlaps are
             // dropped.
             return Physics.OverlapBoxNonAlloc(position, (_halfExtents * extendTimes + new Vector3(extendSize, extendSize, extendSize)) * viewRatio, results, centerTransform.rotation, layerMask);
@@ -90,7 +95,7 @@ namespace VLabGeneralAbility
         public override bool Cast(out RaycastHit hit, Vector3 direction, float maxDistance)
         {
             // Casts ignore extendSize, extendTimes and viewRatio and always use the raw size.
-            return Physics.BoxCast(centerTransform.position, _halfExtents, direction, out hit, centerTransform.rotation, maxDistance, layerMask);
+            return Physics.BoxCast(centerTransform.TransformPoint(_center), _halfExtents, direction, out hit, centerTransform.rotation, maxDistance, layerMask);
         }
     }
 
@@ -212,7 +217,8 @@ namespace VLabGeneralAbility
             {
                 var bc = collider as BoxCollider;
                 // Box size is a full size, while the physics query takes half-extents.
-                overlap = new OverlapBoxChecker(srcTrans, layerMask, bc.size * 0.5f);
+                var scale = srcTrans.lossyScale;
+                overlap = new OverlapBoxChecker(srcTrans, layerMask, Vector3.Scale(bc.size * 0.5f, new Vector3(Mathf.Abs(scale.x), Mathf.Abs(scale.y), Mathf.Abs(scale.z))), bc.center);
 
             }
             else if (collider is SphereCollider)
