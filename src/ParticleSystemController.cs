@@ -212,14 +212,14 @@ public class ParticleSystemController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Runs only while virtual time is on and the flag is raised. The step is Time.deltaTime, not
-    /// the deltaTime passed in by the running-state control.
+    /// Runs only while virtual time is on and the flag is raised. The step is the deltaTime passed
+    /// in by the running-state control.
     /// </summary>
     public void VirtualUpdate(float deltaTime)
     {
         if (UseVirtualTime && PlayFlag)
         {
-            m_particleSystem.Simulate(Time.deltaTime, true, false);
+            m_particleSystem.Simulate(deltaTime, true, false);
         }
     }
 
