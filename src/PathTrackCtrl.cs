@@ -442,6 +442,10 @@ namespace VLabGeneralAbility
                 _lr.SetPositions(_postList1.ToArray());
                 //如果轨迹过长，自动删除多余的
                 CheckLineAutoDelete(ref _postList1);
+                if (_rotateList1.Count > _postList1.Count)
+                {
+                    _rotateList1.RemoveAt(0);
+                }
             }
         }
         //Shadow采样
