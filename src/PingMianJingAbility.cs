@@ -151,6 +151,7 @@ namespace VLabGeneralAbility
         /// </summary>
         public void Refresh()
         {
+            if (!isActiveAndEnabled) return;
             RemoveQueue(queueNode);
             if (QNode == null)
             {
