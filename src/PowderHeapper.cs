@@ -170,10 +170,11 @@ namespace VLabGeneralAbility
 
 
             //突然加入物质，如果字典数量小于url贴图字典数量，清空字典
-            if (JDatas.Length < _PowderHeapDic.Count)
+            if (JDatas.Length < _PowderHeapDic.Count
+                || _PowderHeapDic.Keys.Any(key => !JDatas.Any(j => j["TexturePath"].AsString.ToString() == key)))
             {
-                // Fewer substances than stored paths means one was removed, so the map is rebuilt
-                // from this call's data.
+                // Fewer substances than stored paths, or a stored path no longer present, means one
+                // was removed or replaced, so the map is rebuilt from this call's data.
                 _PowderHeapDic.Clear();
             }
             //字典加入url，和数值
