@@ -281,11 +281,15 @@ namespace VLabGeneralAbility.Rope
                     // Does nothing if no body is attached. Otherwise the end link's collision is
                     // restored.
                     if (connectStartBody == null) return;
+                    startHook.Disconnect();
+                    connectStartBody.rigidBody.useGravity = true;
                     connectStartBody = null;
                     firstIndexRBody.GetComponent<Collider>().isTrigger = false;
                     break;
                 case 1:
                     if (connectEndBody == null) return;
+                    endHook.Disconnect();
+                    connectEndBody.rigidBody.useGravity = true;
                     connectEndBody = null;
                     lastIndexRBody.GetComponent<Collider>().isTrigger = false;
                     break;
