@@ -715,7 +715,12 @@ namespace VLabGeneralAbility
                     }
                     else if (Equip == EquipInput.StudentPower)
                     {
-                        if (XInput && !YInput)
+                        if (XInput && YInput)
+                        {
+                            xData = circuitManagerOsiData.XDataArray;
+                            yData = circuitManagerOsiData.YDataArray;
+                        }
+                        else if (XInput && !YInput)
                         {
                             xData = circuitManagerOsiData.XDataArray;
                             yData = null;

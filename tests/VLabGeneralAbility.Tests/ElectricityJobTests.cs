@@ -64,6 +64,14 @@ namespace VLabGeneralAbility.Tests
             Lab.Step();
             Assert.Empty(GL.lines);
             Assert.False(scope.IsInvoking("RepeatGetOsiData"));
+
+            // The supply on both ports with an outer X range draws the one voltage against the other.
+            scope.SetSaoMiaoFanWeiRotate(3);
+            scope.SetLinkStatus(2, true, true, true);
+            scope.PowerClickSwitch(true);
+            Lab.Step(7);
+            Assert.NotEmpty(GL.lines);
+            Assert.False(focus.gameObject.activeSelf);
             CircuitManager.singleton.RemoveOscilloscope("scope-a57");
             ChargeJobTests.Remove(scope);
         }
