@@ -14,6 +14,16 @@ namespace VLabGeneralAbility
 
         public override float GetTotalTransferableChargeQuantity(ChargeTriggerComponent tct)
         {
+            if (bcc.touchChargeTriggerables != null && bcc.touchChargeTriggerables.Count > 1)
+            {
+                float totalCharge = 0;
+                foreach (var chargeTriggerComponent in bcc.touchChargeTriggerables)
+                {
+                    totalCharge += chargeTriggerComponent.ChargeQuantity;
+                }
+
+                return totalCharge;
+            }
             return tct == null ?0: tct.ChargeQuantity;
         }
         public override float GetTotalEffectForInductionChargeQuantity(ChargeTriggerComponent tct)

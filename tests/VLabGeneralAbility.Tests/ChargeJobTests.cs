@@ -110,7 +110,22 @@ namespace VLabGeneralAbility.Tests
             Assert.Equal(0f, b.GetChargeQuantity());
             b.touchChargeTriggerables[0].SetChargeQuantity(3f);
             Assert.Equal(0f, a.GetChargeQuantity() + b.GetChargeQuantity());
-            Remove(a, b);
+
+            // A part shares the charge of its whole object, and the sum stays as it was.
+            var c = Charged<BaseChargeComponent>("c", new Vector3(12, 0, 3));
+            Touchable(Child(c.gameObject, "Tip"), 0.1f, true).transform.localPosition = new Vector3(0, 0, 1);
+            var d = Charged<BaseChargeComponent>("d", new Vector3(13, 0, 3));
+            c.LabObjType = d.LabObjType = 12345;
+            c.AddChargeTriggerComponent("Part");
+            c.AddChargeTriggerComponent("Tip");
+            d.AddChargeTriggerComponent("Part");
+            c.Set_CTC_ChargeQuantity(0, 1f);
+            c.Set_CTC_ChargeQuantity(1, 1f);
+            d.transform.position = new Vector3(12.05f, 0, 3);
+            Lab.Step();
+            Assert.Equal(1f, c.GetChargeQuantity());
+            Assert.Equal(1f, d.GetChargeQuantity());
+            Remove(a, b, c, d);
         }
 
         [Fact]
