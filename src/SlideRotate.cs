@@ -24,7 +24,7 @@ namespace VLabGeneralAbility
             Vector3 crossAxis = Vector3.Cross(tangentWorldNormal, camDirection);
             float dot = Vector3.Dot(crossAxis, diretion);
             float angle = dot * intensity;
-            transform.Rotate(Util.Math.Axis2Direction(normalAxisType), angle, Space.World);
+            transform.Rotate(tangentWorldNormal, angle, Space.World);
         }      
 
         Vector3 Vector2ToVector3(Vector2 point, float z)

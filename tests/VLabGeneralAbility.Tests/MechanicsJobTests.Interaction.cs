@@ -67,6 +67,12 @@ namespace VLabGeneralAbility.Tests
             ExecuteEvents.Execute(dial, new PointerEventData { position = new Vector2(1060, 540), delta = new Vector2(100, 0) }, ExecuteEvents.dragHandler);
             // Turned by -32.075 = the drag along x on the near plane (0.032) x the eye's distance (-10) x 100.
             Assert.Equal(327.925f, dial.transform.eulerAngles.y, 0.1f);
+            // A dial on a tilted panel turns about its own axis.
+            dial.transform.eulerAngles = new Vector3(30, 0, 0);
+            Vector3 axis = dial.transform.up;
+            ExecuteEvents.Execute(dial, new PointerEventData { position = new Vector2(1060, 540), delta = new Vector2(100, 0) }, ExecuteEvents.dragHandler);
+            Lab.Near(axis, dial.transform.up);
+            Assert.NotEqual(new Vector3(30, 0, 0), dial.transform.eulerAngles);
 
             eye.transform.position = new Vector3(730, 10, 0);
             eye.transform.eulerAngles = new Vector3(90, 0, 0);
