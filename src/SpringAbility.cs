@@ -67,7 +67,7 @@ namespace VLabGeneralAbility
             tempHashTable.Clear();
 
             tempHashTable.Add("from", curPressure);
-            tempHashTable.Add("to", 0);
+            tempHashTable.Add("to", 0f);
             tempHashTable.Add("time", 0.5f);
             tempHashTable.Add("easetype", iTween.EaseType.easeOutElastic);
             // iTween calls the update method by this name, so renaming AnimationUpdata breaks the
