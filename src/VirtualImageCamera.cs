@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering;
 
@@ -22,6 +23,9 @@ namespace VLabGeneralAbility
 
         CommandBuffer opaqueBuffer;
         CommandBuffer paticleBuffer;
+
+        Material opaqueMat;
+        List<Material> paticleMats = new List<Material>();
 
         /// <summary>
         /// The camera copies the main camera, then renders only the LabObject layer. Its higher
@@ -152,8 +156,8 @@ namespace VLabGeneralAbility
         }
 
         /// <summary>
-        /// Rebuilt every frame: it scans every MeshRenderer in the scene and allocates a new
-        /// Material for each one on the lab layer.
+        /// Rebuilt every frame: it scans every MeshRenderer in the scene and draws each one on
+        /// the lab layer with one shared Material.
         /// </summary>
         void BuildOpaqueCommandBuffer()
         {
@@ -169,7 +173,7 @@ namespace VLabGeneralAbility
                 if (r.gameObject.layer != layer)
                     continue;
 
-                var opaqueMat = new Material(opaqueShader);
+                if (!opaqueMat) opaqueMat = new Material(opaqueShader);
                 opaqueBuffer.DrawRenderer(r, opaqueMat);
             }
 
@@ -181,6 +185,8 @@ namespace VLabGeneralAbility
                 return;
 
             paticleBuffer.Clear();
+            foreach (var m in paticleMats) Destroy(m);
+            paticleMats.Clear();
 
             var emittors = GameObject.FindObjectsOfType<ParticleSystemRenderer>();
 
@@ -190,6 +196,7 @@ namespace VLabGeneralAbility
                     continue;
 
                 var mat = new Material(paticleShader);
+                paticleMats.Add(mat);
 
                 // Only the main texture is carried over to the replacement particle material.
                 var texture = r.sharedMaterial.GetTexture("_MainTex");
