@@ -51,7 +51,7 @@ namespace VLabGeneralAbility
                 if (CheckInRange(angle))
                 {
                     angle = FilterAngles(angle);
-                    transform.Rotate(Util.Math.Axis2Direction(normalAxisType), angle, Space.World);
+                    transform.Rotate(Util.Math.Axis2Direction(normalAxisType), angle, Space.Self);
                 }
                 else
                 {

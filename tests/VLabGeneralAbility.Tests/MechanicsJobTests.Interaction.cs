@@ -82,6 +82,16 @@ namespace VLabGeneralAbility.Tests
             PointerDrag(gear, gear.transform.position + Vector3.forward, ExecuteEvents.beginDragHandler);
             PointerDrag(gear, gear.transform.position + Quaternion.AngleAxis(20, Vector3.up) * Vector3.forward, ExecuteEvents.dragHandler);
             Assert.Equal(15f, gear.transform.localEulerAngles.y, 3);
+            // So does a gear on a tilted panel.
+            GameObject tilted = ChargeJobTests.Child(stand, "tilted gear");
+            tilted.transform.position = new Vector3(725, 0, 0);
+            tilted.transform.eulerAngles = new Vector3(20, 0, 0);
+            tilted.AddComponent<FollowRotate>();
+            Vector3 gearAxis = tilted.transform.up;
+            PointerDrag(tilted, tilted.transform.position + Vector3.forward, ExecuteEvents.beginDragHandler);
+            PointerDrag(tilted, tilted.transform.position + Quaternion.AngleAxis(20, Vector3.up) * Vector3.forward, ExecuteEvents.dragHandler);
+            Lab.Near(gearAxis, tilted.transform.up);
+            Assert.NotEqual(new Vector3(20, 0, 0), tilted.transform.eulerAngles);
 
             GameObject table = ChargeJobTests.Box("Table", new Vector3(730, -0.5f, 0));
             table.GetComponent<BoxCollider>().size = new Vector3(20, 1, 20);
