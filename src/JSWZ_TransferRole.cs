@@ -65,11 +65,7 @@ namespace VLabGeneralAbility
             if (null == tct && bcc.touchChargeTriggerables != null)
                 return;
 
-            // Example: setting 3 stores 3 on index 0 and on any other index.
-            if (tct.index == 0)
-                tct.ChargeQuantity = chargeQuantity;
-            else
-                tct.ChargeQuantity = chargeQuantity;
+            tct.ChargeQuantity = chargeQuantity;
         }
 
         public override void SetInductionChargeQuantity(ChargeTriggerComponent tct, float inductionChargeQuantity, Vector3 nearPoint)
