@@ -147,8 +147,7 @@ namespace VLabGeneralAbility
         /// <returns></returns>
         public static float ChargeQuantityToVoltage(float chargeQuantity, float capacitance = 0.00000001f)
         {
-            // Uses CHARGE_QUANTITY_UNIT, so it is the inverse of
-            // VoltageToChargeQuantity; a zero capacitance yields infinity or NaN.
+            // The inverse of VoltageToChargeQuantity; a zero capacitance yields infinity or NaN.
             return chargeQuantity * CHARGE_QUANTITY_UNIT / capacitance;
         }
 

@@ -218,8 +218,8 @@ namespace VLabGeneralAbility
         }
 
         /// <summary>
-        /// Exit is inferred from silence: a contact not refreshed for more than 5 physics steps is treated
-        /// as ended. The loop stops itself when no contacts remain.
+        /// Exit is inferred from silence: a contact not refreshed for more than 5 physics steps is
+        /// treated as ended. The loop stops itself when no contacts remain.
         /// </summary>
         IEnumerator CoDetectctExit()
         {

@@ -111,9 +111,9 @@ public class GhostComponent : MonoBehaviour
     public static void Recycle(GhostComponent ghostComponent)
     {
 
+        var combinedMesh = ghostComponent.GetComponent<MeshFilter>().sharedMesh;
         // Destroys the object at once rather than at the end of the frame, so the ghost is gone
         // before this returns.
-        var combinedMesh = ghostComponent.GetComponent<MeshFilter>().sharedMesh;
         DestroyImmediate(ghostComponent.gameObject);
         if (combinedMesh != null)
         {

@@ -113,7 +113,7 @@ namespace VLabGeneralAbility
 
         public void Stop()
         {
-            // Sends every mark back toward its random starting angle.
+            // Holds every mark at the angle it has now reached.
             for (int i = 0; i < tarRotation.Count; i++)
             {
                 tarRotation[i] = tmpRotation[i];

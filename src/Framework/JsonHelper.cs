@@ -44,7 +44,7 @@ namespace NDVLab.LabFramework
             var data = new JsonData();
             foreach (var member in members)
             {
-                data[member.name] = new JsonData((double)member.value);
+                data[member.name] = new JsonData(member.value);
             }
             return data;
         }
