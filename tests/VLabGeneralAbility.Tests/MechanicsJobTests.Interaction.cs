@@ -67,6 +67,12 @@ namespace VLabGeneralAbility.Tests
             ExecuteEvents.Execute(dial, new PointerEventData { position = new Vector2(1060, 540), delta = new Vector2(100, 0) }, ExecuteEvents.dragHandler);
             // Turned by -32.075 = the drag along x on the near plane (0.032) x the eye's distance (-10) x 100.
             Assert.Equal(327.925f, dial.transform.eulerAngles.y, 0.1f);
+            // A dial on a tilted panel turns about its own axis.
+            dial.transform.eulerAngles = new Vector3(30, 0, 0);
+            Vector3 axis = dial.transform.up;
+            ExecuteEvents.Execute(dial, new PointerEventData { position = new Vector2(1060, 540), delta = new Vector2(100, 0) }, ExecuteEvents.dragHandler);
+            Lab.Near(axis, dial.transform.up);
+            Assert.NotEqual(new Vector3(30, 0, 0), dial.transform.eulerAngles);
 
             eye.transform.position = new Vector3(730, 10, 0);
             eye.transform.eulerAngles = new Vector3(90, 0, 0);
@@ -76,6 +82,16 @@ namespace VLabGeneralAbility.Tests
             PointerDrag(gear, gear.transform.position + Vector3.forward, ExecuteEvents.beginDragHandler);
             PointerDrag(gear, gear.transform.position + Quaternion.AngleAxis(20, Vector3.up) * Vector3.forward, ExecuteEvents.dragHandler);
             Assert.Equal(15f, gear.transform.localEulerAngles.y, 3);
+            // So does a gear on a tilted panel.
+            GameObject tilted = ChargeJobTests.Child(stand, "tilted gear");
+            tilted.transform.position = new Vector3(725, 0, 0);
+            tilted.transform.eulerAngles = new Vector3(20, 0, 0);
+            tilted.AddComponent<FollowRotate>();
+            Vector3 gearAxis = tilted.transform.up;
+            PointerDrag(tilted, tilted.transform.position + Vector3.forward, ExecuteEvents.beginDragHandler);
+            PointerDrag(tilted, tilted.transform.position + Quaternion.AngleAxis(20, Vector3.up) * Vector3.forward, ExecuteEvents.dragHandler);
+            Lab.Near(gearAxis, tilted.transform.up);
+            Assert.NotEqual(new Vector3(20, 0, 0), tilted.transform.eulerAngles);
 
             GameObject table = ChargeJobTests.Box("Table", new Vector3(730, -0.5f, 0));
             table.GetComponent<BoxCollider>().size = new Vector3(20, 1, 20);
