@@ -14,19 +14,17 @@ namespace VLabGeneralAbility
 
         public override float GetTotalTransferableChargeQuantity(ChargeTriggerComponent tct)
         {
-            if (bcc.touchChargeTriggerables != null && bcc.touchChargeTriggerables.Count > 1)
-            {
-                float totalCharge = 0;
-                foreach (var chargeTriggerComponent in bcc.touchChargeTriggerables)
-                {
-                    totalCharge += chargeTriggerComponent.ChargeQuantity;
-                }
-
-                return totalCharge;
-            }
-            return tct == null ?0: tct.ChargeQuantity;
+            return PooledChargeQuantity(tct);
         }
         public override float GetTotalEffectForInductionChargeQuantity(ChargeTriggerComponent tct)
+        {
+            return PooledChargeQuantity(tct);
+        }
+
+        /// <summary>
+        /// The pool's charge, which both a transfer and an induction take.
+        /// </summary>
+        private float PooledChargeQuantity(ChargeTriggerComponent tct)
         {
             if (bcc.touchChargeTriggerables!=null)
             {
