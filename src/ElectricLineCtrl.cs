@@ -311,11 +311,7 @@ namespace VLabGeneralAbility
                     item.useWorldSpace = false;
                     for (int j = 0; j < maxPoints; j++)
                     {
-                        var arrow = GetLineRenderer("arrow", item.transform, arrowStartWidth, arrowEndWidth, arrowTex);
-                        lineList[item].Add(arrow);
-                        arrow.SetVertexCount(2);
-                        arrow.SetPositions(new Vector3[] { new Vector3(0, 0, 0), new Vector3(0, 0, arrowEndWidth) });
-                        arrow.useWorldSpace = false;
+                        AddArrow(item, lineList[item]);
                     }
                 }
                 isInit = true;
@@ -359,11 +355,7 @@ namespace VLabGeneralAbility
                         NowDis -= distance;
                         if (t >= lineList[line].Count)
                         {
-                            var extra = GetLineRenderer("arrow", line.transform, arrowStartWidth, arrowEndWidth, arrowTex);
-                            extra.SetVertexCount(2);
-                            extra.SetPositions(new Vector3[] { new Vector3(0, 0, 0), new Vector3(0, 0, arrowEndWidth) });
-                            extra.useWorldSpace = false;
-                            lineList[line].Add(extra);
+                            AddArrow(line, lineList[line]);
                         }
                         LineRenderer arrow = lineList[line][t];
                         // Arrows are placed in world space before the points are converted below,
@@ -386,6 +378,18 @@ namespace VLabGeneralAbility
             }
         }
  
+
+        /// <summary>
+        /// Adds to a field line's pool one arrow: a two-point line along its own forward axis.
+        /// </summary>
+        private void AddArrow(LineRenderer line, List<LineRenderer> arrows)
+        {
+            var arrow = GetLineRenderer("arrow", line.transform, arrowStartWidth, arrowEndWidth, arrowTex);
+            arrows.Add(arrow);
+            arrow.SetVertexCount(2);
+            arrow.SetPositions(new Vector3[] { new Vector3(0, 0, 0), new Vector3(0, 0, arrowEndWidth) });
+            arrow.useWorldSpace = false;
+        }
 
         private LineRenderer GetLineRenderer(string name, Transform parent, float startwidth, float endwidth, Texture tex)
         {
