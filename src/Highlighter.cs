@@ -40,7 +40,7 @@ namespace VLabGeneralAbility
         /// Static, so once any camera is found with a renderer, no instance scans the cameras
         /// again while that renderer still exists.
         /// </summary>
-        private static bool bHasHighlightingRenderer = false;
+        private static HighlightingRenderer sHighlightingRenderer = null;
 
         public virtual void Highlight(bool isOn, Color color)
         {
@@ -221,18 +221,17 @@ namespace VLabGeneralAbility
         /// </summary>
         private void CheckCamera()
         {
-            // Stays false if no camera renders the LabObject layer, so the cameras are scanned
+            // Stays null if no camera renders the LabObject layer, so the cameras are scanned
             // again on the next call.
-            if (bHasHighlightingRenderer && FindObjectOfType<HighlightingRenderer>() != null) return;
-            bHasHighlightingRenderer = false;
+            if (sHighlightingRenderer != null) return;
 
             Camera[] cams = Camera.allCameras;
 
             for (int i = 0; i < cams.Length; i++)
             {
-                if (cams[i].GetComponent<HighlightingRenderer>() != null)
+                sHighlightingRenderer = cams[i].GetComponent<HighlightingRenderer>();
+                if (sHighlightingRenderer != null)
                 {
-                    bHasHighlightingRenderer = true;
                     return;
                 }
             }
@@ -245,8 +244,7 @@ namespace VLabGeneralAbility
             {
                 if ((cams[i].cullingMask & layer) > 0)
                 {
-                    cams[i].gameObject.AddComponent<HighlightingRenderer>();
-                    bHasHighlightingRenderer = true;
+                    sHighlightingRenderer = cams[i].gameObject.AddComponent<HighlightingRenderer>();
                     return;
                 }
             }
