@@ -850,7 +850,7 @@ namespace VLabGeneralAbility
             // When any member of the touching group is grounded, the whole group is cleared
             // through ResetCalculateChargeQuantity with zeros.
             FindTouchedTriggerable(this);
-            if (Grounded || allTouchedTriggerables.Exists(t => t.Grounded))
+            if (allTouchedTriggerables.Exists(t => t.Grounded))
                 ResetCalculateChargeQuantity(0, 0, 0, 0);
             else
                 ChargeDistributions();
