@@ -152,8 +152,7 @@ namespace VLabGeneralAbility
 
         /// <summary>
         /// The result depends on the axis-aligned cases (a zero component in dir0) and on the slope
-        /// cases. The X and Z cases test point1 directly, not dir1. Y falls through to the XZ code
-        /// after the switch.
+        /// cases. Y falls through to the XZ code after the switch.
         /// </summary>
         public static bool IsClockwiseByLeftHandedCoordinate(RotateAxis rotateAxis, Vector3 center, Vector3 point0, Vector3 point1)
         {
@@ -170,7 +169,7 @@ namespace VLabGeneralAbility
                         }
                         else
                         {
-                            return dir1.y < 0;
+                            return dir1.z < 0;
                         }
                     }
                     else if (dir0.y == 0)
@@ -189,29 +188,14 @@ namespace VLabGeneralAbility
                         // dir0.z is nonzero here, so the slope division is defined.
                         var k0 = dir0.y / dir0.z;
 
-                        bool isUpSide = InLineUpSide(-k0, 1, 0, point1.z, point1.y);
+                        bool isUpSide = InLineUpSide(-k0, 1, 0, dir1.z, dir1.y);
                         if (isUpSide)
                         {
-                            if (k0 >= 0)
-                            {
-                                return dir0.z >= 0;
-                            }
-                            else
-                            {
-                                return dir0.z < 0;
-
-                            }
+                            return dir0.z < 0;
                         }
                         else
                         {
-                            if (k0 >= 0)
-                            {
-                                return dir0.z < 0;
-                            }
-                            else
-                            {
-                                return dir0.z >= 0;
-                            }
+                            return dir0.z >= 0;
                         }
                     }
                 case RotateAxis.Y:
@@ -243,29 +227,14 @@ namespace VLabGeneralAbility
                     {
                         var k0 = dir0.x / dir0.y;
 
-                        bool isUpSide = InLineUpSide(-k0, 1, 0, point1.y, point1.x);
+                        bool isUpSide = InLineUpSide(-k0, 1, 0, dir1.y, dir1.x);
                         if (isUpSide)
                         {
-                            if (k0 >= 0)
-                            {
-                                return dir0.y >= 0;
-                            }
-                            else
-                            {
-                                return dir0.y < 0;
-
-                            }
+                            return dir0.y < 0;
                         }
                         else
                         {
-                            if (k0 >= 0)
-                            {
-                                return dir0.y < 0;
-                            }
-                            else
-                            {
-                                return dir0.y >= 0;
-                            }
+                            return dir0.y >= 0;
                         }
                     }
 
@@ -297,36 +266,20 @@ namespace VLabGeneralAbility
             {
                 var k0 = dir0.z / dir0.x;
 
-                bool isUpSide = InLineUpSide(-k0, 1, 0, point1.x, point1.z);
+                bool isUpSide = InLineUpSide(-k0, 1, 0, dir1.x, dir1.z);
                 if (isUpSide)
                 {
-                    if (k0 >= 0)
-                    {
-                        return dir0.x >= 0;
-                    }
-                    else
-                    {
-                        return dir0.x < 0;
-
-                    }
+                    return dir0.x < 0;
                 }
                 else
                 {
-                    if (k0 >= 0)
-                    {
-                        return dir0.x < 0;
-                    }
-                    else
-                    {
-                        return dir0.x >= 0;
-                    }
+                    return dir0.x >= 0;
                 }
             }
         }
 
         /// <summary>
-        /// Z falls through to the XY code after the switch. In the X and Z slope cases the answer is
-        /// taken from dir1.
+        /// Z falls through to the XY code after the switch.
         /// </summary>
         public static bool IsClockwiseByRightHandedCoordinate(RotateAxis rotateAxis, Vector3 center, Vector3 point0, Vector3 point1)
         {
@@ -365,26 +318,11 @@ namespace VLabGeneralAbility
                         bool isUpSide = InLineUpSide(-k0, 1, 0, dir1.y, dir1.z);
                         if (isUpSide)
                         {
-                            if (k0 >= 0)
-                            {
-                                return dir1.y < 0;
-                            }
-                            else
-                            {
-                                return dir1.y >= 0;
-                            }
+                            return dir0.y < 0;
                         }
                         else
                         {
-                            if (k0 >= 0)
-                            {
-                                return dir1.y >= 0;
-                            }
-                            else
-                            {
-                                return dir1.y < 0;
-
-                            }
+                            return dir0.y >= 0;
                         }
                     }
                 case RotateAxis.Y:
@@ -456,25 +394,11 @@ namespace VLabGeneralAbility
                 bool isUpSide = InLineUpSide(-k0, 1, 0, dir1.x, dir1.y);
                 if (isUpSide)
                 {
-                    if (k0 >= 0)
-                    {
-                        return dir1.x < 0;
-                    }
-                    else
-                    {
-                        return dir1.x >= 0;
-                    }
+                    return dir0.x < 0;
                 }
                 else
                 {
-                    if (k0 >= 0)
-                    {
-                        return dir1.x >= 0;
-                    }
-                    else
-                    {
-                        return dir1.x < 0;
-                    }
+                    return dir0.x >= 0;
                 }
             }
         }

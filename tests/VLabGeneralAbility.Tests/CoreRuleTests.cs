@@ -176,6 +176,14 @@ namespace VLabGeneralAbility.Tests
                 CalculateUtility.CalculateIntersectionOfLineAndPlane(Vector3.zero, new Vector3(0, 4, 0), Vector3.up, new Vector3(0, 2, 0)));
             Assert.False(CalculateUtility.IsClockwiseByRightHandedCoordinate2(RotateAxis.Z, Vector3.zero, new Vector3(1, 0, 0), new Vector3(0, 1, 0)));
             Assert.True(CalculateUtility.IsClockwiseByRightHandedCoordinate2(RotateAxis.Y, Vector3.zero, new Vector3(1, 0, 0), new Vector3(0, 0, 1)));
+            // Off the axes and about a centre away from the origin, each axis follows the turn's cross product.
+            var c = new Vector3(5, 5, 5);
+            Assert.False(CalculateUtility.IsClockwiseByRightHandedCoordinate(RotateAxis.X, c, c + new Vector3(0, 1, 1), c + new Vector3(0, -1, 2)));
+            Assert.True(CalculateUtility.IsClockwiseByRightHandedCoordinate(RotateAxis.Z, c, c + new Vector3(1, 1, 0), c + new Vector3(-1, -2, 0)));
+            Assert.True(CalculateUtility.IsClockwiseByLeftHandedCoordinate(RotateAxis.X, c, c + new Vector3(0, -1, 0), c + new Vector3(0, 1, -1)));
+            Assert.True(CalculateUtility.IsClockwiseByLeftHandedCoordinate(RotateAxis.X, c, c + new Vector3(0, 1, 1), c + new Vector3(0, 0, 1)));
+            Assert.False(CalculateUtility.IsClockwiseByLeftHandedCoordinate(RotateAxis.Y, c, c + new Vector3(1, 0, 1), c + new Vector3(0, 0, 1)));
+            Assert.False(CalculateUtility.IsClockwiseByLeftHandedCoordinate(RotateAxis.Z, c, c + new Vector3(1, 1, 0), c + new Vector3(1, 0, 0)));
             Assert.True(CalculateUtility.InSameSideOfLineByXZ(1, 0, 0, new Vector3(1, 5, 0), new Vector3(2, -5, 3)));
             Assert.Equal(5f, CalculateUtility.TwoPointsDistanceIn2D(Vector2.zero, new Vector2(3, 4)));
         }
