@@ -64,7 +64,7 @@ namespace VLabGeneralAbility
             if (File.Exists(streamPath))
             {
                 // Loaded asynchronously, so cursorTex stays null until the coroutine finishes, and
-                // stays null if the load fails.
+                // stays null if the load fails; a style already shown gets the texture once loaded.
                 CoroutineHelper.Instance.StartCoroutine(LoadCursorInStreamingAsset(streamPath, SetCursorTex));
             }
             else
@@ -103,6 +103,7 @@ namespace VLabGeneralAbility
         private void SetCursorTex(Texture2D _tex)
         {
             cursorTex = _tex;
+            CursorStyleManager.OnCursorTexLoaded(this);
         }
     }
 }

@@ -45,10 +45,6 @@ namespace VLabGeneralAbility
 			cursorStyleDic = new Dictionary<int, CursorStyle>();
 			styleInstanceIds = new Dictionary<int, HashSet<int>>();
 			cursorConfigDic = new Dictionary<string, string>();
-			// The buffer and RNG are static but are created here, so the static Next methods fail
-			// until a manager has been constructed.
-			rb = new byte[1000];
-			rngp = new RNGCryptoServiceProvider();
 
 			LoadConfig();
 		}
@@ -333,9 +329,9 @@ namespace VLabGeneralAbility
 		{
 			if (styleInstanceIds.Count <= 0)
 				return;
-			// Starts at 0 and only a strictly greater priority wins, so priority-0 styles never
-			// win the loop and styleID stays 0, the first registered id.
-			int priority = 0;
+			// Starts below every priority, so a requested priority-0 style can win; with no request
+			// styleID stays 0, the first registered id.
+			int priority = -1;
 			int styleID = 0;
 			foreach (var id in styleInstanceIds)
 			{
@@ -363,6 +359,15 @@ namespace VLabGeneralAbility
 			lastStyle = CursorStyleDic[_id].name;
 		}
 
+		/// <summary>
+		/// A style whose texture finished loading after it was shown gets that texture now.
+		/// </summary>
+		internal static void OnCursorTexLoaded(CursorStyle _style)
+		{
+			if (instance != null && instance.CursorStyleDic.ContainsValue(_style) && _style.name == instance.lastStyle)
+				Cursor.SetCursor(_style.cursorTex, instance.hostSpot, instance.GetCursorMode());
+		}
+
 		private CursorMode GetCursorMode()
 		{
 			return CursorMode.Auto;
@@ -384,8 +389,8 @@ namespace VLabGeneralAbility
 			public string CursorPath { get; set; }
 		}
 
-		static RNGCryptoServiceProvider rngp;
-		static byte[] rb;
+		static RNGCryptoServiceProvider rngp = new RNGCryptoServiceProvider();
+		static byte[] rb = new byte[1000];
 		/// <summary>
 		/// 随机数 32位正整数
 		/// </summary>

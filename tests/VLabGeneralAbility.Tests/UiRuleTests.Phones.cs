@@ -156,6 +156,8 @@ namespace VLabGeneralAbility.Tests
                 Assert.Equal(-1, cursors.RigisterCursor("grip", "", 1));
                 Assert.Equal(-1, cursors.RigisterCursor("grip", "Cursor/drag", -1));
                 Assert.Equal(3, cursors.RigisterCursor("grip", "Cursor/drag", 0));
+                cursors.SetCursor("grip");
+                Assert.Same(cursors.GetCursorTexture2D("grip"), Cursor.texture);
                 Assert.True(cursors.DeleteCursor("grip"));
                 Assert.Equal(4, cursors.RigisterCursor("grip", "Cursor/drag", 0));
             }
@@ -195,6 +197,7 @@ namespace VLabGeneralAbility.Tests
         [Fact]
         public void ACursorImageInStreamingAssetsIsReadFromThereAFrameLater()
         {
+            CursorStyleManager saved = CursorStyleManager.Instance;
             Lab.InAnEmptyBuild(() =>
             {
                 string image = Path.Combine(Application.streamingAssetsPath, "Cursor", "hand.png");
@@ -206,7 +209,18 @@ namespace VLabGeneralAbility.Tests
                 Lab.Step();
                 Assert.NotNull(hand.cursorTex);
                 Assert.Null(lost.cursorTex);
+
+                // A style shown while its image is still loading gets the image once it is read.
+                string config = Path.Combine(Application.streamingAssetsPath, "Config", "Common", "CursorStyleConfig.xml");
+                Directory.CreateDirectory(Path.GetDirectoryName(config));
+                File.WriteAllText(config, "<CursorStylesConfig><CursorStyles><CursorStyle name=\"hand\">Cursor/hand|1</CursorStyle></CursorStyles></CursorStylesConfig>");
+                var cursors = new CursorStyleManager();
+                cursors.SetCursor("hand");
+                Lab.Step();
+                Assert.NotNull(Cursor.texture);
+                Assert.Same(cursors.GetCursorTexture2D("hand"), Cursor.texture);
             });
+            CursorStyleManager.Instance = saved;
         }
 
         [Fact]
