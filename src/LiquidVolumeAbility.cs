@@ -24,20 +24,12 @@ namespace VLabGeneralAbility
             }
         }
 
-        /// <summary>
-        /// spillPosition is passed by value, so the point LiquidVolume writes into it is lost; only
-        /// the bool reaches the caller.
-        /// </summary>
-        public bool GetSpillPoint(Vector3 spillPosition, float apertureStart = 1f)
+        public bool GetSpillPoint(ref Vector3 spillPosition, float apertureStart = 1f)
         {
             return liq.GetSpillPoint(ref spillPosition, apertureStart);
         }
 
-        /// <summary>
-        /// Both the position and the amount written by LiquidVolume are dropped; only the bool is
-        /// returned.
-        /// </summary>
-        public bool GetSpillPoint(Vector3 spillPosition, float spillAmount, float apertureStart = 1f)
+        public bool GetSpillPoint(ref Vector3 spillPosition, ref float spillAmount, float apertureStart = 1f)
         {
             return liq.GetSpillPoint(ref spillPosition, ref spillAmount, apertureStart);
         }
