@@ -43,16 +43,16 @@ namespace VLabGeneralAbility.LitComp {
                 1.675f
                 );
             Refraction water = new Refraction(
-                1.620f,
-                1.631f,
-                1.642f,
-                1.640f,
-                1.647f,
-                1.661f,
-                1.666f,
-                1.670f,
-                1.673f,
-                1.675f
+                1.331f,
+                1.332f,
+                1.333f,
+                1.334f,
+                1.335f,
+                1.336f,
+                1.337f,
+                1.338f,
+                1.340f,
+                1.343f
                 );
             Refraction sanLingJingYi = new Refraction(
                 1.31f,

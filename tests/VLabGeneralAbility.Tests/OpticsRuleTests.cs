@@ -26,6 +26,7 @@ namespace VLabGeneralAbility.Tests
             var indices = LitEngineManager.Instance;
             Assert.Equal(1.625f, indices.GetRefraction(LitUtils.MediumType.Glass, LitUtils.LitColorType.RED));
             Assert.Equal(2.109f, indices.GetRefraction(LitUtils.MediumType.SanLingJing, LitUtils.LitColorType.PURPLE));
+            Assert.Equal(1.333f, indices.GetRefraction(LitUtils.MediumType.Water, LitUtils.LitColorType.YELLOW));
             Assert.Equal(-1f, indices.GetRefraction((LitUtils.MediumType)99, LitUtils.LitColorType.RED));
         }
 
