@@ -226,12 +226,12 @@ namespace VLabGeneralAbility
         public void SetAnyPosition(float value)
         {
             // Picks the first slice past the given fraction of the length; with 10 slices spanning
-            // 0.9 and a value of 0.5, that is the first slice beyond 0.45.
+            // 0.9 and a value of 0.5, that is the first slice beyond 0.45 from the head slice.
             anyRatio = Mathf.Clamp(value, 0, 1);
             var v = distance * anyRatio;
             for (int i = 0; i < dict.Count; i++)
             {
-                if (dict[i] > v)
+                if (dict[i] - dict[0] > v)
                 {
                     anyIndex = i;
                     return;

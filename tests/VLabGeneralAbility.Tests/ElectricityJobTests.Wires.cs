@@ -198,6 +198,19 @@ namespace VLabGeneralAbility.Tests
             Assert.Equal(rest, rope.filer.mesh.vertices);
             Lab.Near(Vector3.zero, rope.GetHandofPosition(0));
             ChargeJobTests.Remove(rope);
+
+            // On a string centred on its origin, a point halfway along follows the slice past the middle.
+            LongLineAbility centred = VibratingString(new Vector3(488, 0, 0));
+            Mesh mesh = centred.GetComponent<MeshFilter>().sharedMesh;
+            mesh.vertices = mesh.vertices.Select(v => v - new Vector3(0, 0.2f, 0)).ToArray();
+            centred.Init("y", 1);
+            centred.SetHandOfLineShock(0, 5, 0, false, 1f);
+            centred.SetAnyPosition(0.5f);
+            centred.StartZhenDong();
+            Lab.Step(25);
+            Assert.Equal(Wave(25 * Time.fixedDeltaTime, 3), centred.GetAnyPosition().x, 1e-4f);
+            centred.StopZhenDong();
+            ChargeJobTests.Remove(centred);
         }
     }
 }
