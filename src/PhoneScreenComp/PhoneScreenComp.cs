@@ -346,7 +346,7 @@ namespace VLabGeneralAbility.PhoneScreenComp
                         // The caller enters Dialing even when the callee is busy or missing, so
                         // the busy page and its timeout can run.
                         CurState = State.Dialing;
-                        if (ans == -2)
+                        if (ans != 0)
                         {
                             OtherOnDialing();
                         }
@@ -665,9 +665,11 @@ namespace VLabGeneralAbility.PhoneScreenComp
             // 添加电话名 并更新索引 保持先后顺序
             int idx = InsertIndex(_phoneName);
             scenePhoneNums.Insert(idx, _phoneName);
-            // Sibling order matches the list index, so the row order on screen follows number
-            // order.
-            node.SetSiblingIndex(idx);
+            // The row goes just before the next listed number, or last, so the order on screen
+            // follows number order whatever template or hidden rows sit among them.
+            node.SetAsLastSibling();
+            if (idx + 1 < scenePhoneNums.Count)
+                node.SetSiblingIndex(scenePool[scenePhoneNums[idx + 1]].GetSiblingIndex());
             node.gameObject.SetActive(true);
             var btn = node.GetComponent<Button>();
             // Pooled rows keep old click listeners, so they are cleared before binding the new

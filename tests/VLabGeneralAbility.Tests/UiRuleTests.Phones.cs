@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using VLabGeneralAbility.PhoneScreenComp;
@@ -36,6 +37,9 @@ namespace VLabGeneralAbility.Tests
             Lab.Step(10);
             Assert.Equal(Phone.State.StandingBy, c.CurState);
             Assert.Equal((1, 1), (busy, closed));
+            c.DialingBtnOnClick("ND-0");
+            Lab.Step(10);
+            Assert.Equal((Phone.State.StandingBy, 2, 2), (c.CurState, busy, closed));
             ChargeJobTests.Remove(desk.transform);
         }
 
@@ -106,6 +110,14 @@ namespace VLabGeneralAbility.Tests
             Assert.True(list.Find(PhoneKey(c)).gameObject.activeSelf);
             Assert.Null(list.Find(gone));
             Assert.Equal(2, list.childCount);
+
+            // With two rows hidden ahead of them, a new number still shows after the ones listed.
+            Phone d = NewPhone(desk, "D"), e = NewPhone(desk, "E"), f = NewPhone(desk, "F");
+            string[] kept = { PhoneKey(e), PhoneKey(f) };
+            ChargeJobTests.Remove(c.transform.parent, d.transform.parent);
+            Phone g = NewPhone(desk, "G");
+            var shown = list.Cast<Transform>().Where(row => row.gameObject.activeSelf && row.name.StartsWith("ND-")).Select(row => row.name);
+            Assert.Equal(new[] { kept[0], kept[1], PhoneKey(g) }, shown);
             ChargeJobTests.Remove(desk.transform);
         }
 
