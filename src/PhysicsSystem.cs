@@ -79,6 +79,11 @@ namespace VLabGeneralAbility
         }
         private void SZDXSystemSettingListener(object obj)
         {
+            // The settings keep their listeners, so a destroyed container ignores later changes.
+            if (this == null)
+            {
+                return;
+            }
             Bounds b = new Bounds();
             // meshFilters is set only in InitPhysicsSystem, so this listener must not fire before
             // init has run.
@@ -148,11 +153,11 @@ namespace VLabGeneralAbility
                     shape.LocalScaling = bc.transform.lossyScale.ToBullet();
                     this.CollisionShapes.Add(shape);
                     Matrix trans = Matrix.Identity;
-                    BulletSharp.Math.Quaternion rotate = bc.transform.localRotation.ToBullet();
+                    // The pose is taken relative to the container, as in the mesh branch, so
+                    // nesting depth does not matter.
+                    BulletSharp.Math.Quaternion rotate = (Quaternion.Inverse(this.transform.rotation) * bc.transform.rotation).ToBullet();
                     Matrix.RotationQuaternion(ref rotate, out trans);
-                    // localPosition is relative to the collider's parent, so this lines up with
-                    // the container only when the collider is a direct child.
-                    trans.Origin = bc.transform.localPosition.ToBullet() * worldScale;
+                    trans.Origin = this.transform.InverseTransformPoint(bc.transform.position).ToBullet() * worldScale;
                     // Mass 0 creates a static body, so container parts never move under
                     // simulation.
                     RigidBody body = CreateBound(0.0f, trans, shape);
@@ -181,8 +186,8 @@ namespace VLabGeneralAbility
                     shape.LocalScaling = mc.transform.lossyScale.ToBullet();
                     this.CollisionShapes.Add(shape);
                     Matrix trans = Matrix.Identity;
-                    // Unlike the box branch, this uses world pose made relative to the container,
-                    // so nesting depth does not matter.
+                    // The world pose is made relative to the container, so nesting depth does not
+                    // matter.
                     Quaternion localRotation = Quaternion.Inverse(this.transform.rotation) * mc.transform.rotation;
                     BulletSharp.Math.Quaternion rotate = localRotation.ToBullet();
                     Matrix.RotationQuaternion(ref rotate, out trans);

@@ -153,5 +153,18 @@ namespace VLabGeneralAbility.Tests
             }
             ChargeJobTests.Remove(system);
         }
+
+        [Fact]
+        public void ABoxFloorUnderANestedPathLiesWhereItIsInTheContainer()
+        {
+            GameObject container = MechanicsJobTests.Container("deep-beaker", new Vector3(722, 0, 0), typeof(BoxCollider));
+            container.transform.Find("Coll").localPosition = new Vector3(0, -0.2f, 0);
+            var system = container.AddComponent<PhysicsSystem>();
+            Assert.True(system.InitPhysicsSystem("Coll", 0, 0.5f));
+            BulletSolidParticle grain = MechanicsJobTests.Particle("deep-grain", new Vector3(722, 0.2f, 0));
+            Lab.Step(270);
+            Assert.Equal(-0.55f, grain.transform.position.y, 2);
+            ChargeJobTests.Remove(grain, system);
+        }
     }
 }
