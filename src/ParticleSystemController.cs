@@ -50,6 +50,13 @@ public class ParticleSystemController : MonoBehaviour {
 
     Vector3 _Parscale; // 记录原始scale，用于scale变化时，进行计算
 
+    void OnDestroy()
+    {
+        // The settings keep their listener, which skips a destroyed particle system.
+        if (runningStateControl != null)
+            runningStateControl.RemoveUpdateFunc(VirtualUpdate);
+    }
+
     void GetScale()
     {
         IGlobalSetting setting = Autofac.DependencyInjection.Container.Resolve<IGlobalSetting>();

@@ -139,6 +139,10 @@ namespace VLabGeneralAbility.Tests
                 Assert.Equal(0.12f, ps.time, 4);
                 controller.Stop();
                 Assert.Equal(0f, ps.time);
+                controller.Play();
+                Object.Destroy(controller);
+                Lab.Step(2, 0.02f);
+                Assert.Equal(0f, ps.time);
             }
             finally
             {
