@@ -31,9 +31,7 @@ namespace VLabGeneralAbility
         /// <param name="layerMask">被检视射线碰撞LayerMask</param>
         public void RaycastTest(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
         {
-            // The layerMask argument is a layer index, shifted here into a one-bit mask, so only
-            // that single layer is hit and passing an existing bitmask gives a different layer.
-            var hits = Physics.RaycastAll(origin, direction, maxDistance, 1 << layerMask);
+            var hits = Physics.RaycastAll(origin, direction, maxDistance, layerMask);
             if (null != hits)
             {
                 foreach (var hit in hits)

@@ -73,7 +73,7 @@ namespace VLabGeneralAbility.Tests
             var inspection = new GameObject("inspector").AddComponent<RaycastInspection>();
             int seen = 0;
             inspection.SetInspectionAction((id, path, point) => seen = id);
-            inspection.RaycastTest(new Vector3(810, 0, 0), Vector3.forward, 10, 8);
+            inspection.RaycastTest(new Vector3(810, 0, 0), Vector3.forward, 10, 1 << 8);
             Assert.Equal(5, seen);
             Lab.Near(new Vector3(810, 0, 4.5f), told);
 

@@ -49,7 +49,7 @@ namespace VLabGeneralAbility.Tests
             var inspection = new GameObject("inspector").AddComponent<RaycastInspection>();
             int reports = 0;
             inspection.SetInspectionAction((id, path, point) => reports++);
-            inspection.RaycastTest(new Vector3(812, 0, 0), Vector3.forward, 10, 8);
+            inspection.RaycastTest(new Vector3(812, 0, 0), Vector3.forward, 10, 1 << 8);
             Assert.Equal(0, reports);
 
             var entity = new GameObject("entity").AddComponent<InteractionObj>();
