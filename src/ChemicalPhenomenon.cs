@@ -276,7 +276,7 @@ namespace VLabGeneralAbility
 
         public ChemicalPhenomenonDao()
         {
-            connection = new SqliteConnection("Version=3;Data Source=file:D:/work/svn/lab.tool/unity/Common/bin/Debug/tmp111.db");
+            connection = new SqliteConnection("Version=3;Data Source=file:" + Path.Combine(Application.streamingAssetsPath, "DataBase/tmp111.db"));
             connection.Open();
         }
 

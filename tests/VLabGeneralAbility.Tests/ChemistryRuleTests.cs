@@ -100,6 +100,29 @@ namespace VLabGeneralAbility.Tests
         }
 
         [Fact]
+        public void APrefabStoredInTheBuildsDatabaseIsReadFromThere()
+        {
+            Lab.InAnEmptyBuild(() =>
+            {
+                string db = System.IO.Path.Combine(Application.streamingAssetsPath, "DataBase", "tmp111.db");
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(db));
+                using (var connection = new Community.CsharpSqlite.SQLiteClient.SqliteConnection("Version=3;Data Source=file:" + db))
+                {
+                    connection.Open();
+                    var cmd = connection.CreateCommand();
+                    cmd.CommandText = "create table test(name text, strdata text, data blob); insert into test values('flame', 'AAAA', null)";
+                    cmd.ExecuteNonQuery();
+                }
+                using (var log = new LogCapture())
+                {
+                    Assert.Null(ChemicalPhenomenon.GetPrefabFromDb("flame"));
+                    Assert.True(log.Has(LogType.Error, "Failed to decompress data for the AssetBundle 'Memory'."));
+                    Assert.False(log.Has(LogType.Warning, "GetPrefab fail"));
+                }
+            });
+        }
+
+        [Fact]
         public void BoilingBubblesMarkTheLevelStayUprightAndEmitWhereTold()
         {
             LiquidVolume liquid = Vessel("kettle", new Vector3(36, 0, 0));
