@@ -210,29 +210,35 @@ namespace VLabGeneralAbility.Tests
         public void ACursorImageInStreamingAssetsIsReadFromThereAFrameLater()
         {
             CursorStyleManager saved = CursorStyleManager.Instance;
-            Lab.InAnEmptyBuild(() =>
+            try
             {
-                string image = Path.Combine(Application.streamingAssetsPath, "Cursor", "hand.png");
-                Directory.CreateDirectory(Path.GetDirectoryName(image));
-                File.WriteAllBytes(image, new byte[0]);
-                var hand = new CursorStyle(0, "hand", "Cursor/hand", 1);
-                var lost = new CursorStyle(1, "lost", "Cursor/lost", 1);
-                Assert.Null(hand.cursorTex);
-                Lab.Step();
-                Assert.NotNull(hand.cursorTex);
-                Assert.Null(lost.cursorTex);
+                Lab.InAnEmptyBuild(() =>
+                {
+                    string image = Path.Combine(Application.streamingAssetsPath, "Cursor", "hand.png");
+                    Directory.CreateDirectory(Path.GetDirectoryName(image));
+                    File.WriteAllBytes(image, new byte[0]);
+                    var hand = new CursorStyle(0, "hand", "Cursor/hand", 1);
+                    var lost = new CursorStyle(1, "lost", "Cursor/lost", 1);
+                    Assert.Null(hand.cursorTex);
+                    Lab.Step();
+                    Assert.NotNull(hand.cursorTex);
+                    Assert.Null(lost.cursorTex);
 
-                // A style shown while its image is still loading gets the image once it is read.
-                string config = Path.Combine(Application.streamingAssetsPath, "Config", "Common", "CursorStyleConfig.xml");
-                Directory.CreateDirectory(Path.GetDirectoryName(config));
-                File.WriteAllText(config, "<CursorStylesConfig><CursorStyles><CursorStyle name=\"hand\">Cursor/hand|1</CursorStyle></CursorStyles></CursorStylesConfig>");
-                var cursors = new CursorStyleManager();
-                cursors.SetCursor("hand");
-                Lab.Step();
-                Assert.NotNull(Cursor.texture);
-                Assert.Same(cursors.GetCursorTexture2D("hand"), Cursor.texture);
-            });
-            CursorStyleManager.Instance = saved;
+                    // A style shown while its image is still loading gets the image once it is read.
+                    string config = Path.Combine(Application.streamingAssetsPath, "Config", "Common", "CursorStyleConfig.xml");
+                    Directory.CreateDirectory(Path.GetDirectoryName(config));
+                    File.WriteAllText(config, "<CursorStylesConfig><CursorStyles><CursorStyle name=\"hand\">Cursor/hand|1</CursorStyle></CursorStyles></CursorStylesConfig>");
+                    var cursors = new CursorStyleManager();
+                    cursors.SetCursor("hand");
+                    Lab.Step();
+                    Assert.NotNull(Cursor.texture);
+                    Assert.Same(cursors.GetCursorTexture2D("hand"), Cursor.texture);
+                });
+            }
+            finally
+            {
+                CursorStyleManager.Instance = saved;
+            }
         }
 
         [Fact]
