@@ -116,9 +116,8 @@ namespace VLabGeneralAbility
         /// <returns></returns>
         public static bool IsApproachingAngle(float testAngle, float approachingAngle, float percision = 0.01f)
         {
-            // Only exactly 360 triggers the wrap check. An angle such as 359.995 near 0 is tested
-            // against the target alone, with no wrap.
-            if (approachingAngle == 360) //角度之差接近0和360时，认为角度之差接近
+            // A target of exactly 0 or 360 takes the wrap check, so an angle such as 359.995 is near 0.
+            if (approachingAngle == 360 || approachingAngle == 0) //角度之差接近0和360时，认为角度之差接近
             {
                 if (IsApproaching(testAngle, 360, percision) || IsApproaching(testAngle, 0, percision))
                 {
@@ -456,10 +455,14 @@ namespace VLabGeneralAbility
             {
                 angle = angle % 360;
             }
-            // Values below -180 are not wrapped. Example: 370 becomes 10, and 200 becomes -160.
+            // Example: 370 becomes 10, 200 becomes -160, and -200 becomes 160.
             if (angle > 180)
             {
                 angle = angle - 360f;
+            }
+            else if (angle < -180)
+            {
+                angle = angle + 360f;
             }
         }
 
@@ -469,8 +472,8 @@ namespace VLabGeneralAbility
             // coincide, normalized gives zero and the result is the distance to linePoint1.
             var dist = Vector3.Dot(point - linePoint1, (linePoint1 - linePoint2).normalized);
             // Pythagoras: perpendicular² = |offset|² - projection². Rounding can make this
-            // slightly negative for points on the line, giving NaN.
-            return Mathf.Sqrt((point - linePoint1).sqrMagnitude - dist * dist);
+            // slightly negative for points on the line, so it is held at 0.
+            return Mathf.Sqrt(Mathf.Max(0f, (point - linePoint1).sqrMagnitude - dist * dist));
         }
     }
 }

@@ -157,7 +157,7 @@ namespace VLabGeneralAbility.Tests
             Assert.True(CalculateUtility.IsApproaching(1f, 1.01f));
             Assert.False(CalculateUtility.IsApproaching(1f, 1.02f));
             Assert.True(CalculateUtility.IsApproachingAngle(0.005f, 360f));
-            Assert.False(CalculateUtility.IsApproachingAngle(359.995f, 0f));
+            Assert.True(CalculateUtility.IsApproachingAngle(359.995f, 0f));
             Assert.True(CalculateUtility.IsApproachingVector3(new Vector3(1, 1, 1), new Vector3(1.01f, 0.99f, 1f)));
 
             float angle = 370f;
@@ -165,7 +165,9 @@ namespace VLabGeneralAbility.Tests
             Assert.Equal(10f, angle, 3);
             angle = -200f;
             CalculateUtility.AngleNormalization(ref angle);
-            Assert.Equal(-200f, angle);
+            Assert.Equal(160f, angle);
+            // A point on the line is at distance 0, though rounding takes the square's difference below 0.
+            Assert.Equal(0f, CalculateUtility.DistancePoint2Line(new Vector3(0.1f, 0.1f, 0.4f), Vector3.zero, new Vector3(1f, 1f, 4f)));
         }
 
         [Fact]
